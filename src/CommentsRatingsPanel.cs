@@ -46,12 +46,12 @@ public class CommentsRatingsPanel : MonoBehaviour, IPopupPanel
             case eUserAction.REPORT:
                 switch (PlayerPrefs.GetInt("PaintAppMode"))
                 {
-                    case (int)ePaintAppMode.COMMUNITY_VIEW_PICTURE:
+                    case (int)ePaintMode.VIEW_COMMUNITY_PICTURE:
                         pictureList.StartReportingPicture(PlayerPrefs.GetString("CommunityPictureGUID"));
                         isLoadingPictureList = true;
                         break;
 
-                    case (int)ePaintAppMode.COMMUNITY_VIEW_STORY:
+                    case (int)ePaintMode.VIEW_COMMUNITY_STORY:
                         pictureList.StartReportingStory(PlayerPrefs.GetString("CommunityStoryGUID"));
                         isLoadingPictureList = true;
                         break;
@@ -149,13 +149,13 @@ public class CommentsRatingsPanel : MonoBehaviour, IPopupPanel
         lblUserName.Text = string.Empty;
 
         pictureList = new FSItemList();
-        switch ((ePaintAppMode)PlayerPrefs.GetInt("PaintAppMode"))
+        switch ((ePaintMode)PlayerPrefs.GetInt("PaintAppMode"))
         {
-            case ePaintAppMode.COMMUNITY_VIEW_PICTURE:
+            case ePaintMode.VIEW_COMMUNITY_PICTURE:
                 pictureList.StartCheckingPictureRated(PlayerPrefs.GetString("CommunityPictureGUID"));
                 break;
 
-            case ePaintAppMode.COMMUNITY_VIEW_STORY:
+            case ePaintMode.VIEW_COMMUNITY_STORY:
                 pictureList.StartCheckingStoryRated(PlayerPrefs.GetString("CommunityStoryGUID"));
                 break;
         }

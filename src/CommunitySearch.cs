@@ -133,10 +133,10 @@ public class CommunitySearch : GUIBasePanel, IPopupPanel
 			isSearchActive = true;
 			
             if (PlayerPrefs.GetString("NextPanelFunction") == "CommunityPicturesGallery") {
-				PlayerPrefs.SetInt("CurrentCommunitySearch", (int)CommunityGallery.eCurrentSearchType.ALLTIME_PICTURES);
+				PlayerPrefs.SetInt("CurrentCommunitySearch", (int)eCommunitySearch.ALL_TIME_TOP_20_PICTURES);
 			}
 			else {
-				PlayerPrefs.SetInt("CurrentCommunitySearch", (int)CommunityGallery.eCurrentSearchType.ALLTIME_STORIES);
+				PlayerPrefs.SetInt("CurrentCommunitySearch", (int)eCommunitySearch.ALL_TIME_TOP_20_STORIES);
 			}
 			
 			// GoToPanel clears isNextPanelSet. While a delayed switch is pending, a second request
@@ -228,10 +228,10 @@ public class CommunitySearch : GUIBasePanel, IPopupPanel
 			
 			
             if (PlayerPrefs.GetString("NextPanelFunction") == "CommunityPicturesGallery") {
-				PlayerPrefs.SetInt("CurrentCommunitySearch", (int)CommunityGallery.eCurrentSearchType.THISMONTHS_PICTURES);
+				PlayerPrefs.SetInt("CurrentCommunitySearch", (int)eCommunitySearch.THIS_MONTHS_TOP_20_PICTURES);
 			}
 			else {
-				PlayerPrefs.SetInt("CurrentCommunitySearch", (int)CommunityGallery.eCurrentSearchType.THISMONTHS_STORIES);
+				PlayerPrefs.SetInt("CurrentCommunitySearch", (int)eCommunitySearch.THIS_MONTHS_TOP_20_STORIES);
 			}
 			
 			if (!isNextPanelSet) 
@@ -291,10 +291,10 @@ public class CommunitySearch : GUIBasePanel, IPopupPanel
 			isSearchActive = true;
 
             if (PlayerPrefs.GetString("NextPanelFunction") == "CommunityPicturesGallery") {
-				PlayerPrefs.SetInt("CurrentCommunitySearch", (int)CommunityGallery.eCurrentSearchType.PICTURES_BY_ANY_AUTHOR);
+				PlayerPrefs.SetInt("CurrentCommunitySearch", (int)eCommunitySearch.USER_NAME_PICTURES);
 			}
 			else {
-				PlayerPrefs.SetInt("CurrentCommunitySearch", (int)CommunityGallery.eCurrentSearchType.STORIES_BY_ANY_AUTHOR);
+				PlayerPrefs.SetInt("CurrentCommunitySearch", (int)eCommunitySearch.USER_NAME_STORIES);
 			}
 
 			// All three author searches share this key, and "CurrentCommunitySearch" tells the
@@ -338,7 +338,7 @@ public class CommunitySearch : GUIBasePanel, IPopupPanel
 			
 			isSearchActive = true;
 
-			PlayerPrefs.SetInt("CurrentCommunitySearch", (int)CommunityGallery.eCurrentSearchType.STORIES_FIRST_AUTHOR);
+			PlayerPrefs.SetInt("CurrentCommunitySearch", (int)eCommunitySearch.FIRST_AUTHOR_STORIES);
 			PlayerPrefs.SetString("CommunitySearchUserName", firstAuthor);
 
 			if (!isNextPanelSet) {
@@ -374,7 +374,7 @@ public class CommunitySearch : GUIBasePanel, IPopupPanel
 			}
 			isSearchActive = true;
 
-			PlayerPrefs.SetInt("CurrentCommunitySearch", (int)CommunityGallery.eCurrentSearchType.STORIES_LAST_AUTHOR);
+			PlayerPrefs.SetInt("CurrentCommunitySearch", (int)eCommunitySearch.LAST_AUTHOR_STORIES);
 			PlayerPrefs.SetString("CommunitySearchUserName", lastAuthor);
 
 			if (!isNextPanelSet) {
@@ -401,10 +401,10 @@ public class CommunitySearch : GUIBasePanel, IPopupPanel
 			
 			
             if (PlayerPrefs.GetString("NextPanelFunction") == "CommunityPicturesGallery") {
-				PlayerPrefs.SetInt("CurrentCommunitySearch", (int)CommunityGallery.eCurrentSearchType.PICTURES_WINNERS);
+				PlayerPrefs.SetInt("CurrentCommunitySearch", (int)eCommunitySearch.TOP_20_WINNING_PICTURES);
 			}
 			else {
-				PlayerPrefs.SetInt("CurrentCommunitySearch", (int)CommunityGallery.eCurrentSearchType.STORIES_WINNERS);
+				PlayerPrefs.SetInt("CurrentCommunitySearch", (int)eCommunitySearch.TOP_20_WINNING_STORIES);
 			}
 
 			if (!isNextPanelSet) {

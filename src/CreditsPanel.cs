@@ -60,6 +60,7 @@ public class CreditsPanel : GUIBasePanel
 	
 	protected override void Start() {
 		base.Start();
+		scrollListCredits.AddInputDelegate(OnScrollEvent);
         
         return;
 	}

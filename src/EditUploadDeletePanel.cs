@@ -58,11 +58,11 @@ public class EditUploadDeletePanel : MonoBehaviour, IPopupPanel
 		case eUserAction.UPLOAD:
 			switch (PlayerPrefs.GetInt("PaintAppMode"))
 			{
-			case (int)ePaintAppMode.PICTURES:
+			case (int)ePaintMode.VIEW_PICTURE:
 				pictureOrStoryList = new FSItemList();
 				pictureOrStoryList.Load_Local_MyPictures(MainMenuManager.instance.GetCurrentUserEmail());
 				break;
-			case (int)ePaintAppMode.STORIES:
+			case (int)ePaintMode.VIEW_STORY:
 				pictureOrStoryList = new FSItemList();
 				pictureOrStoryList.Load_Local_MyStories(MainMenuManager.instance.GetCurrentUserEmail());
 				break;
@@ -110,10 +110,10 @@ public class EditUploadDeletePanel : MonoBehaviour, IPopupPanel
 
 		switch (PlayerPrefs.GetInt("PaintAppMode"))
 		{
-		case (int)ePaintAppMode.PICTURES:
+		case (int)ePaintMode.VIEW_PICTURE:
 			popupMsgCancelOkPanel.OnShowPanelEvent(this, TextManager.GetText("MSG_EDITUPLOADDELETE_DELETE_PIC"));
 			break;
-		case (int)ePaintAppMode.STORIES:
+		case (int)ePaintMode.VIEW_STORY:
 			popupMsgCancelOkPanel.OnShowPanelEvent(this, TextManager.GetText("MSG_EDITUPLOADDELETE_DELETE_STORY"));
 			break;
 		}
@@ -131,10 +131,10 @@ public class EditUploadDeletePanel : MonoBehaviour, IPopupPanel
 
 		switch (PlayerPrefs.GetInt("PaintAppMode"))
 		{
-		case (int)ePaintAppMode.PICTURES:
+		case (int)ePaintMode.VIEW_PICTURE:
 			popupMsgCancelOkPanel.OnShowPanelEvent(this, TextManager.GetText("MSG_EDITUPLOADDELETE_UPLOAD_PIC"));
 			break;
-		case (int)ePaintAppMode.STORIES:
+		case (int)ePaintMode.VIEW_STORY:
 			popupMsgCancelOkPanel.OnShowPanelEvent(this, TextManager.GetText("MSG_EDITUPLOADDELETE_UPLOAD_STORY"));
 			break;
 		}
@@ -222,10 +222,10 @@ public class EditUploadDeletePanel : MonoBehaviour, IPopupPanel
 				string sCurrentGUID = string.Empty;
 				switch (PlayerPrefs.GetInt("PaintAppMode"))
 				{
-				case (int)ePaintAppMode.PICTURES:
+				case (int)ePaintMode.VIEW_PICTURE:
 					sCurrentGUID = PlayerPrefs.GetString("CurrentPictureGUID");
 					break;
-				case (int)ePaintAppMode.STORIES:
+				case (int)ePaintMode.VIEW_STORY:
 					sCurrentGUID = PlayerPrefs.GetString("CurrentStoryGUID");
 					break;
 				}
@@ -246,10 +246,10 @@ public class EditUploadDeletePanel : MonoBehaviour, IPopupPanel
 
 							switch (PlayerPrefs.GetInt("PaintAppMode"))
 							{
-							case (int)ePaintAppMode.PICTURES:
+							case (int)ePaintMode.VIEW_PICTURE:
 								pictureOrStoryList.Save_Local_MyPictures();
 								break;
-							case (int)ePaintAppMode.STORIES:
+							case (int)ePaintMode.VIEW_STORY:
 								pictureOrStoryList.Save_Local_MyStories();
 								// After a story is deleted, the menu opens the story gallery next.
 								PlayerPrefs.SetString("DisplayThisMenuPanel", "StoryGallery");
@@ -271,10 +271,10 @@ public class EditUploadDeletePanel : MonoBehaviour, IPopupPanel
 							Debug.Log("Starting to upload current picture / story.");
 							switch (PlayerPrefs.GetInt("PaintAppMode"))
 							{
-							case (int)ePaintAppMode.PICTURES:
+							case (int)ePaintMode.VIEW_PICTURE:
 								pictureOrStoryList.StartUpload_Picture(i);
 								break;
-							case (int)ePaintAppMode.STORIES:
+							case (int)ePaintMode.VIEW_STORY:
 								pictureOrStoryList.StartUpload_Story(i, false);
 								break;
 							}

@@ -141,8 +141,6 @@ using System;
 				speechBubble01.Hide(false);
 				speechBubble02.Hide(true);
 				lblSpeechBubble.SetCharacterSize(24);
-				// With registration OK but no ProfileName key, the label text is not set here, so
-				// the previous screen's text stays in the bubble.
 				if(PlayerPrefs.HasKey("ProfileRegistrationOK") && PlayerPrefs.GetInt("ProfileRegistrationOK") == 1 )
 				{
 					if(PlayerPrefs.HasKey("ProfileName"))
@@ -152,6 +150,8 @@ using System;
 						else
 							lblSpeechBubble.Text = "Hi there!";
 					}
+					else
+						lblSpeechBubble.Text = "Hi there!";
 				}
 				else
 				{

@@ -224,14 +224,14 @@ public class PlayRecordPanel : GUIPanel, IPopupPanel
 			// so those clips are overwritten.
 			switch (PlayerPrefs.GetInt("PaintAppMode"))
 			{
-				case (int)ePaintAppModes.VIEWSKETCH:
-				case (int)ePaintAppModes.CREATE:
+				case (int)ePaintMode.VIEW_PICTURE:
+				case (int)ePaintMode.EDIT_NEW_PICTURE:
 					clipFileName = "temp.wav";
 					break;
-				case (int)ePaintAppModes.SKETCH:
+				case (int)ePaintMode.EDIT_CURRENT_PICTURE:
 					clipFileName = PlayerPrefs.GetString("CurrentPictureGUID") + ".wav";
 					break;
-				case (int)ePaintAppModes.STORYPAGE:
+				case (int)ePaintMode.EDIT_STORY_PAGE:
 					clipFileName = PlayerPrefs.GetString("StoryEditorPageGUID") + ".wav";
 					break;
 				default:

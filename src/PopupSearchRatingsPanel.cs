@@ -157,7 +157,7 @@ public class PopupSearchRatingsPanel : MonoBehaviour
 		yield return new WaitForSeconds(0.2f);
 			
 		// Ok saves a rating search with the chosen rating.
-		PlayerPrefs.SetInt("CurrentCommunitySearch", (int)eCOMMUNITYSEARCH.RATING);
+		PlayerPrefs.SetInt("CurrentCommunitySearch", (int)(PlayerPrefs.GetString("NextPanelFunction") == "CommunityPicturesGallery" ? eCommunitySearch.RATINGS_PICTURES : eCommunitySearch.RATINGS_STORIES));
 		PlayerPrefs.SetInt("CommunitySearchRating", rating);
 		
 		if (targetPanel != null)
@@ -174,7 +174,7 @@ public class PopupSearchRatingsPanel : MonoBehaviour
 		yield return new WaitForSeconds(0.2f);
 			
 		// Cancel changes the search to TOP and leaves the stored rating unchanged.
-		PlayerPrefs.SetInt("CurrentCommunitySearch", (int)eCOMMUNITYSEARCH.TOP);
+		PlayerPrefs.SetInt("CurrentCommunitySearch", (int)(PlayerPrefs.GetString("NextPanelFunction") == "CommunityPicturesGallery" ? eCommunitySearch.ALL_TIME_TOP_20_PICTURES : eCommunitySearch.ALL_TIME_TOP_20_STORIES));
 		
 		if (targetPanel != null)
 			targetPanel.OnPopupCancelEvent();

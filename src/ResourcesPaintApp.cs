@@ -338,6 +338,17 @@ public class ResourcesPaintApp : MonoBehaviour {
 		
 		Transform retVal2 = null;
 		
+		// Shapes and the tool icons without an inspector field come from the app's prefab folder.
+		if ( prefabName.Contains("pfbShape") || prefabName.Contains("pfbToolIcon") )
+		{
+			retVal2 = (Transform)Resources.Load( "Prefabs/" + prefabName, typeof(Transform) );
+			
+			if (null != retVal2) 
+			{
+				return retVal2;
+			}
+		}
+		
 		if ( prefabName.Contains("pfbBrush") )
 		{
 			strTransformPath = "ContentPacks/TomFamily/Prefabs/BrushesPatterned/ToolIcons/" + prefabName;

@@ -7,9 +7,8 @@ public class StartApp : MonoBehaviour {
     /// </summary>
     void Start () {
         // Set other PlayerPref defaults here on first time use.
-        if (-1 != PlayerPrefs.GetInt("FirstTimeUsingApp")) {
-            // These run only while FirstTimeUsingApp is not -1. It is set to 1, never to -1, so
-            // every launch resets these values and the pack unlocks.
+        if (!PlayerPrefs.HasKey("FirstTimeUsingApp")) {
+            // These run only on the first launch, before FirstTimeUsingApp is set.
             PlayerPrefs.SetInt("HelpStateNeverActivated", 0);
             PlayerPrefs.SetInt("DoodleTalesEULAAccepted", 0);
             PlayerPrefs.SetInt("SaveImageCountForITunesAppRatingPopup", 0);

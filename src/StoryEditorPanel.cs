@@ -963,7 +963,7 @@ public class StoryEditorPanel : GUIBasePanel, IPopupPanel
 		
 		PlayerPrefs.SetInt("CurrentThumbnailPageStoryEditor", currentPage);		
 		
-		PlayerPrefs.SetInt("PaintAppMode", (int)PaintAppConstants.ePaintAppModes.VIEW_STORY);
+		PlayerPrefs.SetInt("PaintAppMode", (int)ePaintMode.VIEW_STORY);
 		
 		// These keys make the editor reopen in "editstory" mode on return. The unsaved-change flag
 		// then decides whether a new backup is taken.
@@ -1001,7 +1001,7 @@ public class StoryEditorPanel : GUIBasePanel, IPopupPanel
 
 
 
-		PlayerPrefs.SetInt("PaintAppMode", (int)PaintAppConstants.ePaintAppModes.EDIT_PAGE);
+		PlayerPrefs.SetInt("PaintAppMode", (int)ePaintMode.EDIT_STORY_PAGE);
 	
 		PlayerPrefs.SetString("DisplayThisMenuPanel", "StoryEditor");
 		PlayerPrefs.SetString("StoryEditorEntryMode", "editstory");	
@@ -1018,7 +1018,7 @@ public class StoryEditorPanel : GUIBasePanel, IPopupPanel
 	{
 		currentAction = eUserAction.EDIT_NEW_PAGE;		
 		
-		PlayerPrefs.SetInt("PaintAppMode", (int)PaintAppConstants.ePaintAppModes.EDIT_NEW_PAGE);
+		PlayerPrefs.SetInt("PaintAppMode", (int)ePaintMode.EDIT_NEW_STORY_PAGE);
 		
 		PlayerPrefs.SetString("DisplayThisMenuPanel", "StoryEditor");
 		// On return, "addnewpage" reloads the saved story, which then includes the page made in

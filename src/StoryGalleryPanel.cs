@@ -845,7 +845,7 @@ public class StoryGalleryPanel : GUIBasePanel, IPopupPanel
 		PlayerPrefs.SetString( "CurrentStoryGUID", storyList.GetItem( currentIndex ).guid );
 		
 		// store EntryMode for gallery state, so panel can return to it
-		PlayerPrefs.SetInt( "PaintAppMode", (int)ePaintAppMode.STORYGALLERY );
+		PlayerPrefs.SetInt( "PaintAppMode", (int)ePaintMode.VIEW_STORY );
 		// Read back in Start, so the menu reopens this panel instead of its default.
 		PlayerPrefs.SetString( "DisplayThisMenuPanel", "StoryGallery" );
 		

@@ -107,13 +107,13 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 				}
 				switch(PlayerPrefs.GetInt("PaintAppMode"))
 				{
-				case (int)Strings_Main.ePaintAppMode.GALLERY_COMMUNITY :
+				case (int)ePaintMode.VIEW_COMMUNITY_PICTURE :
 		    		ratingList.StartPictureRating(PlayerPrefs.GetString("CommunityPictureGUID"),PlayerPrefs.GetInt("CommunitySearchRating")) ;
 					isViewingCommunityPicture = false ;
 					isViewingCommunityStory = false ;
 					isRatingContent = true ;
 			   		break ;
-				case (int)Strings_Main.ePaintAppMode.STORYBOARD_COMMUNITY :
+				case (int)ePaintMode.VIEW_COMMUNITY_STORY :
 		    		ratingList.StartStoryRating(PlayerPrefs.GetString("CommunityStoryGUID"),PlayerPrefs.GetInt("CommunitySearchRating")) ;
 					isViewingCommunityPicture = false ;
 					isViewingCommunityStory = false ;
@@ -137,13 +137,13 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 				}
 				switch(PlayerPrefs.GetInt("PaintAppMode"))
 				{
-				case (int)Strings_Main.ePaintAppMode.GALLERY_COMMUNITY :
+				case (int)ePaintMode.VIEW_COMMUNITY_PICTURE :
 		    		ratingList.StartReportingPicture(PlayerPrefs.GetString("CommunityPictureGUID")) ;
 					isViewingCommunityPicture = false ;
 					isViewingCommunityStory = false ;
 					isReportingContent = true ;
 			   		break ;
-				case (int)Strings_Main.ePaintAppMode.STORYBOARD_COMMUNITY :
+				case (int)ePaintMode.VIEW_COMMUNITY_STORY :
 		    		ratingList.StartReportingStory(PlayerPrefs.GetString("CommunityStoryGUID")) ;
 					isViewingCommunityPicture = false ;
 					isViewingCommunityStory = false ;
@@ -211,16 +211,16 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 		isCheckingForRatings = false ;
 		switch(PlayerPrefs.GetInt("PaintAppMode"))
 		{
-		case (int)Strings_Main.ePaintAppMode.GALLERY_PW :
+		case (int)ePaintMode.VIEW_PICTURE :
 			isViewingPicture = true ;
 	   		break ;
-		case (int)Strings_Main.ePaintAppMode.STORYBOARD_PW :
+		case (int)ePaintMode.VIEW_STORY :
 			isViewingStory = true ;
 	   		break ;
-		case (int)Strings_Main.ePaintAppMode.GALLERY_COMMUNITY :
+		case (int)ePaintMode.VIEW_COMMUNITY_PICTURE :
 			isViewingCommunityPicture = true ;
 	   		break ;
-		case (int)Strings_Main.ePaintAppMode.STORYBOARD_COMMUNITY :
+		case (int)ePaintMode.VIEW_COMMUNITY_STORY :
 			isViewingCommunityStory = true ;
 	   		break ;
 		}
@@ -249,10 +249,10 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 		currentAction = eUserAction.PLAY ;
 		switch(PlayerPrefs.GetInt("PaintAppMode"))
 		{
-		case (int)Strings_Main.ePaintAppMode.STORYBOARD_PW :
+		case (int)ePaintMode.VIEW_STORY :
 			isViewingStory = true ;
 	   		break ;
-		case (int)Strings_Main.ePaintAppMode.STORYBOARD_COMMUNITY :
+		case (int)ePaintMode.VIEW_COMMUNITY_STORY :
 			isViewingCommunityStory = true ;
 	   		break ;
 		}
@@ -329,14 +329,14 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 	{
 		switch(PlayerPrefs.GetInt("PaintAppMode"))
 		{
-		case (int)Strings_Main.ePaintAppMode.GALLERY_PW :
-			PlayerPrefs.SetInt("PaintAppMode",(int)Strings_Main.ePaintAppMode.GALLERY_PW_REMIX) ;
+		case (int)ePaintMode.VIEW_PICTURE :
+			PlayerPrefs.SetInt("PaintAppMode",(int)ePaintMode.EDIT_CURRENT_PICTURE) ;
 			UIManager.instance.RemoveNonUIHitDelegate(ManageNonEZGUITouches) ;
 			GuiConstantsPanel.BackBtnTriggered -= OnExitEvent ;
 			PlayerPrefs.SetString("LoadingSceneTarget","PaintApp") ;
 			Application.LoadLevel("Loading") ;
 	   		break ;
-		case (int)Strings_Main.ePaintAppMode.STORYBOARD_PW :
+		case (int)ePaintMode.VIEW_STORY :
 			PlayerPrefs.SetString("DisplayThisMenuPanel","StoryEditor") ;
 			OnExitEvent() ;
 	   		break ;
@@ -349,7 +349,7 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 	/// </summary>
 	private void OnAddPageEvent()
 	{
-		PlayerPrefs.SetInt("PaintAppMode",(int)Strings_Main.ePaintAppMode.GALLERY_COMMUNITY_PAINT) ;
+		PlayerPrefs.SetInt("PaintAppMode",(int)ePaintMode.EDIT_NEW_PICTURE) ;
 		PlayerPrefs.SetString("DisplayThisMenuPanel","CommunityGallery") ;
 		UIManager.instance.RemoveNonUIHitDelegate(ManageNonEZGUITouches) ;
 		GuiConstantsPanel.BackBtnTriggered -= OnExitEvent ;
@@ -486,7 +486,7 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 
 		switch(PlayerPrefs.GetInt("PaintAppMode"))
 		{
-		case (int)Strings_Main.ePaintAppMode.GALLERY_PW :
+		case (int)ePaintMode.VIEW_PICTURE :
 			filePath = contentDirectory + "/" + PlayerPrefs.GetString("CurrentPictureGUID") + "_XL.jpg" ;
 	        LoadAndViewTexture(filePath) ;
 			if (isUploadsAvailable == false)
@@ -501,7 +501,7 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 
 			isViewingPicture = true ;
 	   		break ;
-		case (int)Strings_Main.ePaintAppMode.GALLERY_COMMUNITY :
+		case (int)ePaintMode.VIEW_COMMUNITY_PICTURE :
 			filePath = contentDirectory + "/download_XL.jpg" ;
 	        LoadAndViewTexture(filePath) ;
 			// Once the user has rated this item, reporting is turned off as well for pictures. For
@@ -525,7 +525,7 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 			
 			isViewingCommunityPicture = true ;
 	   		break ;
-		case (int)Strings_Main.ePaintAppMode.STORYBOARD_PW :
+		case (int)ePaintMode.VIEW_STORY :
 			btnPlay.Hide(false) ;
 			storyPageList = new FSItemList() ;
 			storyPageList.Load_Local_Story(PlayerPrefs.GetString("CurrentStoryGUID")) ;
@@ -537,7 +537,7 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 				btnUpload.Hide(true) ;
 			}
 	   		break ;
-		case (int)Strings_Main.ePaintAppMode.STORYBOARD_COMMUNITY :
+		case (int)ePaintMode.VIEW_COMMUNITY_STORY :
 			storyPageList = new FSItemList() ;
 		    storyPageIndex = -1 ;
 		    storyPageViewTimer = 0.0f ;
@@ -674,10 +674,10 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 				}
 				switch(PlayerPrefs.GetInt("PaintAppMode"))
 				{
-				case (int)Strings_Main.ePaintAppMode.GALLERY_COMMUNITY :
+				case (int)ePaintMode.VIEW_COMMUNITY_PICTURE :
 					isViewingCommunityPicture = true ;
 					break ;
-				case (int)Strings_Main.ePaintAppMode.STORYBOARD_COMMUNITY :
+				case (int)ePaintMode.VIEW_COMMUNITY_STORY :
 					isViewingCommunityStory = true ;
 					break ;
 				}
@@ -705,10 +705,10 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 
 				switch(PlayerPrefs.GetInt("PaintAppMode"))
 				{
-				case (int)Strings_Main.ePaintAppMode.GALLERY_COMMUNITY :
+				case (int)ePaintMode.VIEW_COMMUNITY_PICTURE :
 					isViewingCommunityPicture = true ;
 			   		break ;
-				case (int)Strings_Main.ePaintAppMode.STORYBOARD_COMMUNITY :
+				case (int)ePaintMode.VIEW_COMMUNITY_STORY :
 					isViewingCommunityStory = true ;
 			   		break ;
 				}
@@ -738,10 +738,10 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 
 				switch(PlayerPrefs.GetInt("PaintAppMode"))
 				{
-				case (int)Strings_Main.ePaintAppMode.GALLERY_COMMUNITY :
+				case (int)ePaintMode.VIEW_COMMUNITY_PICTURE :
 					isViewingCommunityPicture = true ;
 			   		break ;
-				case (int)Strings_Main.ePaintAppMode.STORYBOARD_COMMUNITY :
+				case (int)ePaintMode.VIEW_COMMUNITY_STORY :
 					isViewingCommunityStory = true ;
 			   		break ;
 				}
@@ -830,7 +830,7 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 		GuiConstantsPanel.BackBtnTriggered -= OnExitEvent ;
 		switch(PlayerPrefs.GetInt("PaintAppMode"))
 		{
-		case (int)Strings_Main.ePaintAppMode.GALLERY_PW :
+		case (int)ePaintMode.VIEW_PICTURE :
 			isViewingPicture = false ;
 			if (isNextPanelSet == false)
 			{
@@ -839,7 +839,7 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 				Invoke("GoToPanel",0.2f) ;
 			}
 	   		break ;
-		case (int)Strings_Main.ePaintAppMode.STORYBOARD_PW :
+		case (int)ePaintMode.VIEW_STORY :
 		    isViewingStory = false ;
 			// Story viewing goes back to the story gallery only when that panel is recorded as the
 			// one to display. Otherwise it goes to the story editor.
@@ -862,8 +862,8 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 				}
 			}
 	   		break ;
-		case (int)Strings_Main.ePaintAppMode.STORYBOARD_COMMUNITY :
-		case (int)Strings_Main.ePaintAppMode.GALLERY_COMMUNITY :
+		case (int)ePaintMode.VIEW_COMMUNITY_STORY :
+		case (int)ePaintMode.VIEW_COMMUNITY_PICTURE :
 		    isViewingStory = false ;
 			isViewingCommunityPicture = false ;
 			isViewingCommunityStory = false ;
@@ -886,7 +886,7 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 	{
 		switch (PlayerPrefs.GetInt("PaintAppMode"))
 		{
-		case (int)Strings_Main.ePaintAppMode.GALLERY_COMMUNITY :
+		case (int)ePaintMode.VIEW_COMMUNITY_PICTURE :
 			btnPlay.Hide(true) ;
 			if (isRatingsAvailable == true)
 			{
@@ -910,7 +910,7 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 			btnComment.Hide(true) ;
 			btnAddPage.Hide(true) ;
 	   		break ;
-		case (int)Strings_Main.ePaintAppMode.STORYBOARD_COMMUNITY :
+		case (int)ePaintMode.VIEW_COMMUNITY_STORY :
 			btnPlay.Hide(true) ;
 			if (isRatingsAvailable == true)
 			{
@@ -941,7 +941,7 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 			btnUpload.Hide(true) ;
 			btnComment.Hide(true) ;
 	   		break ;
-		case (int)Strings_Main.ePaintAppMode.GALLERY_PW :
+		case (int)ePaintMode.VIEW_PICTURE :
 			btnPlay.Hide(true) ;
 			btnEdit.Hide(false) ;
 			btnDelete.Hide(false) ;
@@ -957,7 +957,7 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 			btnRate.Hide(true) ;
 			btnReport.Hide(true) ;
 	   		break ;
-		case (int)Strings_Main.ePaintAppMode.STORYBOARD_PW :
+		case (int)ePaintMode.VIEW_STORY :
 			btnPlay.Hide(true) ;
 			btnEdit.Hide(false) ;
 			btnComment.Hide(true) ;
@@ -1025,7 +1025,7 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 			{
 				switch(PlayerPrefs.GetInt("PaintAppMode"))
 				{
-				case (int)Strings_Main.ePaintAppMode.STORYBOARD_PW :
+				case (int)ePaintMode.VIEW_STORY :
 					if (storyPageIndex+1 < storyPageList.GetNumItems())
 					{
 						itemToShow = storyPageList.GetItem(++storyPageIndex) ; 
@@ -1036,7 +1036,7 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 						isEndOfStory = true ;
 					}
 				    break ;
-				case (int)Strings_Main.ePaintAppMode.STORYBOARD_COMMUNITY :
+				case (int)ePaintMode.VIEW_COMMUNITY_STORY :
 					if (storyPageIndex+1 < storyPageGuids.Count)
 					{
 						storyPageIndex++;
@@ -1053,14 +1053,14 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 			{
 				switch(PlayerPrefs.GetInt("PaintAppMode"))
 				{
-				case (int)Strings_Main.ePaintAppMode.STORYBOARD_PW :
+				case (int)ePaintMode.VIEW_STORY :
 					if (storyPageIndex-1 >= 0)
 					{
 						itemToShow = storyPageList.GetItem(--storyPageIndex) ;
 						isPictureFound = true ;
 					}
 					break ;
-				case (int)Strings_Main.ePaintAppMode.STORYBOARD_COMMUNITY :
+				case (int)ePaintMode.VIEW_COMMUNITY_STORY :
 					if (storyPageIndex-1 >= 0)
 					{
 						storyPageIndex--;
@@ -1075,7 +1075,7 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 		{
 			switch(PlayerPrefs.GetInt("PaintAppMode"))
 			{
-			case (int)Strings_Main.ePaintAppMode.STORYBOARD_PW :
+			case (int)ePaintMode.VIEW_STORY :
 				if (storyPageIndex+1 < storyPageList.GetNumItems())
 				{
 					itemToShow = storyPageList.GetItem(++storyPageIndex) ; 
@@ -1086,7 +1086,7 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 					isEndOfStory = true ;
 				}
 			    break ;
-			case (int)Strings_Main.ePaintAppMode.STORYBOARD_COMMUNITY :
+			case (int)ePaintMode.VIEW_COMMUNITY_STORY :
 				if (storyPageIndex+1 < storyPageGuids.Count)
 				{
 					storyPageIndex++;
@@ -1106,11 +1106,11 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 		{
 			switch(PlayerPrefs.GetInt("PaintAppMode"))
 			{
-			case (int)Strings_Main.ePaintAppMode.STORYBOARD_PW :
+			case (int)ePaintMode.VIEW_STORY :
 				string filePath = contentDirectory + "/" + itemToShow.guid + "_XL.jpg" ;
 		        LoadAndViewTexture(filePath) ;
 				break ;
-			case (int)Strings_Main.ePaintAppMode.STORYBOARD_COMMUNITY :
+			case (int)ePaintMode.VIEW_COMMUNITY_STORY :
 				// Community pages are fetched one at a time. Update polls the download and shows
 				// download_XL.jpg when it finishes, so each new page replaces the shared download
 				// file.

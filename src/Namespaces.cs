@@ -1,0 +1,4 @@
+// The namespaces that some scripts name in a using directive; nothing in them is used.
+namespace FSLevelSharingTypes { }
+namespace Tool { }
+namespace Effect { }

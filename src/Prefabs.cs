@@ -1,0 +1,138 @@
+using UnityEngine;
+using System;
+
+/// <summary>
+/// The prefab table handed to the host: for each Resources path the code loads a prefab from, a
+/// builder of its template carrying the components the code reads from it. The art is not here, so
+/// a template is its components only. The names are those of the resource scripts' lists and of
+/// ContentPacks' folders.
+/// </summary>
+public static class Prefabs
+{
+	#region member data
+	/// <summary>
+	/// The app's own prefabs: ResourcesPaintApp's inspector prefabs, the shapes and the tool icons
+	/// (ResourcesPaintApp.GetPrefab finds the shapes and the other tool icons here).
+	/// </summary>
+	public const string Folder = "Prefabs/";
+
+	/// <summary>
+	/// ResourcesPaintApp's inspector prefabs, by the name GetPrefab matches them by.
+	/// </summary>
+	public static readonly string[] Inspector = new string[] {
+		"pfbBackground_PaintSurface", "pfbForeground_PaintSurface", "pfbTextLabel",
+		"pfbToolIconEraser", "pfbToolIconFeltPen", "pfbToolIconPaintBrush", "pfbToolIconPatternBrush",
+		"pfbToolIconPen", "pfbToolIconPencil", "pfbToolIconCrayon", "pfbToolIconStamp", "pfbToolIconTextLabel"
+	};
+
+	/// <summary>
+	/// The shapes ShapesPanel creates (pfbShape + name).
+	/// </summary>
+	static readonly string[] shapes = new string[] {
+		"Circle", "Ellipse", "Pill", "Rectangle", "RectRounded", "Square", "SquareRounded", "Star", "StarAlt", "Triangle"
+	};
+
+	/// <summary>
+	/// The stamps of each pack as its resource script lists them: the pack's folder, the stem of
+	/// the names (pfbStamp + stem + number, its list item pfbListItem + stem + number) and how many.
+	/// </summary>
+	static readonly object[,] stamps = new object[,] {
+		{ "TomFamily", "Family", 30 },			// ResourcesPaintApp (generic)
+		{ "TomSchool", "School", 29 },			// ResourcesFarmyard
+		{ "TomCreatures", "Creatures", 19 },	// ResourcesKnightsCastles
+		{ "TomDecorative", "Decorative", 13 },	// ResourcesSeascape
+		{ "TomDecorative", "Logo", 7 },
+		{ "TomDecorative", "Panels", 7 },
+		{ "TomDecorative", "Speech", 3 },
+		{ "TomProps", "Prop", 22 },				// ResourcesNumberjacks
+		{ "TomWorldBookDay", "WBD", 30 },		// ResourcesSpace
+		{ "LazyTown", "LazyChar", 24 },			// ResourcesLazyTown
+		{ "LazyTown", "LazyLogo", 4 },
+		{ "LazyTown", "LazyProp", 22 }
+	};
+	#endregion
+
+	#region registration
+	public static void Register()
+	{
+		// Page objects: the page background and line art, the text label (SpriteText before
+		// PageText, which reads it in Awake), shapes and stamps.
+		Add(Folder + "pfbBackground_PaintSurface", typeof(PageBackground));
+		Add(Folder + "pfbForeground_PaintSurface", typeof(PageForeground));
+		Add(Folder + "pfbTextLabel", typeof(SpriteText), typeof(PageText), typeof(BoxCollider));
+		foreach (string shape in shapes)
+		{
+			Add(Folder + "pfbShape" + shape, typeof(MeshRenderer), typeof(PageShape), typeof(BoxCollider));
+		}
+		for (int i = 0; i < stamps.GetLength(0); i++)
+		{
+			string folder = "ContentPacks/" + stamps[i, 0] + "/Prefabs/Stamps/";
+			for (int n = 1; n <= (int)stamps[i, 2]; n++)
+			{
+				Add(folder + "pfbStamp" + stamps[i, 1] + n.ToString("00"), typeof(MeshRenderer), typeof(PageStamp), typeof(BoxCollider));
+				Add(folder + "MenuListItems/pfbListItem" + stamps[i, 1] + n.ToString("00"), typeof(UIListItem));
+			}
+		}
+
+		// Tool icons beside the toolbar (tinted through their renderer).
+		foreach (string name in Inspector)
+		{
+			if (name.StartsWith("pfbToolIcon"))
+			{
+				Add(Folder + name, typeof(MeshRenderer));
+			}
+		}
+		Add(Folder + "pfbToolIconShape", typeof(MeshRenderer));
+		Add(Folder + "pfbToolIconFloodFill", typeof(MeshRenderer));
+
+		// The generic pack's list items and pattern brush icons (ResourcesPaintApp's lists).
+		string brushes = ContentPacks.GetPatternedBrushDirectory(eContentPack.GENERIC);
+		Add(brushes + "ToolIcons/pfbBrush_Bubbles", typeof(MeshRenderer));
+		for (int n = 1; n <= 6; n++)
+		{
+			Add(brushes + "pfbListItemBrushFamily" + n.ToString("00"), typeof(UIListItem));
+			Add(brushes + "ToolIcons/pfbBrush_Family" + n.ToString("00"), typeof(MeshRenderer));
+		}
+		for (int n = 1; n <= 8; n++)
+		{
+			Add(ContentPacks.GetPatternedBgDirectory(eContentPack.GENERIC) + "pfbListItemBgPattern" + n.ToString("00"), typeof(UIListItem));
+		}
+		for (int n = 1; n <= 12; n++)
+		{
+			Add(ContentPacks.GetLineArtFgDirectory(eContentPack.GENERIC) + "pfbListItemTomFamily" + n.ToString("00"), typeof(UIListItem));
+		}
+	}
+
+	/// <summary>
+	/// The template of one of the app's own prefabs (Folder), as the code holds it.
+	/// </summary>
+	public static Transform Load(string name)
+	{
+		return (Transform)Resources.Load(Folder + name, typeof(Transform));
+	}
+
+	/// <summary>
+	/// A prefab at path: a GameObject named as the path's last part with the components, in order
+	/// (a renderer with a material of its own).
+	/// </summary>
+	static void Add(string path, params Type[] components)
+	{
+		string name = path.Substring(path.LastIndexOf('/') + 1);
+		Host.Prefabs[path] = delegate()
+		{
+			GameObject go = new GameObject(name);
+			foreach (Type component in components)
+			{
+				Renderer renderer = go.AddComponent(component) as Renderer;
+				if (null != renderer)
+				{
+					// The art's material: the code tints and textures the renderer's copy of it.
+					renderer.sharedMaterial = new Material(Shader.Find("Diffuse"));
+					renderer.sharedMaterial.name = name;
+				}
+			}
+			return go;
+		};
+	}
+	#endregion
+}

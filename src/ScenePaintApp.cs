@@ -1,0 +1,266 @@
+using UnityEngine;
+
+/// <summary>
+/// The PaintApp scene: the paint surface and page cameras over the page, the GUI camera with the
+/// back, menu, menu-background and popup panel managers holding every tool panel under the name the
+/// code brings it in by, the resource scripts and the managers, and PaintAppManager last.
+/// Objects are made in the order their Start (and Update) must run: the paint surface before
+/// UIManager (a stroke's release reaches the surface before UIManager turns its input off) and
+/// before the panels, the toolbar background before the tool panels, PaintAppManager after all.
+/// </summary>
+public static class ScenePaintApp
+{
+	#region member data
+	/// <summary>
+	/// The page is 20 world units high (y from -10 to 10) and 20 * 4/3 wide, the view of an
+	/// orthographic camera of size 10 on the 1024x768 screen: PaintBrushSurface maps that view onto
+	/// the surface (x + 10 * 4/3, then * 51.2 / (4/3): 0..1024; 10 - y, then * 38.4: 0..768).
+	/// </summary>
+	const float PageOrthoSize = 10f;
+	const float PageWidth = 2f * PageOrthoSize * 4f / 3f;
+
+	/// <summary>
+	/// The GUI cameras stand beside the page so that no touch on the page meets their objects.
+	/// </summary>
+	static readonly Vector3 guiPosition = new Vector3(2000f, 0f, 0f);
+	static readonly Vector3 iconsPosition = new Vector3(4000f, 0f, 0f);
+	#endregion
+
+	#region build
+	public static void Build()
+	{
+		SceneBuilder.Begin();
+
+		// The paint surface and the page: the page camera (MainCamera) drives the surface camera,
+		// both looking at the page from z -10. Its collider stands behind its near plane, out of
+		// the way of a touch's ray; "background" is the canvas behind all page objects (z 0 to
+		// 100): a touch on it paints.
+		Camera paintCamera = MakeCamera("PaintSurfaceCamera", PageOrthoSize, new Vector3(0f, 0f, -10f));
+		SceneBuilder.AddTo<PaintBrushSurface>(paintCamera.gameObject);
+		SceneBuilder.Shared["m_PaintBrushCamera"] = paintCamera;
+		SceneBuilder.Shared["paintSurfaceCamera"] = paintCamera;
+		foreach (string nib in new string[] { "Pen", "Pencil", "Crayon", "FeltTip", "PaintBrush", "Pattern" })
+		{
+			// The brush nibs are read as 128x128 textures (the art is not here: blank ones).
+			SceneBuilder.Shared["m_BrushTex_" + nib] = new Texture2D(128, 128);
+		}
+		Camera pageCamera = MakeCamera("Main Camera", PageOrthoSize, new Vector3(0f, 0f, -10f));
+		pageCamera.gameObject.tag = "MainCamera";
+		pageCamera.gameObject.AddComponent<BoxCollider>().center = new Vector3(0f, 0f, -1f);
+		SceneBuilder.AddTo<MainCamera>(pageCamera.gameObject);
+		SceneBuilder.Shared["thisCamera"] = pageCamera;
+		SceneBuilder.Shared["pageObjectCamera"] = pageCamera;
+		SceneBuilder.Make("PageObjects", null);
+		GameObject background = SceneBuilder.Make("background", SceneBuilder.Make("Canvas", null).transform);
+		background.transform.position = new Vector3(0f, 0f, 200f);
+		background.AddComponent<BoxCollider>().size = new Vector3(PageWidth, 2f * PageOrthoSize, 1f);
+
+		// Managers
+		SceneBuilder.Make("UIManager", null).AddComponent<UIManager>();
+		SceneBuilder.Add<SharedScripts>("SharedScripts", null);
+		SceneBuilder.Add<ServerInfo>("ServerInfo", null);
+		SceneBuilder.Add<MainMenuManager>("MainMenuManager", null);
+		SceneBuilder.Add<ContentPackManager>("ContentPackManager", null);
+		SceneBuilder.Add<PopupManager>("PopupManager", null);
+
+		// The resources: the app's catalogue with its inspector prefabs, and the packs' scripts
+		GameObject resources = SceneBuilder.Make("ResourcesPaintApp", null);
+		SceneBuilder.AddTo<ResourcesPaintApp>(resources);
+		SceneBuilder.Shared["resFarmyard"] = SceneBuilder.AddTo<ResourcesFarmyard>(resources);
+		SceneBuilder.Shared["resKnightsCastles"] = SceneBuilder.AddTo<ResourcesKnightsCastles>(resources);
+		SceneBuilder.Shared["resSeascape"] = SceneBuilder.AddTo<ResourcesSeascape>(resources);
+		SceneBuilder.Shared["resNumberjacks"] = SceneBuilder.AddTo<ResourcesNumberjacks>(resources);
+		SceneBuilder.Shared["resSpace"] = SceneBuilder.AddTo<ResourcesSpace>(resources);
+		SceneBuilder.AddTo<ResourcesLazyTown>(resources);
+		foreach (string prefab in Prefabs.Inspector)
+		{
+			SceneBuilder.Shared[prefab.Replace("_PaintSurface", "")] = Prefabs.Load(prefab);
+		}
+
+		// The GUI camera and its panel managers
+		Camera guiCamera = MakeCamera("GUICamera", Screen.height / 2f, guiPosition);
+		SceneBuilder.AddTo<GUICamera>(guiCamera.gameObject);
+		UIPanelManager back = Manager("BackPanelManager", guiCamera.transform, "backPanelManager", "backPanelContainer");
+		UIPanelManager menu = Manager("MenuPanelManager", guiCamera.transform, "menuPanelManager", "menuContainer");
+		SceneBuilder.Shared["panelManager"] = menu;
+		SceneBuilder.Shared["panelMenuManager"] = menu;
+		UIPanelManager menuBg = Manager("MenuBGPanelManager", guiCamera.transform, "menuBgPanelManager", "menuBGContainer");
+		SceneBuilder.Shared["panelBGManager"] = menuBg;
+		SceneBuilder.Shared["panelMenuBGManager"] = menuBg;
+		UIPanelManager popups = Manager("PopupPanelManager", guiCamera.transform, "popupPanelManager", null);
+		SceneBuilder.Shared["panelPopupManager"] = popups;
+
+		// The toolbar (the menu background): its buttons are children of the panel, where the tool
+		// panels find them by name.
+		GUIBackgroundPanel toolbar = SceneBuilder.Popup<GUIBackgroundPanel>(menuBg, "BackgroundPanel", "menuBgPanel");
+		Transform bar = toolbar.transform.parent;
+		toolbar.btnBack = Button("BtnBack", bar);
+		Button("BtnTop", bar);
+		toolbar.btnHide = Button("BtnHide", bar);
+		toolbar.btnAlignTB = Button("BtnAlignTB", bar);
+		toolbar.btnUndo = Button("BtnUndo", bar);
+		toolbar.btnRedo = Button("BtnRedo", bar);
+		toolbar.btnZoomMode = Button("BtnZoomMode", bar);
+		toolbar.btnStamp = Button("BtnStamp", bar);
+		toolbar.btnStampAndDestroy = Button("BtnStampAndDestroy", bar);
+		Button("BtnExit", bar);
+		Button("BtnToolIconOverlay", bar);
+		SceneBuilder.Make("BtnHelp", bar).AddComponent<UIStateToggleBtn>();
+
+		// The back panel (viewing a picture or story) and the panels it closes
+		SceneBuilder.Popup<BackPanelPaintApp>(back, "BackPanel", null);
+		SceneBuilder.Shared["editUploadDeletePanel"] = SceneBuilder.Panel<EditUploadDeletePanel>(menu, "EditUploadDelete");
+		SceneBuilder.Shared["commentsRatingsPanel"] = SceneBuilder.Panel<CommentsRatingsPanel>(menu, "CommentsRatings");
+
+		// The tool panels, each script on a child of its panel (GUIPanel takes its name from the
+		// parent)
+		ToolsPanel tools = Tool<ToolsPanel>(menu, "ToolsMenu");
+		PensBrushesPanel pensBrushes = Tool<PensBrushesPanel>(menu, "PensBrushes");
+		PensBrushesPropertiesPanel pensBrushesProperties = Tool<PensBrushesPropertiesPanel>(menu, "PensBrushesProperties");
+		PensBrushesPatternsPanel pensBrushesPatterns = Tool<PensBrushesPatternsPanel>(menu, "PensBrushesPatterns");
+		ColoursPanel[] colours = new ColoursPanel[] {
+			Colours(menu, "Colours", ePageObjectToolType.PAINTBRUSH),
+			Colours(menu, "ColoursPen", ePageObjectToolType.PEN),
+			Colours(menu, "ColoursPencil", ePageObjectToolType.PENCIL),
+			Colours(menu, "ColoursCrayon", ePageObjectToolType.CRAYON),
+			Colours(menu, "ColoursFeltPen", ePageObjectToolType.CHALK),
+			Colours(menu, "ColoursFloodFill", ePageObjectToolType.FILL),
+			Colours(menu, "ColoursBGColour", ePageObjectToolType.BACKGROUND)
+		};
+		ErasersPanel erasers = Tool<ErasersPanel>(menu, "Erasers");
+		ShapesPanel shapes = Tool<ShapesPanel>(menu, "Shapes");
+		ShapesPropertiesPanel shapesProperties = Tool<ShapesPropertiesPanel>(menu, "ShapesProperties");
+		StampsGenericPanel stampsGeneric = Tool<StampsGenericPanel>(menu, "StampsGeneric");
+		StampsThemeFarmyardPanel stampsFarmyard = Tool<StampsThemeFarmyardPanel>(menu, "StampsFarmyard");
+		StampsThemeKnightsPanel stampsKnights = Tool<StampsThemeKnightsPanel>(menu, "StampsKnightsCastles");
+		StampsThemeSeascapePanel stampsSeascape = Tool<StampsThemeSeascapePanel>(menu, "StampsSeascape");
+		StampsThemeNumberjacksPanel stampsNumberjacks = Tool<StampsThemeNumberjacksPanel>(menu, "StampsNumberjacks");
+		StampsThemeSpacePanel stampsSpace = Tool<StampsThemeSpacePanel>(menu, "StampsSpace");
+		StampsPropertiesPanel stampsProperties = Tool<StampsPropertiesPanel>(menu, "StampsProperties");
+		TextPropertiesPanel textProperties = Tool<TextPropertiesPanel>(menu, "TextProperties");
+		TextFontPanel textFont = Tool<TextFontPanel>(menu, "TextFont");
+		BackgroundsPanel backgrounds = Tool<BackgroundsPanel>(menu, "Backgrounds");
+		BackgroundsPatternPanel backgroundPatterns = Tool<BackgroundsPatternPanel>(menu, "BackgroundPatterns");
+		BackgroundsLineArtPanel backgroundLineArt = Tool<BackgroundsLineArtPanel>(menu, "BackgroundLineArt");
+		ContentPackSelectPanel contentPackSelect = Tool<ContentPackSelectPanel>(menu, "ContentPackSelect");
+		DiskFunctionsPanel diskFunctions = Tool<DiskFunctionsPanel>(menu, "DiskFunctions");
+		PlayRecordPanel playRecord = Tool<PlayRecordPanel>(menu, "PlayRecord");
+		Tool<RangePanel>(menu, "Range");
+
+		// The popups
+		PopupMessagePanel ok = SceneBuilder.Popup<PopupMessagePanel>(popups, "PopupMsgOk", "popupMsgOkPanel");
+		SceneBuilder.Without(ok, "btnCancel", "btnNo", "lblTitleHelp");
+		PopupMessagePanel help = SceneBuilder.Popup<PopupMessagePanel>(popups, "PopupHelpOk", "popupHelpOkPanel");
+		SceneBuilder.Without(help, "btnCancel", "btnNo");
+		PopupMessagePanel cancelOk = SceneBuilder.Popup<PopupMessagePanel>(popups, "PopupMsgCancelOk", "popupMsgCancelOkPanel");
+		SceneBuilder.Without(cancelOk, "btnNo", "lblTitleHelp");
+		SceneBuilder.Without(SceneBuilder.Popup<PopupMessagePanel>(popups, "PopupMsgCancelNoYes", "popupMsgCancelNoYesPanel"), "lblTitleHelp");
+		PopupMessagePanel recording = SceneBuilder.Popup<PopupMessagePanel>(popups, "PopupMsgRecording", "popupMsgRecordingPanel");
+		SceneBuilder.Without(recording, "btnCancel", "btnNo", "lblTitleHelp");
+		PopupMessageFieldPanel fieldOk = SceneBuilder.Popup<PopupMessageFieldPanel>(popups, "PopupMsgFieldOk", "popupMsgFieldOkPanel");
+		SceneBuilder.Without(fieldOk, "btnCancel", "btnNo", "lblTitleHelp");
+		PopupCommentPanel comment = SceneBuilder.Popup<PopupCommentPanel>(popups, "PopupComment", "popupCommentPanel");
+		SceneBuilder.Without(comment, "btnNo", "lblTitleHelp");
+		SceneBuilder.Popup<PopupFacebookPanel>(popups, "PopupFacebook", "popupMsgFacebookPanel");
+		PopupShowMenuPanel showMenu = SceneBuilder.Popup<PopupShowMenuPanel>(popups, "PopupShowMenu", "scriptShowMenuPanel");
+
+		// The icon camera (a selected object's copy beside the toolbar), then the manager
+		Camera iconsCamera = MakeCamera("GUICameraIcons", PageOrthoSize, iconsPosition);
+		SceneBuilder.AddTo<GUICameraIcons>(iconsCamera.gameObject);
+		SceneBuilder.Shared["guiIconsCamera"] = iconsCamera;
+		GameObject manager = SceneBuilder.Make("PaintAppManager", null);
+		manager.AddComponent<AudioSource>();
+		SceneBuilder.AddTo<PaintAppManager>(manager);
+
+		SceneBuilder.Wire();
+
+		// What a tap on a list item or a popup button calls (the inspector's methodToInvoke)
+		Calls(toolbar.listColourSwatches, toolbar, "SetToolColourFromSwatch");
+		Calls(tools.listSubMenus, tools, "GoToSubMenu");
+		Calls(pensBrushes.listSubMenus, pensBrushes, "GotoPenBrush");
+		Calls(pensBrushesProperties.listSubMenus, pensBrushesProperties, "GoToPropertyPanel");
+		Calls(pensBrushesPatterns.listPatterns, pensBrushesPatterns, "UpdatePattern");
+		foreach (ColoursPanel panel in colours)
+		{
+			Calls(panel.listColours, panel, "UpdateToolColour");
+		}
+		Calls(erasers.listErasers, erasers, "Erase");
+		Calls(shapes.listSubMenus, shapes, "CreateShape");
+		Calls(shapesProperties.listShapeTools, shapesProperties, "OnApplyToolEvent");
+		Calls(stampsGeneric.listStamps, stampsGeneric, "CreateStamp");
+		Calls(stampsFarmyard.listStamps, stampsFarmyard, "CreateStamp");
+		Calls(stampsKnights.listStamps, stampsKnights, "CreateStamp");
+		Calls(stampsSeascape.listStamps, stampsSeascape, "CreateStamp");
+		Calls(stampsNumberjacks.listStamps, stampsNumberjacks, "CreateStamp");
+		Calls(stampsSpace.listStamps, stampsSpace, "CreateStamp");
+		Calls(stampsProperties.listStampTools, stampsProperties, "OnApplyToolEvent");
+		Calls(textProperties.listSubMenus, textProperties, "GoToPropertyPanel");
+		Calls(textFont.listFonts, textFont, "UpdateTextLabel");
+		Calls(backgrounds.listSubMenus, backgrounds, "GoToBackground");
+		Calls(backgroundPatterns.listBackgrounds, backgroundPatterns, "CreateBackground");
+		Calls(backgroundLineArt.listLineArtBackgrounds, backgroundLineArt, "CreateBackground");
+		Calls(contentPackSelect.listSubMenus, contentPackSelect, "SelectContentPack");
+		Calls(diskFunctions.listSubMenus, diskFunctions, "DiskFunctions");
+		Calls(playRecord.listAudioControls, playRecord, "PlayRecord");
+		Calls(showMenu.btnClose, showMenu, "OnCloseAndShowMenuEvent");
+		Calls(showMenu.btnResetCamera, showMenu, "OnResetCameraEvent");
+	}
+	#endregion
+
+	#region helpers
+	static Camera MakeCamera(string name, float orthographicSize, Vector3 position)
+	{
+		Camera camera = SceneBuilder.Make(name, null).AddComponent<Camera>();
+		camera.orthographic = true;
+		camera.orthographicSize = orthographicSize;
+		camera.transform.position = position;
+		return camera;
+	}
+
+	/// <summary>
+	/// A panel manager under the GUI camera, shared under the given field names.
+	/// </summary>
+	static UIPanelManager Manager(string name, Transform parent, string sharedName, string containerName)
+	{
+		UIPanelManager manager = SceneBuilder.Make(name, parent).AddComponent<UIPanelManager>();
+		SceneBuilder.Shared[sharedName] = manager;
+		if (null != containerName)
+		{
+			SceneBuilder.Shared[containerName] = manager.transform;
+		}
+		return manager;
+	}
+
+	static UIButton Button(string name, Transform parent)
+	{
+		return SceneBuilder.Make(name, parent).AddComponent<UIButton>();
+	}
+
+	/// <summary>
+	/// A tool panel: the panel named name under the menu, the script T on its child.
+	/// </summary>
+	static T Tool<T>(UIPanelManager menu, string name) where T : GUIPanel
+	{
+		return SceneBuilder.Popup<T>(menu, name, null);
+	}
+
+	static ColoursPanel Colours(UIPanelManager menu, string name, ePageObjectToolType toolType)
+	{
+		ColoursPanel panel = Tool<ColoursPanel>(menu, name);
+		panel.toolType = toolType;
+		return panel;
+	}
+
+	static void Calls(UIScrollList list, MonoBehaviour script, string method)
+	{
+		list.scriptWithMethodToInvoke = script;
+		list.methodToInvoke = method;
+	}
+
+	static void Calls(UIButton button, MonoBehaviour script, string method)
+	{
+		button.scriptWithMethodToInvoke = script;
+		button.methodToInvoke = method;
+	}
+	#endregion
+}

@@ -1,0 +1,71 @@
+// Stand-in for the Unity engine's MonoBehaviour: Invoke by name and coroutines, run by the host loop (plain, members src calls only).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	#region MonoBehaviour
+	public class MonoBehaviour : Behaviour
+	{
+		internal bool m_Awoken;
+		internal bool m_Started;
+		internal bool m_Live;
+
+		#region Invoke
+		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
+		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
+		public void CancelInvoke() { Engine.CancelInvoke(this, null); }
+		public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
+		public bool IsInvoking() { return Engine.IsInvoking(this, null); }
+		public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
+		#endregion
+
+		#region Coroutines
+		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
+		public Coroutine StartCoroutine(string methodName)
+		{
+			IEnumerator routine = Engine.CallForEnumerator(this, methodName);
+			if (routine == null)
+			{
+				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+				return null;
+			}
+			return Engine.StartCoroutine(this, routine, methodName);
+		}
+		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName, null); }
+		public void StopAllCoroutines() { Engine.StopCoroutines(this, null, null); }
+		#endregion
+
+		public static void print(object message) { Debug.Log(message); }
+	}
+	#endregion
+
+	#region Yield instructions
+	public class YieldInstruction
+	{
+	}
+
+	public sealed class WaitForSeconds : YieldInstruction
+	{
+		internal float m_Seconds;
+		public WaitForSeconds(float seconds) { m_Seconds = seconds; }
+	}
+
+	public sealed class WaitForEndOfFrame : YieldInstruction
+	{
+	}
+
+	public sealed class Coroutine : YieldInstruction
+	{
+		internal MonoBehaviour m_Owner;
+		internal string m_MethodName;
+		internal IEnumerator m_Routine;
+		internal Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
+		internal object m_Waiting;
+		internal float m_ResumeTime;
+		internal int m_ResumeFrame;
+		internal bool m_Done;
+	}
+	#endregion
+}
