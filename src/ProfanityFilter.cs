@@ -45,13 +45,8 @@ public class ProfanityFilter
 	
 	public ProfanityFilter()
 	{
-		// The build copies src/*.txt to the output folder, either next to the program or in a
-		// src folder beside it.
+		// The build copies src/*.txt next to the program.
 		string path = Path.Combine(System.AppContext.BaseDirectory, BAD_WORDS_FILE);
-		if (!File.Exists(path))
-		{
-			path = Path.Combine(System.AppContext.BaseDirectory, "src", BAD_WORDS_FILE);
-		}
 		if (!File.Exists(path))
 		{
 			Debug.Log("ProfanityFilter: " + BAD_WORDS_FILE + " not found in " + System.AppContext.BaseDirectory);

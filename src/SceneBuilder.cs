@@ -91,14 +91,14 @@ public static class SceneBuilder
 	}
 
 	/// <summary>
-	/// A popup: a panel named name under the popup manager, with the popup script T on a child
-	/// (the popups bring in their parent's name), shared under the field name sharedName.
+	/// A popup: a panel under the popup manager, with the popup script T on a child named name (the
+	/// popups bring in their parent's name), shared under the field name sharedName.
 	/// </summary>
 	public static T Popup<T>(UIPanelManager manager, string name, string sharedName) where T : Component
 	{
-		GameObject panel = Make(name, manager.transform);
+		GameObject panel = Make(name + "Panel", manager.transform);
 		panel.AddComponent<UIPanel>();
-		T popup = Add<T>(name + "Script", panel.transform);
+		T popup = Add<T>(name, panel.transform);
 		if (null != sharedName)
 		{
 			Shared[sharedName] = popup;

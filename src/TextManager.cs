@@ -40,13 +40,8 @@ public static class TextManager
 		texts = new Dictionary<string, string>();
 		currentLanguage = language;
 		
-		// The build copies src/*.txt to the output folder, either next to the program or in a
-		// src folder beside it.
+		// The build copies src/*.txt next to the program.
 		string path = Path.Combine(System.AppContext.BaseDirectory, STRINGS_FILE);
-		if (!File.Exists(path))
-		{
-			path = Path.Combine(System.AppContext.BaseDirectory, "src", STRINGS_FILE);
-		}
 		if (!File.Exists(path))
 		{
 			Debug.Log("TextManager: " + STRINGS_FILE + " not found in " + System.AppContext.BaseDirectory);

@@ -30,4 +30,9 @@ public class App
 		return Output;
 	}
 
+	/// <summary>What the last `show` printed.</summary>
+	public string LastShow()
+	{
+		return Output.Substring(Output.LastIndexOf("> show"));
+	}
 }

@@ -26,7 +26,7 @@ public class AutoSpriteControlBase : MonoBehaviour, IUIListObject
 	#endregion
 
 	#region Properties
-	public virtual string Text
+	public string Text
 	{
 		get { return m_Text; }
 		set { m_Text = value ?? ""; }
@@ -40,7 +40,7 @@ public class AutoSpriteControlBase : MonoBehaviour, IUIListObject
 	#endregion
 
 	#region Hiding
-	public virtual void Hide(bool hide)
+	public void Hide(bool hide)
 	{
 		m_IsHidden = hide;
 	}
@@ -80,19 +80,17 @@ public class AutoSpriteControlBase : MonoBehaviour, IUIListObject
 
 	/// <summary>
 	/// A tap: the input delegates get TAP; unless one set NO_CHANGE, the control acts and then
-	/// methodToInvoke runs. Returns false when a delegate suppressed it.
+	/// methodToInvoke runs.
 	/// </summary>
-	public bool Tap()
+	public void Tap()
 	{
 		POINTER_INFO ptr = new POINTER_INFO();
 		ptr.evt = POINTER_INFO.INPUT_EVENT.TAP;
-		if (!RaiseInput(ref ptr))
+		if (RaiseInput(ref ptr))
 		{
-			return false;
+			OnTap();
+			InvokeByName(scriptWithMethodToInvoke, methodToInvoke);
 		}
-		OnTap();
-		InvokeByName(scriptWithMethodToInvoke, methodToInvoke);
-		return true;
 	}
 
 	/// <summary>Runs the input delegates; false when one set the event to NO_CHANGE.</summary>
