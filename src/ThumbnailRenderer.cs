@@ -242,6 +242,11 @@ public class ThumbnailRenderer : MonoBehaviour
 					isSingleTapped = true;
 					tapStartedAt = Time.time;
 				}
+				else if (Input.GetMouseButtonUp(0) && isSingleTapped && IsMouseWithinThumbArea())
+				{
+					isDoubleTapped = true;
+					if (null != OnThumbnailTapped) OnThumbnailTapped();
+				}
 				
 				if(isSingleTapped || isDoubleTapped)
 				{
@@ -275,6 +280,11 @@ public class ThumbnailRenderer : MonoBehaviour
 					{
 						isSingleTapped = true;
 						tapStartedAt = Time.time;
+					}
+					else if (theTouch.phase == TouchPhase.Ended && !isDragged && isSingleTapped && IsMouseWithinThumbArea())
+					{
+						isDoubleTapped = true;
+						if (null != OnThumbnailTapped) OnThumbnailTapped();
 					}
 
 				if(isSingleTapped || isDoubleTapped)

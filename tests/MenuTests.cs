@@ -80,11 +80,12 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void TutorialViewOpensItsPage()
+	public void TutorialPickedOnTheCarouselOpensItsPage()
 	{
 		App app = new App();
 		app.Run(Start, "press PopupMsgCancelOk OnCancelEvent", "wait 1", "press GuiConstants OnOptionsEvent", "wait 1",
-			"press Options OnTutorialsEvent", "wait 1", "press Tutorials OnViewTutorialEvent", "wait 1");
-		Assert.Contains("OpenURL: http://doodle.example/ws/doodle/tutorialipad.php?video=0&platform=pc", app.Output);
+			"press Options OnTutorialsEvent", "wait 1", "drag 700 384 300 384", "wait 1", "touch 512 384", "touch 512 384", "show");
+		Assert.Contains("OpenURL: http://doodle.example/ws/doodle/tutorialipad.php?video=4&platform=pc", app.Output);
+		Assert.Contains("text: " + TextManager.GetText("TUTORIAL_TITLE_BACKGROUNDS"), app.LastShow());
 	}
 }
