@@ -121,6 +121,7 @@ public class GCManager : MonoBehaviour
 	// Update is called once per frame
 	void Update () 
 	{
+		CheckNewAchievements();
 	}
 	
 	private bool IsUserLoggedIn()

@@ -75,7 +75,7 @@ public class LoginPanel : GUIBasePanel, IPopupPanel
 		switch(currentAction) {
 		case eUserAction.DELETING:
 			deleteProfileManager = new FSItemList();
-			deleteProfileManager.Load_Local_MyPictures(PlayerPrefs.GetString("ProfileEmail"));
+			deleteProfileManager.StartDeletingProfile();
 			isLoadingLevelList = false;
 			isProfileToBeDeleted = true;
 			break;
@@ -209,6 +209,8 @@ public class LoginPanel : GUIBasePanel, IPopupPanel
 						//
 						PlayerPrefs.SetInt("ProfileLoginOK", 1);
 						PlayerPrefs.SetString("ProfileName", tempString);
+						PlayerPrefs.SetString("ProfileEmail", lblUserEmail.Text);
+						PlayerPrefs.SetString("ProfilePassword", lblUserPassword.Text);
 						PlayerPrefs.SetInt("ProfileRegistrationOK", 1);
 						//
 						GuiConstantsPanel.instance.SetUserName( tempString, true );
@@ -242,7 +244,7 @@ public class LoginPanel : GUIBasePanel, IPopupPanel
 			}
 		}
 		else if(isProfileToBeDeleted) {
-			// Now send delete message
+			// The delete message is sent: wait for its reply
 			deleteProfileManager.UpdateLoad();
 			if(deleteProfileManager.IsLoadComplete()) {
 				Dbug.log("Delete Profile: load complete");
@@ -348,7 +350,7 @@ public class LoginPanel : GUIBasePanel, IPopupPanel
 		if( true == isLoggingIn ) { return; }
 		if( true == isProfileToBeDeleted ) { return; }
 		//
-		panelManager.BringIn("RegisterPanel");
+		panelManager.BringIn("Register");
 	} // end OnRegisterProfileEvent()
 	#endregion
 	//

@@ -92,7 +92,8 @@ public static class ScenePaintApp
 
 		// The toolbar (the menu background): its buttons are children of the panel, where the tool
 		// panels find them by name.
-		GUIBackgroundPanel toolbar = SceneBuilder.Popup<GUIBackgroundPanel>(menuBg, "BackgroundPanel", "menuBgPanel");
+		GUIBackgroundPanel toolbar = Panel<GUIBackgroundPanel>(menuBg, "BackgroundPanel");
+		SceneBuilder.Shared["menuBgPanel"] = toolbar;
 		Transform bar = toolbar.transform.parent;
 		toolbar.btnBack = Button("BtnBack", bar);
 		Button("BtnTop", bar);
@@ -108,16 +109,16 @@ public static class ScenePaintApp
 		SceneBuilder.Make("BtnHelp", bar).AddComponent<UIStateToggleBtn>();
 
 		// The back panel (viewing a picture or story) and the panels it closes
-		SceneBuilder.Popup<BackPanelPaintApp>(back, "BackPanel", null);
+		Panel<BackPanelPaintApp>(back, "BackPanel");
 		SceneBuilder.Shared["editUploadDeletePanel"] = SceneBuilder.Panel<EditUploadDeletePanel>(menu, "EditUploadDelete");
 		SceneBuilder.Shared["commentsRatingsPanel"] = SceneBuilder.Panel<CommentsRatingsPanel>(menu, "CommentsRatings");
 
 		// The tool panels, each script on a child of its panel (GUIPanel takes its name from the
 		// parent)
-		ToolsPanel tools = Tool<ToolsPanel>(menu, "ToolsMenu");
-		PensBrushesPanel pensBrushes = Tool<PensBrushesPanel>(menu, "PensBrushes");
-		PensBrushesPropertiesPanel pensBrushesProperties = Tool<PensBrushesPropertiesPanel>(menu, "PensBrushesProperties");
-		PensBrushesPatternsPanel pensBrushesPatterns = Tool<PensBrushesPatternsPanel>(menu, "PensBrushesPatterns");
+		ToolsPanel tools = Panel<ToolsPanel>(menu, "ToolsMenu");
+		PensBrushesPanel pensBrushes = Panel<PensBrushesPanel>(menu, "PensBrushes");
+		PensBrushesPropertiesPanel pensBrushesProperties = Panel<PensBrushesPropertiesPanel>(menu, "PensBrushesProperties");
+		PensBrushesPatternsPanel pensBrushesPatterns = Panel<PensBrushesPatternsPanel>(menu, "PensBrushesPatterns");
 		ColoursPanel[] colours = new ColoursPanel[] {
 			Colours(menu, "Colours", ePageObjectToolType.PAINTBRUSH),
 			Colours(menu, "ColoursPen", ePageObjectToolType.PEN),
@@ -127,25 +128,25 @@ public static class ScenePaintApp
 			Colours(menu, "ColoursFloodFill", ePageObjectToolType.FILL),
 			Colours(menu, "ColoursBGColour", ePageObjectToolType.BACKGROUND)
 		};
-		ErasersPanel erasers = Tool<ErasersPanel>(menu, "Erasers");
-		ShapesPanel shapes = Tool<ShapesPanel>(menu, "Shapes");
-		ShapesPropertiesPanel shapesProperties = Tool<ShapesPropertiesPanel>(menu, "ShapesProperties");
-		StampsGenericPanel stampsGeneric = Tool<StampsGenericPanel>(menu, "StampsGeneric");
-		StampsThemeFarmyardPanel stampsFarmyard = Tool<StampsThemeFarmyardPanel>(menu, "StampsFarmyard");
-		StampsThemeKnightsPanel stampsKnights = Tool<StampsThemeKnightsPanel>(menu, "StampsKnightsCastles");
-		StampsThemeSeascapePanel stampsSeascape = Tool<StampsThemeSeascapePanel>(menu, "StampsSeascape");
-		StampsThemeNumberjacksPanel stampsNumberjacks = Tool<StampsThemeNumberjacksPanel>(menu, "StampsNumberjacks");
-		StampsThemeSpacePanel stampsSpace = Tool<StampsThemeSpacePanel>(menu, "StampsSpace");
-		StampsPropertiesPanel stampsProperties = Tool<StampsPropertiesPanel>(menu, "StampsProperties");
-		TextPropertiesPanel textProperties = Tool<TextPropertiesPanel>(menu, "TextProperties");
-		TextFontPanel textFont = Tool<TextFontPanel>(menu, "TextFont");
-		BackgroundsPanel backgrounds = Tool<BackgroundsPanel>(menu, "Backgrounds");
-		BackgroundsPatternPanel backgroundPatterns = Tool<BackgroundsPatternPanel>(menu, "BackgroundPatterns");
-		BackgroundsLineArtPanel backgroundLineArt = Tool<BackgroundsLineArtPanel>(menu, "BackgroundLineArt");
-		ContentPackSelectPanel contentPackSelect = Tool<ContentPackSelectPanel>(menu, "ContentPackSelect");
-		DiskFunctionsPanel diskFunctions = Tool<DiskFunctionsPanel>(menu, "DiskFunctions");
-		PlayRecordPanel playRecord = Tool<PlayRecordPanel>(menu, "PlayRecord");
-		Tool<RangePanel>(menu, "Range");
+		ErasersPanel erasers = Panel<ErasersPanel>(menu, "Erasers");
+		ShapesPanel shapes = Panel<ShapesPanel>(menu, "Shapes");
+		ShapesPropertiesPanel shapesProperties = Panel<ShapesPropertiesPanel>(menu, "ShapesProperties");
+		StampsGenericPanel stampsGeneric = Panel<StampsGenericPanel>(menu, "StampsGeneric");
+		StampsThemeFarmyardPanel stampsFarmyard = Panel<StampsThemeFarmyardPanel>(menu, "StampsFarmyard");
+		StampsThemeKnightsPanel stampsKnights = Panel<StampsThemeKnightsPanel>(menu, "StampsKnightsCastles");
+		StampsThemeSeascapePanel stampsSeascape = Panel<StampsThemeSeascapePanel>(menu, "StampsSeascape");
+		StampsThemeNumberjacksPanel stampsNumberjacks = Panel<StampsThemeNumberjacksPanel>(menu, "StampsNumberjacks");
+		StampsThemeSpacePanel stampsSpace = Panel<StampsThemeSpacePanel>(menu, "StampsSpace");
+		StampsPropertiesPanel stampsProperties = Panel<StampsPropertiesPanel>(menu, "StampsProperties");
+		TextPropertiesPanel textProperties = Panel<TextPropertiesPanel>(menu, "TextProperties");
+		TextFontPanel textFont = Panel<TextFontPanel>(menu, "TextFont");
+		BackgroundsPanel backgrounds = Panel<BackgroundsPanel>(menu, "Backgrounds");
+		BackgroundsPatternPanel backgroundPatterns = Panel<BackgroundsPatternPanel>(menu, "BackgroundPatterns");
+		BackgroundsLineArtPanel backgroundLineArt = Panel<BackgroundsLineArtPanel>(menu, "BackgroundLineArt");
+		ContentPackSelectPanel contentPackSelect = Panel<ContentPackSelectPanel>(menu, "ContentPackSelect");
+		DiskFunctionsPanel diskFunctions = Panel<DiskFunctionsPanel>(menu, "DiskFunctions");
+		PlayRecordPanel playRecord = Panel<PlayRecordPanel>(menu, "PlayRecord");
+		Panel<RangePanel>(menu, "Range");
 
 		// The popups
 		PopupMessagePanel ok = SceneBuilder.Popup<PopupMessagePanel>(popups, "PopupMsgOk", "popupMsgOkPanel");
@@ -162,7 +163,8 @@ public static class ScenePaintApp
 		PopupCommentPanel comment = SceneBuilder.Popup<PopupCommentPanel>(popups, "PopupComment", "popupCommentPanel");
 		SceneBuilder.Without(comment, "btnNo", "lblTitleHelp");
 		SceneBuilder.Popup<PopupFacebookPanel>(popups, "PopupFacebook", "popupMsgFacebookPanel");
-		PopupShowMenuPanel showMenu = SceneBuilder.Popup<PopupShowMenuPanel>(popups, "PopupShowMenu", "scriptShowMenuPanel");
+		PopupShowMenuPanel showMenu = Panel<PopupShowMenuPanel>(popups, "PopupShowMenu");
+		SceneBuilder.Shared["scriptShowMenuPanel"] = showMenu;
 
 		// The icon camera (a selected object's copy beside the toolbar), then the manager
 		Camera iconsCamera = MakeCamera("GUICameraIcons", PageOrthoSize, iconsPosition);
@@ -237,16 +239,19 @@ public static class ScenePaintApp
 	}
 
 	/// <summary>
-	/// A tool panel: the panel named name under the menu, the script T on its child.
+	/// A panel under the manager named as the code brings it in, its script T on a child named
+	/// name + "Script" (GUIPanel and the popups take the panel's name from the parent).
 	/// </summary>
-	static T Tool<T>(UIPanelManager menu, string name) where T : GUIPanel
+	static T Panel<T>(UIPanelManager manager, string name) where T : Component
 	{
-		return SceneBuilder.Popup<T>(menu, name, null);
+		GameObject panel = SceneBuilder.Make(name, manager.transform);
+		panel.AddComponent<UIPanel>();
+		return SceneBuilder.Add<T>(name + "Script", panel.transform);
 	}
 
 	static ColoursPanel Colours(UIPanelManager menu, string name, ePageObjectToolType toolType)
 	{
-		ColoursPanel panel = Tool<ColoursPanel>(menu, name);
+		ColoursPanel panel = Panel<ColoursPanel>(menu, name);
 		panel.toolType = toolType;
 		return panel;
 	}

@@ -13,6 +13,7 @@ public static class Scenes
 		Host.Scenes["Loading"] = BuildLoading;
 		Host.Scenes["MainMenu"] = SceneMainMenu.Build;
 		Host.Scenes["PaintApp"] = ScenePaintApp.Build;
+		Host.Scenes["Frontend"] = SceneFrontend.Build;
 		Prefabs.Register();
 	}
 	#endregion

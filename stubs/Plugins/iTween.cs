@@ -22,6 +22,8 @@ public class iTween : MonoBehaviour
 	private string easeType = "easeOutSine";
 	private string loopType = "none";
 	private float elapsed = 0f;
+	// Destroy takes effect at the end of the frame; a stopped tween must not move the scale before then.
+	private bool stopped = false;
 	#endregion
 
 	#region Static members
@@ -71,6 +73,7 @@ public class iTween : MonoBehaviour
 			}
 			else if (tween.tweenName == name)
 			{
+				tween.stopped = true;
 				tween.transform.localScale = tween.startScale;
 				s_Tweens.Remove(tween);
 				Destroy(tween);
@@ -87,6 +90,11 @@ public class iTween : MonoBehaviour
 
 	void Update()
 	{
+		if (stopped)
+		{
+			return;
+		}
+
 		elapsed += Time.deltaTime;
 		float t = (duration > 0f) ? elapsed / duration : 1f;
 		bool finished = false;
@@ -118,6 +126,7 @@ public class iTween : MonoBehaviour
 
 		if (finished)
 		{
+			stopped = true;
 			s_Tweens.Remove(this);
 			Destroy(this);
 		}
