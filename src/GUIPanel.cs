@@ -321,11 +321,10 @@ public class GUIPanel : MonoBehaviour
             GUIBackgroundPanel.instance.OnBackOffEvent();
         }
 
-        // The DiskFunctions panel deactivates its exit button entirely. OnEnable only hides it on
-        // the other panels.
+        // The DiskFunctions panel hides the exit button that the toolbar panels share.
         if ("DiskFunctions" == panelName)
         {
-            btnExit.gameObject.SetActive(false);
+            btnExit.Hide(true);
         }
 
         // This must be set last so that later OnEnable calls find the buttons already assigned.

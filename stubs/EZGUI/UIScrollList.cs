@@ -23,6 +23,23 @@ public class UIScrollList : MonoBehaviour
 	protected EZInputDelegate m_InputDelegate;
 	#endregion
 
+	#region Layout
+	/// <summary>
+	/// The list lays out its items each frame and shows them (there is no clipping here).
+	/// </summary>
+	void LateUpdate()
+	{
+		foreach (IUIListObject item in Items)
+		{
+			Component control = item as Component;
+			if (null != control && !control.gameObject.activeSelf)
+			{
+				control.gameObject.SetActive(true);
+			}
+		}
+	}
+	#endregion
+
 	#region Items
 	protected List<IUIListObject> Items
 	{

@@ -59,7 +59,7 @@ namespace UnityEngine
 			Object o;
 			string key = type.FullName + ":" + path;
 			if (s_Placeholders.TryGetValue(key, out o)) return o;
-			if (typeof(Texture2D) == type || typeof(Texture) == type) o = new Texture2D(4, 4);
+			if (typeof(Texture2D) == type || typeof(Texture) == type) o = new Texture2D(128, 128);
 			else if (typeof(Material) == type) o = new Material();
 			else if (typeof(TextAsset) == type) o = new TextAsset();
 			else if (typeof(AudioClip) == type) o = new AudioClip();
