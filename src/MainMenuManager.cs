@@ -22,12 +22,6 @@ public class MainMenuManager : MonoBehaviour
 	void Awake() {
 		instance = this;
 	}
-
-	void OnDestroy() {
-		if (instance == this) {
-			instance = null;
-		}
-	}
 	#endregion
 
 	#region public methods

@@ -22,12 +22,6 @@ public class NewsManager : MonoBehaviour
 	void Awake() {
 		instance = this;
 	}
-
-	void OnDestroy() {
-		if (instance == this) {
-			instance = null;
-		}
-	}
 	#endregion
 
 	#region public methods

@@ -32,12 +32,6 @@ public class PopupManager : MonoBehaviour
 	void Awake() {
 		instance = this;
 	}
-
-	void OnDestroy() {
-		if (instance == this) {
-			instance = null;
-		}
-	}
 	#endregion
 
 	#region gui state

@@ -15,11 +15,5 @@ public class ServerInfo : MonoBehaviour
 	void Awake() {
 		instance = this;
 	}
-
-	void OnDestroy() {
-		if (instance == this) {
-			instance = null;
-		}
-	}
 	#endregion
 }

@@ -14,12 +14,6 @@ public class SharedScripts : MonoBehaviour
 	void Awake() {
 		instance = this;
 	}
-
-	void OnDestroy() {
-		if (instance == this) {
-			instance = null;
-		}
-	}
 	#endregion
 
 	#region public methods
