@@ -44,7 +44,7 @@ public class AccountTests
 		App app = new App { Proxy = server.Proxy };
 		app.Run(Start, "press PopupMsgCancelOk OnOkEvent", "wait 1", "type Register txtName crap", "type Register txtEmail kid@mail.example",
 			"type Register txtPassword secret", "press Register OnCheckProfileThenRegisterEvent", "wait 1", "show",
-			"press PopupMsgOk OnOkEvent", "type Register txtName kid", "press Register OnCheckProfileThenRegisterEvent", "wait 1", "show");
+			"press PopupMsgOk OnOkEvent", "wait 1", "type Register txtName kid", "press Register OnCheckProfileThenRegisterEvent", "wait 1", "show");
 		Assert.Contains(TextManager.GetText("MSG_REGISTRATION_COMPLETE_INFO"), app.Output);
 		Assert.Contains(TextManager.GetText("MSG_LOGIN_SUCCESS"), app.LastShow());
 		Assert.Equal(1, PlayerPrefs.GetInt("ProfileLoginOK"));
@@ -52,7 +52,7 @@ public class AccountTests
 
 		app = new App { Proxy = server.Proxy };
 		app.Run(Start, "press PopupMsgCancelOk OnOkEvent", "wait 1", "type Register txtName kid", "type Register txtEmail ann@mail.example",
-			"type Register txtPassword secret", "press Register OnCheckProfileThenRegisterEvent", "wait 1", "show", "press PopupMsgOk OnOkEvent",
+			"type Register txtPassword secret", "press Register OnCheckProfileThenRegisterEvent", "wait 1", "show", "press PopupMsgOk OnOkEvent", "wait 1",
 			"type Register txtName ann", "type Register txtEmail kid@mail.example", "type Register txtPassword other", "press Register OnCheckProfileThenRegisterEvent", "wait 1", "show");
 		Assert.Contains(TextManager.GetText("MSG_REGISTRATION_USERNAME_UNAVAILABLE"), app.Output);
 		Assert.Contains(TextManager.GetText("MSG_REGISTRATION_EMAIL_UNAVAILABLE"), app.LastShow());
@@ -64,15 +64,19 @@ public class AccountTests
 		using ServerFixture server = ServerWithKid();
 		string login = "press GuiConstants OnOptionsEvent\nwait 1\npress Options OnProfileEvent\nwait 1";
 		App app = Saved(server, "kid@mail.example", "wrong");
-		app.Run(Start, login, "press Login OnCheckAndLoginUserDataEvent", "wait 1", "show", "press PopupMsgOk OnOkEvent",
-			"press Login OnForgotPasswordEvent", "wait 1", "show");
+		app.Run(Start, login, "press Login OnCheckAndLoginUserDataEvent", "wait 1", "show", "press PopupMsgOk OnOkEvent", "wait 1",
+			"press Login OnForgotPasswordEvent", "wait 1", "show", "press PopupMsgOk OnOkEvent", "wait 1",
+			"type Login lblUserPassword secret", "press Login OnCheckAndLoginUserDataEvent", "wait 1");
 		Assert.Contains(TextManager.GetText("MSG_LOGIN_PASSWORD_ERROR"), app.Output);
 		Assert.Contains(TextManager.GetText("MSG_LOGIN_PASSWORD_REMINDER"), app.LastShow());
 		Assert.Contains("your password is: secret", File.ReadAllText(Path.Combine(server.Server.DataDir, "outbox.txt")));
+		// The typed password is kept once it logs in.
+		Assert.Equal(1, PlayerPrefs.GetInt("ProfileLoginOK"));
+		Assert.Equal("secret", PlayerPrefs.GetString("ProfilePassword"));
 
 		// An unknown email offers the Register panel.
 		PlayerPrefs.SetString("ProfileEmail", "ann@mail.example");
-		app.Run(Start, login, "press Login OnCheckAndLoginUserDataEvent", "wait 1", "press PopupMsgOk OnOkEvent",
+		app.Run(Start, login, "press Login OnCheckAndLoginUserDataEvent", "wait 1", "show", "press PopupMsgOk OnOkEvent", "wait 1",
 			"press Login OnRegisterProfileEvent", "wait 1", "show");
 		Assert.Contains(TextManager.GetText("MSG_LOGIN_EMAIL_ERROR"), app.Output);
 		Assert.Contains("panel: MenuPanelManager/Register", app.LastShow());
@@ -80,7 +84,7 @@ public class AccountTests
 		// Logged in with the right password, the profile is deleted on the server too.
 		PlayerPrefs.SetString("ProfileEmail", "kid@mail.example");
 		PlayerPrefs.SetString("ProfilePassword", "secret");
-		app.Run(Start, login, "press Login OnDeleteProfileEvent", "press PopupMsgCancelOk OnOkEvent", "wait 1", "show");
+		app.Run(Start, login, "show", "press Login OnDeleteProfileEvent", "press PopupMsgCancelOk OnOkEvent", "wait 1", "show");
 		Assert.Contains(TextManager.GetText("LABEL_DELETE_INSTRUCTIONS"), app.Output);
 		Assert.Contains("panel: MenuPanelManager/MainMenu", app.LastShow());
 		Assert.Equal(0, PlayerPrefs.GetInt("ProfileRegistrationOK"));
