@@ -1,0 +1,68 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The content pack jobs (K1 in the paint screen, K2 the store panel), from the program's start.
+public class ContentPackTests
+{
+	const string Start = "frames 10";
+	static readonly string[] ToStampPacks = new string[] {
+		Start, "press PopupMsgCancelOk OnCancelEvent", "press MainMenu OnPaintEvent", "wait 1",
+		"press Pictures OnNewPictureEvent", "wait 2", "select ToolsMenuScript listSubMenus 2", "wait 1"
+	};
+
+	static string[] Then(params string[] commands)
+	{
+		string[] all = new string[ToStampPacks.Length + commands.Length];
+		ToStampPacks.CopyTo(all, 0);
+		commands.CopyTo(all, ToStampPacks.Length);
+		return all;
+	}
+
+	[Fact]
+	public void ThemePackStampIsPlacedAndSavedWithItsPack()
+	{
+		App app = new App();
+		app.Run(Then("select ContentPackSelectScript listSubMenus 1", "wait 1", "show", "select StampsFarmyardScript listStamps 0", "wait 1",
+			"tap BackgroundPanelScript btnBack", "wait 1", "tap BackgroundPanelScript btnBack", "wait 1",
+			"select ToolsMenuScript listSubMenus 5", "wait 1", "select DiskFunctionsScript listSubMenus 0", "wait 2"));
+		Assert.Contains("panel: MenuPanelManager/StampsFarmyard", app.Output);
+		Assert.Contains("<contentpack>FARMYARD</contentpack>", File.ReadAllText(Path.Combine(app.DataPath, "LocalPictures.xml")));
+		string guid = PlayerPrefs.GetString("CurrentPictureGUID");
+		Assert.Contains("<prefab>pfbStampSchool01</prefab>", File.ReadAllText(Path.Combine(app.DataPath, guid + ".xml")));
+	}
+
+	[Fact]
+	public void WrongAccessCodeIsRefusedAndThePackStaysLocked()
+	{
+		App app = new App();
+		app.Run(Then("select ContentPackSelectScript listSubMenus 5", "wait 1", "show",
+			"type PopupMsgFieldOk txtField not-the-code", "press PopupMsgFieldOk OnOkEvent", "wait 2", "show"));
+		Assert.Contains(TextManager.GetText("MSG_STAMPS_BLOCKED"), app.Output);
+		Assert.Contains(TextManager.GetText("MSG_WBD_CODE_FAILED"), app.LastShow());
+		Assert.Equal(0, PlayerPrefs.GetInt("PackSpace"));
+		UIScrollList packs = GameObject.Find("ContentPackSelectScript").GetComponent<ContentPackSelectPanel>().listSubMenus;
+		Assert.Equal("locked", ((UIListItem)packs.GetItem(5)).Data);
+	}
+
+	[Fact]
+	public void StoreShowsPreviewsAndAPurchaseLeavesThePackLocked()
+	{
+		App app = new App();
+		app.Run(Start, "press PopupMsgCancelOk OnCancelEvent", "wait 1");
+		// Nothing in the code brings the store in or picks its pack (README): the test does both.
+		PlayerPrefs.SetInt("CurrentContentPack", (int)eContentPack.SPACE);
+		GameObject.Find("MenuPanelManager").GetComponent<UIPanelManager>().BringIn("BuyContentPacks");
+		Host.Execute("wait 2");
+		Host.Execute("show");
+		Host.Execute("press BuyContentPacks OnBuyContentPackEvent");
+		Host.Execute("wait 1");
+		string output = Host.Out.ToString();
+		Assert.Contains("text: Space Preview: Stamps", output);
+		Assert.Contains("text: " + TextManager.GetText("MENU_SUBTITLE_CONTENT_CONTAINS") + ":", output);
+		BuyContentPacksPanel store = GameObject.Find("BuyContentPacks").GetComponent<BuyContentPacksPanel>();
+		Assert.False(store.btnBuyPack.IsHidden());
+		Assert.True(store.btnUnlocked.IsHidden());
+		Assert.Equal(0, PlayerPrefs.GetInt("PackSpace"));
+	}
+}
