@@ -1223,19 +1223,19 @@ public class CommunityGalleryPanel : GUIBasePanel, IPopupPanel
 				break;
 
 			case 5:
-				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_USER_NAME_PICTURES" ) + " " + PlayerPrefs.GetString( "CurrentUserNameSearch" );
+				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_USER_NAME_PICTURES" ) + " " + PlayerPrefs.GetString( "CommunitySearchUserName" );
 				break;
 				
 			case 6:
-				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_USER_NAME_STORIES" ) + " " + PlayerPrefs.GetString( "CurrentUserNameSearch" );
+				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_USER_NAME_STORIES" ) + " " + PlayerPrefs.GetString( "CommunitySearchUserName" );
 				break;
 				
 			case 7:
-				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_RATINGS_PICTURES" ) + " " + PlayerPrefs.GetInt( "CurrentRatingSearch" ) + " stars";
+				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_RATINGS_PICTURES" ) + " " + PlayerPrefs.GetInt( "CommunitySearchRating" ) + " stars";
 				break;
 				
 			case 8:
-				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_RATINGS_STORIES" ) + " " + PlayerPrefs.GetInt( "CurrentRatingSearch" ) + " stars";
+				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_RATINGS_STORIES" ) + " " + PlayerPrefs.GetInt( "CommunitySearchRating" ) + " stars";
 				break;
 
 			case 9:
@@ -1255,13 +1255,11 @@ public class CommunityGalleryPanel : GUIBasePanel, IPopupPanel
 				break;
 
 			case 13:
-				// The label reads "CurrentMonthSearch"/"CurrentYearSearch", while the load in
-				// SetFSItemListSearch reads "CommunitySearchMonth"/"CommunitySearchYear".
-				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_ANY_MONTHS_TOP_20_PICTURES" ) + " " + GetMonth( PlayerPrefs.GetInt( "CurrentMonthSearch" ) ) + ", " + PlayerPrefs.GetInt( "CurrentYearSearch" );
+				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_ANY_MONTHS_TOP_20_PICTURES" ) + " " + GetMonth( PlayerPrefs.GetInt( "CommunitySearchMonth" ) ) + ", " + PlayerPrefs.GetInt( "CommunitySearchYear" );
 				break;
 				
 			case 14:
-				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_ANY_MONTHS_TOP_20_STORIES" ) + " " + GetMonth( PlayerPrefs.GetInt( "CurrentMonthSearch" ) ) + ", " + PlayerPrefs.GetInt( "CurrentYearSearch" );
+				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_ANY_MONTHS_TOP_20_STORIES" ) + " " + GetMonth( PlayerPrefs.GetInt( "CommunitySearchMonth" ) ) + ", " + PlayerPrefs.GetInt( "CommunitySearchYear" );
 				break;
 
 			case 15:
@@ -1336,6 +1334,14 @@ public class CommunityGalleryPanel : GUIBasePanel, IPopupPanel
 
 			case 10: //TopStoriesAllTime
 				itemList.StartLoad_Web_CommunityStories( eFSSearchType.Quality, string.Empty, 0, 0, 0, 0, string.Empty, 0, isChainedStoriesSelected );
+				break;
+
+			case 15: //TopWinningPictures
+				itemList.StartLoad_Web_CommunityPictures( eFSSearchType.Prizewinners, string.Empty, 0, 0, 0, 0, string.Empty, 0 );
+				break;
+
+			case 16: //TopWinningStories
+				itemList.StartLoad_Web_CommunityStories( eFSSearchType.Prizewinners, string.Empty, 0, 0, 0, 0, string.Empty, 0, isChainedStoriesSelected );
 				break;
 
 			case 13: //TopPicturesAnyMonth

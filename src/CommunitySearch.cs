@@ -22,8 +22,8 @@ public class CommunitySearch : GUIBasePanel, IPopupPanel
 	//function, and use the server when the user hits 'OK'
 	private eUserAction currentAction;
 	/// <summary>
-	/// Set when a search starts and cleared only in OnEnable, so a second tap cannot start another
-	/// search until the panel is shown again.
+	/// Set when a search starts and cleared in OnEnable or when a popup is cancelled, so a second
+	/// tap cannot start another search meanwhile.
 	/// </summary>
 	private bool isSearchActive;
 		
@@ -48,8 +48,8 @@ public class CommunitySearch : GUIBasePanel, IPopupPanel
 			default:
 				break;
 		}
-		// isSearchActive stays true after OK or cancel, so no further search can start here until
-		// OnEnable runs again.
+		// isSearchActive stays true after OK, so no further search can start here until OnEnable
+		// runs again.
 		currentAction = eUserAction.NULL;
 	}
     
@@ -58,6 +58,7 @@ public class CommunitySearch : GUIBasePanel, IPopupPanel
     
 	public void OnPopupCancelEvent() {
 		currentAction = eUserAction.NULL;
+		isSearchActive = false;
 	}
 	#endregion
 	

@@ -190,10 +190,9 @@ public class GUIBackgroundPanel : MonoBehaviour
                 if (color == colourArray[i])
                 {
 					// The queue holds the oldest colour at index 0 while the list shows the newest
-					// at item 0, so queue index i sits at list item 16 - i only when the queue is
-					// full. Example: with 16 colours, queue index 15 (newest) maps to list item 1,
-					// so this lands one slot past the matching swatch.
-					int itemIndex = 16 - i;
+					// at item 0, so queue index i sits at list item Length - 1 - i. Example: with
+					// 16 colours, queue index 15 (newest) is list item 0.
+					int itemIndex = colourArray.Length - 1 - i;
                     listColourSwatches.ScrollToItem( itemIndex, 0.3f);
                     return;
                 }

@@ -888,8 +888,8 @@ public class PaintAppManager : MonoBehaviour
 	private const int MAX_TEXT_OBJECTS = 50;
 	
 	/// <summary>
-	/// This value is what gets stored for the disk panel's delay message. The actual time check in
-	/// Update compares against 30.
+	/// This value is what gets stored for the disk panel's delay message, and the time check in
+	/// Update compares the seconds since the last upload against it, as the galleries do.
 	/// </summary>
 	private const int MIN_MINUTES_BETWEEN_UPLOADS = 3;
 	
@@ -1712,9 +1712,9 @@ public class PaintAppManager : MonoBehaviour
 					
 					UnityEngine.Debug.Log("Upload time retrieved: " + minutesSinceLastUpload);
 					
-					// Fewer than 30 minutes since the last upload ends the procedure without
-					// uploading.
-					if (minutesSinceLastUpload < 30)
+					// Fewer than MIN_MINUTES_BETWEEN_UPLOADS minutes (the server answers seconds)
+					// since the last upload ends the procedure without uploading.
+					if (minutesSinceLastUpload < MIN_MINUTES_BETWEEN_UPLOADS * 60)
 					{
 						// Not enough time has elapsed, so save a variable for the disk panel for it to display an appropriate message and close off the upload procedure
 						PlayerPrefs.SetInt("DiskFunctionPanelUploadDelayedBy", MIN_MINUTES_BETWEEN_UPLOADS);
@@ -2068,8 +2068,8 @@ public class PaintAppManager : MonoBehaviour
 				
 				// FONT UPDATE
 				pageText.FontIndex = textData.fontIndex;
-				// Font index 0 keeps the prefab's font. Indices 1 and 2 choose the alternate
-				// fonts, and any other value uses font 01.
+				// Font index 0 keeps the prefab's font; indices 1 to 7 choose fonts 02 to 08, as
+				// TextFontPanel sets them.
 				if (textData.fontIndex != 0)
 				{
 					SpriteText spriteText = (textTransform.gameObject).GetComponent<SpriteText>();
@@ -2085,8 +2085,11 @@ public class PaintAppManager : MonoBehaviour
 						spriteText.font = ResourcesPaintApp.instance.txAssetFont03;
 						break;
 					default:
-						spriteText.SetFont(ResourcesPaintApp.instance.txAssetFont01, ResourcesPaintApp.instance.matFont01);
-						spriteText.font = ResourcesPaintApp.instance.txAssetFont01;
+						ResourcesPaintApp res = ResourcesPaintApp.instance;
+						TextAsset[] fonts = { res.txAssetFont01, res.txAssetFont02, res.txAssetFont03, res.txAssetFont04, res.txAssetFont05, res.txAssetFont06, res.txAssetFont07, res.txAssetFont08 };
+						Material[] materials = { res.matFont01, res.matFont02, res.matFont03, res.matFont04, res.matFont05, res.matFont06, res.matFont07, res.matFont08 };
+						spriteText.SetFont(fonts[textData.fontIndex], materials[textData.fontIndex]);
+						spriteText.font = fonts[textData.fontIndex];
 						break;
 					}
 					
@@ -2214,14 +2217,12 @@ public class PaintAppManager : MonoBehaviour
 	
 	/// <summary>
 	/// The bottom entry is the base state and is never undone, hence Count &gt; 1. The packs are
-	/// read before the pop, from the entry being undone.
+	/// read after the pop, from the entry the undo returns to.
 	/// </summary>
 	public void UndoAction()
 	{
 		if (undosMaster.Count > 1)
 		{
-			string contentPacksActiveOnFocusedStackItem = undosMaster.Peek().activeContentPacks;
-			
 			switch (undosMaster.Peek().origin)
 			{
 				case eUndoRedoOrigin.NULL:
@@ -2296,7 +2297,7 @@ public class PaintAppManager : MonoBehaviour
 			}
 			
 			// Activate packs according to most recent item on stack
-			
+			string contentPacksActiveOnFocusedStackItem = undosMaster.Peek().activeContentPacks;
 			string[] CP = contentPacksActiveOnFocusedStackItem.Split(',');
 			foreach (string s in CP)
 			{
@@ -2685,6 +2686,7 @@ public class PaintAppManager : MonoBehaviour
 				index = pictureList.AddPicture();
 				pic = pictureList.GetItem(index);
 				pic.name = userName + " New Picture";
+				pic.author_email = userEmail;
 				pic.contentpack = ContentPackManager.instance.GetActiveContentPacks();
 				
 				string guid = pic.guid;
@@ -2728,6 +2730,7 @@ public class PaintAppManager : MonoBehaviour
 
 					storiesList.GetItem(storyIndex).guid = storyGUID;
 					storiesList.GetItem(storyIndex).name = TextManager.GetText("DEFAULT_TALE_NAME");
+					storiesList.GetItem(storyIndex).author_email = GetCurrentUserEmail();
 					
 					storiesList.Save_Local_MyStories();
 					storiesList = null;

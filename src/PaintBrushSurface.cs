@@ -1072,8 +1072,8 @@ public partial class PaintBrushSurface : MonoBehaviour
 			}
 		}
 		
-		if ( MaxX > 1023 )
-			MaxX = 1023;
+		if ( MaxX > 1024 )
+			MaxX = 1024;
 		
 		//Fill in our segment
 		for ( int i=MinX; i<MaxX; ++i )
@@ -1270,7 +1270,7 @@ public partial class PaintBrushSurface : MonoBehaviour
 
 		// With the paint surface active, ReadPixels copies from it, so RenderToRTStart must come
 		// first.
-		m_FillScreenshotTex.ReadPixels(new Rect(0,0,BufferWidth-1,BufferHeight-1), 0, 0, false);
+		m_FillScreenshotTex.ReadPixels(new Rect(0,0,BufferWidth,BufferHeight), 0, 0, false);
 		m_bGrabFillScreenshot = false;
 		
 		Color32[] PixelBuffer = null;
@@ -1299,9 +1299,9 @@ public partial class PaintBrushSurface : MonoBehaviour
 			int FloodFillX = (int)X;
 			int FloodFillY = (int)Y;
 			
-			// This reads the colour from before the batch. On the CPU path, earlier fills in the
-			// batch exist only in PixelBuffer until SetPixels32.
-			Color SourceColour = m_FillScreenshotTex.GetPixel(FloodFillX,FloodFillY);
+			// On the CPU path this reads the buffer being filled, where earlier fills in the batch
+			// already are (they reach the texture only at SetPixels32).
+			Color SourceColour = (null != PixelBuffer) ? (Color)PixelBuffer[FloodFillY * BufferWidth + FloodFillX] : m_FillScreenshotTex.GetPixel(FloodFillX,FloodFillY);
 			
 			//There seems to be some inconsistency as to which order they appear, but this does seem to work with <= Tolerance..
 			Color EdgeColour;
@@ -1429,7 +1429,7 @@ public partial class PaintBrushSurface : MonoBehaviour
 		// Reuses the previous readback when nothing has drawn since.
 		if ( m_bGrabFillScreenshot )
 		{
-			m_FillScreenshotTex.ReadPixels(new Rect(0,0,BufferWidth-1,BufferHeight-1), 0, 0, false);
+			m_FillScreenshotTex.ReadPixels(new Rect(0,0,BufferWidth,BufferHeight), 0, 0, false);
 			m_bGrabFillScreenshot = false;
 		}
 		

@@ -490,7 +490,7 @@ public class PictureGalleryPanel : GUIBasePanel, IPopupPanel
 				btnNextPage.Hide(true);
 			}
 
-			PlayerPrefs.SetInt("CurrentThumbnailPageStoryEditor",currentPage);
+			PlayerPrefs.SetInt("CurrentThumbnailGalleryPage",currentPage);
 			thumbnailRenderer.SelectedPage = currentPage;
 		}
 	}
@@ -509,7 +509,7 @@ public class PictureGalleryPanel : GUIBasePanel, IPopupPanel
 				btnPrevPage.Hide(true);
 			}
 			
-			PlayerPrefs.SetInt("CurrentThumbnailPageStoryEditor",currentPage);
+			PlayerPrefs.SetInt("CurrentThumbnailGalleryPage",currentPage);
 			thumbnailRenderer.SelectedPage = currentPage;
 		}
 	}

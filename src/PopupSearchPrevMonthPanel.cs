@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// Picks a past month for a picture search, from December 2011 up to last month.
+/// Picks a past month for a picture or story search, from December 2011 up to last month.
 /// </summary>
 public class PopupSearchPrevMonthPanel : MonoBehaviour 
 {
@@ -94,8 +94,8 @@ public class PopupSearchPrevMonthPanel : MonoBehaviour
 		dates.Add(TextManager.GetText("DECEMBER"));
 		// get the current  month and year
 		DateTime now = System.DateTime.Today;
-		// Month is 1 to 12 here, but the list loop compares it with a zero-based index.
-		currentMonth = now.Month;
+		// Zero-based, as the list loop compares it with a zero-based index.
+		currentMonth = now.Month - 1;
 		currentYear = now.Year;
 		
 		listDates.ClearList(true);
@@ -112,7 +112,7 @@ public class PopupSearchPrevMonthPanel : MonoBehaviour
 			for(int j =0; j < dates.Count; j++)
 			{
 				// In the final year it stops before the zero-based index equal to this month; in
-				// March, 3, it stops after March's predecessor, listing January and February.
+				// March, 2, it stops after March's predecessor, listing January and February.
 				if((i == yearsSinceEnforcement - 1) && (j == currentMonth))
 				{
 					return; // we can't have months whic are in the future!
@@ -220,7 +220,7 @@ public class PopupSearchPrevMonthPanel : MonoBehaviour
 			yield break;
 		}
 		
-		PlayerPrefs.SetInt("CurrentCommunitySearch", 13);
+		PlayerPrefs.SetInt("CurrentCommunitySearch", PlayerPrefs.GetString("NextPanelFunction") == "CommunityPicturesGallery" ? 13 : 14);
 		PlayerPrefs.SetInt("CommunitySearchMonth", currentMonth);
 		PlayerPrefs.SetInt("CommunitySearchYear", currentYear);		
 
@@ -236,8 +236,8 @@ public class PopupSearchPrevMonthPanel : MonoBehaviour
 	{
 		yield return new WaitForSeconds(0.2f);
 		
-		// Cancel sets search kind 1 whatever the screen.
-		PlayerPrefs.SetInt("CurrentCommunitySearch", 1);
+		// Cancel sets the "show all" search of the screen.
+		PlayerPrefs.SetInt("CurrentCommunitySearch", PlayerPrefs.GetString("NextPanelFunction") == "CommunityPicturesGallery" ? 1 : 2);
 		
 		if(null != targetPanel)
 		{

@@ -71,7 +71,7 @@ public static class SceneMainMenu
 		PopupMessagePanel reportOk = SceneBuilder.Popup<PopupMessagePanel>(popups, "PopupMsgReportOk", "popupMsgReportOkPanel");
 		SceneBuilder.Without(reportOk, "btnNo", "lblTitleHelp");
 		PopupMessageFieldPanel fieldCancelOk = SceneBuilder.Popup<PopupMessageFieldPanel>(popups, "PopupMsgFieldCancelOk", "popupMsgFieldCancelOkPanel");
-		SceneBuilder.Without(fieldCancelOk, "btnNo", "lblTitleHelp");
+		SceneBuilder.Without(fieldCancelOk, "lblTitleHelp");
 		PopupMessageFieldPanel fieldOk = SceneBuilder.Popup<PopupMessageFieldPanel>(popups, "PopupMsgFieldOk", "popupMsgFieldOkPanel");
 		SceneBuilder.Without(fieldOk, "btnCancel", "btnNo", "lblTitleHelp");
 		PopupMessageEULAPanel eula = SceneBuilder.Popup<PopupMessageEULAPanel>(popups, "PopupMsgEULAOk", "popupMsgEULAOkPanel");
@@ -85,6 +85,11 @@ public static class SceneMainMenu
 		SceneBuilder.Popup<PopupMessageBuyPanel>(popups, "PopupMsgBuy", "popupMsgBuyPanel");
 
 		SceneBuilder.Wire();
+
+		// What a tap on a month of the past-month popup calls (the inspector's methodToInvoke)
+		PopupSearchPrevMonthPanel prevMonth = (PopupSearchPrevMonthPanel)SceneBuilder.Shared["popupSearchPrevMonthPanel"];
+		prevMonth.listDates.scriptWithMethodToInvoke = prevMonth;
+		prevMonth.listDates.methodToInvoke = "OnMonthSelectEvent";
 	}
 	#endregion
 }

@@ -206,6 +206,11 @@ public static class ScenePaintApp
 		Calls(playRecord.listAudioControls, playRecord, "PlayRecord");
 		Calls(showMenu.btnClose, showMenu, "OnCloseAndShowMenuEvent");
 		Calls(showMenu.btnResetCamera, showMenu, "OnResetCameraEvent");
+
+		// The size slider calls its panel on each change of value; it starts in the middle, where
+		// GUIBackgroundPanel's last range value starts.
+		Calls(toolbar.guiSlider, toolbar, "UpdateRangeValue");
+		toolbar.guiSlider.Value = 0.5f;
 	}
 	#endregion
 
@@ -262,10 +267,10 @@ public static class ScenePaintApp
 		list.methodToInvoke = method;
 	}
 
-	static void Calls(UIButton button, MonoBehaviour script, string method)
+	static void Calls(AutoSpriteControlBase control, MonoBehaviour script, string method)
 	{
-		button.scriptWithMethodToInvoke = script;
-		button.methodToInvoke = method;
+		control.scriptWithMethodToInvoke = script;
+		control.methodToInvoke = method;
 	}
 	#endregion
 }

@@ -47,7 +47,7 @@ public class StampsPropertiesPanel : GUIPanel
 			else
 			{
 				// Falls back to the generic stamps panel when nothing is selected.
-				backBtnTargetPanel = "Stamps";
+				backBtnTargetPanel = "StampsGeneric";
 			}
 		}
 	}

@@ -167,7 +167,6 @@ public class StoryAddPageGalleryPanel : GUIBasePanel, IPopupPanel
 				btnNextPage.Hide(true);
 			}
 			
-			PlayerPrefs.SetInt("CurrentThumbnailPageStoryEditor", currentPage);
 			thumbnailRenderer.SelectedPage = currentPage;
 		}
  	}
@@ -185,7 +184,6 @@ public class StoryAddPageGalleryPanel : GUIBasePanel, IPopupPanel
 				btnPrevPage.Hide(true);
 			}
 			
-			PlayerPrefs.SetInt("CurrentThumbnailPageStoryEditor", currentPage);
 			thumbnailRenderer.SelectedPage = currentPage;
 		}
 	}

@@ -72,7 +72,6 @@ public class StoryEditorPanel : GUIBasePanel, IPopupPanel
 					// Only the story entry is removed. The picture files stay, because the same
 					// drawing remains in the user's picture gallery.
 					pageList.DeleteItemWithoutRemovingFiles(currentIndex);
-					pageList.Save_Local_MyPictures();
 					SaveLocalStory();
 					
 					PlayerPrefs.SetInt("StoryEditorCurStoryLocalChangeMade", 1);
@@ -88,6 +87,7 @@ public class StoryEditorPanel : GUIBasePanel, IPopupPanel
 				
 				SaveLocalStory();
 				SaveLocalStoryToStories();
+				pageList.Save_Local_Story("Backup");	// No on leaving goes back to this saved version
 				
 				PlayerPrefs.SetInt("StoryEditorCurStoryLocalChangeMade", 0);
 				if(PlayerPrefs.GetString("StoryEditorCurStoryType") == "new")
@@ -911,6 +911,7 @@ public class StoryEditorPanel : GUIBasePanel, IPopupPanel
 			
 			int newPicIndex = storiesList.AddPicture();
 			FSItem newPic = storiesList.GetItem(newPicIndex);
+			newPic.author_email = MainMenuManager.instance.GetCurrentUserEmail();
 			string newPicGUID = newPic.guid;
 			
 			// The new GUID is recorded before the copy so that leaving without saving can remove
@@ -1090,6 +1091,7 @@ public class StoryEditorPanel : GUIBasePanel, IPopupPanel
 				storyList.GetItem(index).name = localStoryName;
 				
 				storyList.GetItem(index).author_email = userEmail;
+				PlayerPrefs.SetInt("StoryEditorNewStorySavedToStories", 1);
 			}
 			else
 			{

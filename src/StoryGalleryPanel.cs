@@ -499,7 +499,7 @@ public class StoryGalleryPanel : GUIBasePanel, IPopupPanel
 			btnNextPage.Hide( true );
 		}
 
-		PlayerPrefs.SetInt( "CurrentThumbnailPageStoryEditor", currentPage );
+		PlayerPrefs.SetInt( "CurrentThumbnailGalleryPage", currentPage );
 		thumbnailRenderer.SelectedPage = currentPage;
 	}
 	
@@ -528,7 +528,7 @@ public class StoryGalleryPanel : GUIBasePanel, IPopupPanel
 			btnPrevPage.Hide( true );
 		}
 
-		PlayerPrefs.SetInt( "CurrentThumbnailPageStoryEditor", currentPage );
+		PlayerPrefs.SetInt( "CurrentThumbnailGalleryPage", currentPage );
 		thumbnailRenderer.SelectedPage = currentPage;
 	}	
 	

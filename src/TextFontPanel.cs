@@ -154,7 +154,8 @@ public class TextFontPanel : GUIPanel
 				break;
 		}
 		
-		// We have to save the text's colour as it has already been applied globally
+		// We have to save the text's colour as it has already been applied globally; its undo
+		// step holds the new font too.
 		PaintAppManager.instance.UpdateCurrentToolColour(textColour, true);
 
 		// Enlarge text character size (because some fonts appear tiny in comparison)
@@ -173,10 +174,6 @@ public class TextFontPanel : GUIPanel
 		isColliderRequired = true;
 		
 		GUICameraIcons.instance.CreateIcon(currentTextLabel.transform, transform);
-
-		// Saved right after the font change, before Update restores the text and rebuilds the
-		// collider.
-		PaintAppManager.instance.SaveToUndoStack(eUndoRedoOrigin.PAGEOBJECT);
 	}
 
 	protected override void Update()

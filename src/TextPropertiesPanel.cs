@@ -227,6 +227,9 @@ public class TextPropertiesPanel : GUIPanel, IPopupPanel
 		} 
 		
 		GUICameraIcons.instance.CreateIcon(currentTextLabel.transform, transform);
+
+		// The new text is an undo step of its own, so undoing a later change keeps it.
+		PaintAppManager.instance.SaveToUndoStack(eUndoRedoOrigin.PAGEOBJECT);
 	}
 	
 	protected override void Update()

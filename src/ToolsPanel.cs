@@ -378,6 +378,8 @@ public class ToolsPanel : GUIPanel, IPopupPanel
 		{
 			PaintAppManager.instance.CurrentGUIPanel = this;
 			btnExit.SetInputDelegate(OnSaveAndExitEvent);
+			// Shown as OnEnable shows it: the DiskFunctions panel's Start hid the shared button.
+			btnExit.Hide(false);
 			btnTop.Hide(true);
 			isCurrentGUIPanelNeedingSet = false;
 		}//end if

@@ -629,9 +629,8 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 				StoryDisplayNextPage() ;
 			}
 
-			// The arrows are checked against storyPageGuids. For STORYBOARD_PW that list stays
-			// empty unless filled elsewhere, so the next arrow stays hidden in that mode.
-			if (storyPageIndex +1 < storyPageGuids.Count)
+			// The next arrow is checked against the own story's pages or the community page GUIDs.
+			if (storyPageIndex +1 < (isViewingStory ? storyPageList.GetNumItems() : storyPageGuids.Count))
 			{
 				btnNextPage.Hide(false) ;
 			}
@@ -806,11 +805,11 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 					return ;
 				}
 				
-				// The same picture is uploaded again under a fresh GUID, so the GUID lookup on the
-				// next line must run after the randomise step and still find the item through the
-				// CurrentPictureGUID key.
-				pictureList.RandomiseItemGuid(pictureList.GetItemIndexByGUID(PlayerPrefs.GetString("CurrentPictureGUID"))) ;
-	    		pictureList.StartUpload_Picture(pictureList.GetItemIndexByGUID(PlayerPrefs.GetString("CurrentPictureGUID"))) ;
+				// The same picture is uploaded again under a fresh GUID, so its index is looked up
+				// before the randomise step changes the GUID.
+				int index = pictureList.GetItemIndexByGUID(PlayerPrefs.GetString("CurrentPictureGUID")) ;
+				pictureList.RandomiseItemGuid(index) ;
+	    		pictureList.StartUpload_Picture(index) ;
 				isPictureToBeUploaded = true ;
 				Debug.Log("Uploading doodle again with new Guid") ;
 				isCheckingLastUploadTime = false ;

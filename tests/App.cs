@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 // Runs the program in this process as its start does: the scenes registered, a fresh data folder,
@@ -21,6 +22,15 @@ public class App
 	{
 		StringWriter output = new StringWriter();
 		Host.Reset();
+		// A new run is a new process: the scripts' static events start with no handlers.
+		foreach (System.Type type in typeof(Scenes).Assembly.GetTypes())
+		{
+			if ("UnityEngine" == type.Namespace) continue;
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+			{
+				if (typeof(System.Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly) field.SetValue(null, null);
+			}
+		}
 		Host.DataPath = DataPath;
 		Host.Proxy = Proxy;
 		Host.Out = output;

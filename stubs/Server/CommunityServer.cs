@@ -12,7 +12,8 @@ using System.Threading;
 /// Serves the community requests on 127.0.0.1. Requests come as from a client of a proxy (absolute
 /// targets such as "GET http://doodle.example/ws/doodle/ig_login.php?... HTTP/1.1") or plain paths;
 /// the host is ignored and the last path part names the request (userfiles/... are the stored files).
-/// Port 0 picks a free port; Port tells which after Start.
+/// Port 0 picks a free port; Port tells which after Start. A restart (Stop, then Start) keeps the
+/// port and reads the data folder again.
 /// </summary>
 public class CommunityServer
 {
@@ -57,7 +58,7 @@ public class CommunityServer
 			return;
 		}
 		m_Store = new CommunityStore(m_DataDir);
-		m_Listener = new TcpListener(IPAddress.Loopback, m_RequestedPort);
+		m_Listener = new TcpListener(IPAddress.Loopback, Port > 0 ? Port : m_RequestedPort);
 		m_Listener.Start();
 		EndPoint = (IPEndPoint)m_Listener.LocalEndpoint;
 		Port = EndPoint.Port;

@@ -418,8 +418,8 @@ internal class CommunityStore
 				Random random = new Random();
 				found = items.OrderBy(i => random.Next()).ToList();
 				break;
-			case 8:		// SpecificQuality: average rating from arg_month to arg_year
-				found = ByQuality(items.Where(i => Average(i) >= argMonth && Average(i) <= argYear));
+			case 8:		// SpecificQuality: average rating (of rated items) from arg_month to arg_year
+				found = ByQuality(items.Where(i => i.Ratings.Count > 0 && Average(i) >= argMonth && Average(i) <= argYear));
 				break;
 			case 9:		// MostRecent
 				found = ByDate(items);

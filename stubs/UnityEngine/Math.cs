@@ -304,12 +304,13 @@ namespace UnityEngine
 	#region Random
 	public static class Random
 	{
-		internal static System.Random rng = new System.Random(12345);
+		// A fresh seed at each start, as in Unity: item GUIDs must differ from one run to the next.
+		internal static System.Random rng = new System.Random();
 
 		// Float range: min inclusive, max inclusive; int range: max exclusive (as Unity).
 		public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
 		public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
-		internal static void Reset() { rng = new System.Random(12345); }
+		internal static void Reset() { rng = new System.Random(); }
 	}
 	#endregion
 }
