@@ -88,4 +88,20 @@ public class MenuTests
 		Assert.Contains("OpenURL: http://doodle.example/ws/doodle/tutorialipad.php?video=4&platform=pc", app.Output);
 		Assert.Contains("text: " + TextManager.GetText("TUTORIAL_TITLE_BACKGROUNDS"), app.LastShow());
 	}
+
+	[Fact]
+	public void ProfilesAskForTheLicenceThenGoToRegister()
+	{
+		App app = new App();
+		app.Run(Start, "press PopupMsgCancelOk OnCancelEvent", "wait 1", "press MainMenu OnPaintEvent", "wait 1", "press Pictures OnNewPictureEvent",
+			"wait 2", "drag 300 300 600 500", "wait 1", "tap ColoursScript btnTop", "wait 1", "tap ToolsMenuScript btnExit", "wait 1",
+			"press PopupMsgCancelNoYes OnOkEvent", "wait 3",
+			"press Pictures OnGoToGalleryPicturesEvent", "wait 1", "touch 230 458", "press PictureGallery OnUploadPictureEvent", "wait 1",
+			"press PopupMsgCancelOk OnOkEvent", "wait 1", "press Profiles OnSelectProfile01Event", "wait 1", "show",
+			"press PopupMsgEULAOk OnOkEvent", "wait 1", "show");
+		Assert.Contains("panel: MenuPanelManager/Profiles", app.Output);
+		Assert.Contains("panel: PopupPanelManager/PopupMsgEULAOkPanel", app.Output);
+		Assert.Contains("panel: MenuPanelManager/Register", app.LastShow());
+		Assert.Equal(1, PlayerPrefs.GetInt("DoodleTalesEULAAccepted"));
+	}
 }
