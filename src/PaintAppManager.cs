@@ -2047,6 +2047,7 @@ public class PaintAppManager : MonoBehaviour
 				stampTransform.localScale = stampData.scale;
 				PageStamp pageStamp = stampTransform.GetComponent<PageStamp>();
 				ContentPackManager.instance.ActivateContentPack(stampData.contentPack);
+				pageStamp.ContentPack = stampData.contentPack;
 				pageStamp.PrefabName = stampData.prefab;
 				pageStamp.Layer = stampData.position.z;
 				pageStamp.IsFlippedHorizontally = stampData.isFlippedH > 0 ? true : false;
