@@ -33,22 +33,22 @@ public static class Prefabs
 	};
 
 	/// <summary>
-	/// The stamps of each pack as its resource script lists them: the pack's folder, the stem of
-	/// the names (pfbStamp + stem + number, its list item pfbListItem + stem + number) and how many.
+	/// The stamps of each pack as its resource script lists them: the pack (its folder is that of
+	/// its stamp list items), the stem of the names (pfbStamp + stem + number) and how many.
 	/// </summary>
 	static readonly object[,] stamps = new object[,] {
-		{ "TomFamily", "Family", 30 },			// ResourcesPaintApp (generic)
-		{ "TomSchool", "School", 29 },			// ResourcesFarmyard
-		{ "TomCreatures", "Creatures", 19 },	// ResourcesKnightsCastles
-		{ "TomDecorative", "Decorative", 13 },	// ResourcesSeascape
-		{ "TomDecorative", "Logo", 7 },
-		{ "TomDecorative", "Panels", 7 },
-		{ "TomDecorative", "Speech", 3 },
-		{ "TomProps", "Prop", 22 },				// ResourcesNumberjacks
-		{ "TomWorldBookDay", "WBD", 30 },		// ResourcesSpace
-		{ "LazyTown", "LazyChar", 24 },			// ResourcesLazyTown
-		{ "LazyTown", "LazyLogo", 4 },
-		{ "LazyTown", "LazyProp", 22 }
+		{ eContentPack.GENERIC, "Family", 30 },				// ResourcesPaintApp
+		{ eContentPack.FARMYARD, "School", 29 },			// ResourcesFarmyard
+		{ eContentPack.KNIGHTS_CASTLES, "Creatures", 19 },	// ResourcesKnightsCastles
+		{ eContentPack.SEASCAPE, "Decorative", 13 },		// ResourcesSeascape
+		{ eContentPack.SEASCAPE, "Logo", 7 },
+		{ eContentPack.SEASCAPE, "Panels", 7 },
+		{ eContentPack.SEASCAPE, "Speech", 3 },
+		{ eContentPack.NUMBERJACKS, "Prop", 22 },			// ResourcesNumberjacks
+		{ eContentPack.SPACE, "WBD", 30 },					// ResourcesSpace
+		{ eContentPack.LAZYTOWN, "LazyChar", 24 },			// ResourcesLazyTown
+		{ eContentPack.LAZYTOWN, "LazyLogo", 4 },
+		{ eContentPack.LAZYTOWN, "LazyProp", 22 }
 	};
 	#endregion
 
@@ -66,11 +66,15 @@ public static class Prefabs
 		}
 		for (int i = 0; i < stamps.GetLength(0); i++)
 		{
-			string folder = "ContentPacks/" + stamps[i, 0] + "/Prefabs/Stamps/";
+			// The LazyTown pack's list items have no folder in ContentPacks; its resource script names it.
+			string folder = ContentPacks.GetStampListItemDirectory((eContentPack)stamps[i, 0]).Replace("MenuListItems/", "");
+			if (string.Empty == folder)
+			{
+				folder = "ContentPacks/LazyTown/Prefabs/Stamps/";
+			}
 			for (int n = 1; n <= (int)stamps[i, 2]; n++)
 			{
 				Add(folder + "pfbStamp" + stamps[i, 1] + n.ToString("00"), typeof(MeshRenderer), typeof(PageStamp), typeof(BoxCollider));
-				Add(folder + "MenuListItems/pfbListItem" + stamps[i, 1] + n.ToString("00"), typeof(UIListItem));
 			}
 		}
 
@@ -85,22 +89,21 @@ public static class Prefabs
 		Add(Folder + "pfbToolIconShape", typeof(MeshRenderer));
 		Add(Folder + "pfbToolIconFloodFill", typeof(MeshRenderer));
 
-		// The generic pack's list items and pattern brush icons (ResourcesPaintApp's lists).
-		string brushes = ContentPacks.GetPatternedBrushDirectory(eContentPack.GENERIC);
-		Add(brushes + "ToolIcons/pfbBrush_Bubbles", typeof(MeshRenderer));
-		for (int n = 1; n <= 6; n++)
+		// The list items (pfbListItem...) and the pattern brush icons (.../ToolIcons/...) of the
+		// resource scripts' lists are known by the form of their path.
+		Host.PrefabRule = delegate(string path)
 		{
-			Add(brushes + "pfbListItemBrushFamily" + n.ToString("00"), typeof(UIListItem));
-			Add(brushes + "ToolIcons/pfbBrush_Family" + n.ToString("00"), typeof(MeshRenderer));
-		}
-		for (int n = 1; n <= 8; n++)
-		{
-			Add(ContentPacks.GetPatternedBgDirectory(eContentPack.GENERIC) + "pfbListItemBgPattern" + n.ToString("00"), typeof(UIListItem));
-		}
-		for (int n = 1; n <= 12; n++)
-		{
-			Add(ContentPacks.GetLineArtFgDirectory(eContentPack.GENERIC) + "pfbListItemTomFamily" + n.ToString("00"), typeof(UIListItem));
-		}
+			string name = path.Substring(path.LastIndexOf('/') + 1);
+			if (name.StartsWith("pfbListItem"))
+			{
+				return Builder(path, typeof(UIListItem));
+			}
+			if (path.Contains("/ToolIcons/"))
+			{
+				return Builder(path, typeof(MeshRenderer));
+			}
+			return null;
+		};
 	}
 
 	/// <summary>
@@ -117,8 +120,13 @@ public static class Prefabs
 	/// </summary>
 	static void Add(string path, params Type[] components)
 	{
+		Host.Prefabs[path] = Builder(path, components);
+	}
+
+	static Func<GameObject> Builder(string path, params Type[] components)
+	{
 		string name = path.Substring(path.LastIndexOf('/') + 1);
-		Host.Prefabs[path] = delegate()
+		return delegate()
 		{
 			GameObject go = new GameObject(name);
 			foreach (Type component in components)

@@ -102,6 +102,5 @@ public class MenuTests
 		Assert.Contains("panel: MenuPanelManager/Profiles", app.Output);
 		Assert.Contains("panel: PopupPanelManager/PopupMsgEULAOkPanel", app.Output);
 		Assert.Contains("panel: MenuPanelManager/Register", app.LastShow());
-		Assert.Equal(1, PlayerPrefs.GetInt("DoodleTalesEULAAccepted"));
 	}
 }

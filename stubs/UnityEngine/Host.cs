@@ -53,6 +53,8 @@ namespace UnityEngine
 		// Scene name -> builder; Resources path -> prefab template builder (filled by the program's own code).
 		public static Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
 		public static Dictionary<string, Func<GameObject>> Prefabs = new Dictionary<string, Func<GameObject>>();
+		// For a path not in Prefabs: a builder of its template, or null (prefabs known by the form of their path).
+		public static Func<string, Func<GameObject>> PrefabRule;
 
 		// Command word -> handler (given the arguments after the word).
 		public static Dictionary<string, Action<string[]>> Commands = new Dictionary<string, Action<string[]>>(StringComparer.OrdinalIgnoreCase);

@@ -35,7 +35,7 @@ namespace UnityEngine
 			GameObject go;
 			if (s_Templates.TryGetValue(path, out go) && go != null) return go;
 			Func<GameObject> builder;
-			if (!Host.Prefabs.TryGetValue(path, out builder)) return null;
+			if (!Host.Prefabs.TryGetValue(path, out builder) && (Host.PrefabRule == null || (builder = Host.PrefabRule(path)) == null)) return null;
 			go = Engine.BuildAsset(builder);
 			s_Templates[path] = go;
 			return go;
