@@ -105,6 +105,33 @@ public static class SceneBuilder
 		}
 		return popup;
 	}
+
+	/// <summary>
+	/// The message popups both menus use: OK, help, Cancel/OK, a field with OK and the comment.
+	/// </summary>
+	public static void MessagePopups(UIPanelManager popups)
+	{
+		Without(Popup<PopupMessagePanel>(popups, "PopupMsgOk", "popupMsgOkPanel"), "btnCancel", "btnNo", "lblTitleHelp");
+		Without(Popup<PopupMessagePanel>(popups, "PopupHelpOk", "popupHelpOkPanel"), "btnCancel", "btnNo");
+		Without(Popup<PopupMessagePanel>(popups, "PopupMsgCancelOk", "popupMsgCancelOkPanel"), "btnNo", "lblTitleHelp");
+		Without(Popup<PopupMessageFieldPanel>(popups, "PopupMsgFieldOk", "popupMsgFieldOkPanel"), "btnCancel", "btnNo", "lblTitleHelp");
+		Without(Popup<PopupCommentPanel>(popups, "PopupComment", "popupCommentPanel"), "btnNo", "lblTitleHelp");
+	}
+
+	/// <summary>
+	/// What a tap on the list's items calls (the inspector's methodToInvoke).
+	/// </summary>
+	public static void Calls(UIScrollList list, MonoBehaviour script, string method)
+	{
+		list.scriptWithMethodToInvoke = script;
+		list.methodToInvoke = method;
+	}
+
+	public static void Calls(AutoSpriteControlBase control, MonoBehaviour script, string method)
+	{
+		control.scriptWithMethodToInvoke = script;
+		control.methodToInvoke = method;
+	}
 	#endregion
 
 	#region the generic step

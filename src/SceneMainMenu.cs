@@ -62,34 +62,23 @@ public static class SceneMainMenu
 		// The popups
 		UIPanelManager popups = SceneBuilder.Make("PopupPanelManager", guiCamera.transform).AddComponent<UIPanelManager>();
 		SceneBuilder.Shared["popupPanelManager"] = popups;
-		PopupMessagePanel ok = SceneBuilder.Popup<PopupMessagePanel>(popups, "PopupMsgOk", "popupMsgOkPanel");
-		SceneBuilder.Without(ok, "btnCancel", "btnNo", "lblTitleHelp");
-		PopupMessagePanel help = SceneBuilder.Popup<PopupMessagePanel>(popups, "PopupHelpOk", "popupHelpOkPanel");
-		SceneBuilder.Without(help, "btnCancel", "btnNo");
-		PopupMessagePanel cancelOk = SceneBuilder.Popup<PopupMessagePanel>(popups, "PopupMsgCancelOk", "popupMsgCancelOkPanel");
-		SceneBuilder.Without(cancelOk, "btnNo", "lblTitleHelp");
+		SceneBuilder.MessagePopups(popups);
 		PopupMessagePanel reportOk = SceneBuilder.Popup<PopupMessagePanel>(popups, "PopupMsgReportOk", "popupMsgReportOkPanel");
 		SceneBuilder.Without(reportOk, "btnNo", "lblTitleHelp");
 		PopupMessageFieldPanel fieldCancelOk = SceneBuilder.Popup<PopupMessageFieldPanel>(popups, "PopupMsgFieldCancelOk", "popupMsgFieldCancelOkPanel");
 		SceneBuilder.Without(fieldCancelOk, "lblTitleHelp");
-		PopupMessageFieldPanel fieldOk = SceneBuilder.Popup<PopupMessageFieldPanel>(popups, "PopupMsgFieldOk", "popupMsgFieldOkPanel");
-		SceneBuilder.Without(fieldOk, "btnCancel", "btnNo", "lblTitleHelp");
 		PopupMessageEULAPanel eula = SceneBuilder.Popup<PopupMessageEULAPanel>(popups, "PopupMsgEULAOk", "popupMsgEULAOkPanel");
 		SceneBuilder.Without(eula, "btnNo", "lblTitleHelp");
-		PopupCommentPanel comment = SceneBuilder.Popup<PopupCommentPanel>(popups, "PopupComment", "popupCommentPanel");
-		SceneBuilder.Without(comment, "btnNo", "lblTitleHelp");
 		SceneBuilder.Popup<PopupChainedStoryPanel>(popups, "PopupChainedStory", "popupChainedStoryPanel");
-		SceneBuilder.Popup<PopupSearchPrevMonthPanel>(popups, "PopupSearchPrevMonth", "popupSearchPrevMonthPanel");
+		PopupSearchPrevMonthPanel prevMonth = SceneBuilder.Popup<PopupSearchPrevMonthPanel>(popups, "PopupSearchPrevMonth", "popupSearchPrevMonthPanel");
 		PopupRatingsSearchPanel ratings = SceneBuilder.Popup<PopupRatingsSearchPanel>(popups, "PopupRatingsSearch", "popupRatingsSearchPanel");
 		SceneBuilder.Shared["popupRatingsPanel"] = ratings;
 		SceneBuilder.Popup<PopupMessageBuyPanel>(popups, "PopupMsgBuy", "popupMsgBuyPanel");
 
 		SceneBuilder.Wire();
 
-		// What a tap on a month of the past-month popup calls (the inspector's methodToInvoke)
-		PopupSearchPrevMonthPanel prevMonth = (PopupSearchPrevMonthPanel)SceneBuilder.Shared["popupSearchPrevMonthPanel"];
-		prevMonth.listDates.scriptWithMethodToInvoke = prevMonth;
-		prevMonth.listDates.methodToInvoke = "OnMonthSelectEvent";
+		// What a tap on a month of the past-month popup calls
+		SceneBuilder.Calls(prevMonth.listDates, prevMonth, "OnMonthSelectEvent");
 	}
 	#endregion
 }

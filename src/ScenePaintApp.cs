@@ -149,19 +149,10 @@ public static class ScenePaintApp
 		Panel<RangePanel>(menu, "Range");
 
 		// The popups
-		PopupMessagePanel ok = SceneBuilder.Popup<PopupMessagePanel>(popups, "PopupMsgOk", "popupMsgOkPanel");
-		SceneBuilder.Without(ok, "btnCancel", "btnNo", "lblTitleHelp");
-		PopupMessagePanel help = SceneBuilder.Popup<PopupMessagePanel>(popups, "PopupHelpOk", "popupHelpOkPanel");
-		SceneBuilder.Without(help, "btnCancel", "btnNo");
-		PopupMessagePanel cancelOk = SceneBuilder.Popup<PopupMessagePanel>(popups, "PopupMsgCancelOk", "popupMsgCancelOkPanel");
-		SceneBuilder.Without(cancelOk, "btnNo", "lblTitleHelp");
+		SceneBuilder.MessagePopups(popups);
 		SceneBuilder.Without(SceneBuilder.Popup<PopupMessagePanel>(popups, "PopupMsgCancelNoYes", "popupMsgCancelNoYesPanel"), "lblTitleHelp");
 		PopupMessagePanel recording = SceneBuilder.Popup<PopupMessagePanel>(popups, "PopupMsgRecording", "popupMsgRecordingPanel");
 		SceneBuilder.Without(recording, "btnCancel", "btnNo", "lblTitleHelp");
-		PopupMessageFieldPanel fieldOk = SceneBuilder.Popup<PopupMessageFieldPanel>(popups, "PopupMsgFieldOk", "popupMsgFieldOkPanel");
-		SceneBuilder.Without(fieldOk, "btnCancel", "btnNo", "lblTitleHelp");
-		PopupCommentPanel comment = SceneBuilder.Popup<PopupCommentPanel>(popups, "PopupComment", "popupCommentPanel");
-		SceneBuilder.Without(comment, "btnNo", "lblTitleHelp");
 		SceneBuilder.Popup<PopupFacebookPanel>(popups, "PopupFacebook", "popupMsgFacebookPanel");
 		PopupShowMenuPanel showMenu = Panel<PopupShowMenuPanel>(popups, "PopupShowMenu");
 		SceneBuilder.Shared["scriptShowMenuPanel"] = showMenu;
@@ -177,39 +168,39 @@ public static class ScenePaintApp
 		SceneBuilder.Wire();
 
 		// What a tap on a list item or a popup button calls (the inspector's methodToInvoke)
-		Calls(toolbar.listColourSwatches, toolbar, "SetToolColourFromSwatch");
-		Calls(tools.listSubMenus, tools, "GoToSubMenu");
-		Calls(pensBrushes.listSubMenus, pensBrushes, "GotoPenBrush");
-		Calls(pensBrushesProperties.listSubMenus, pensBrushesProperties, "GoToPropertyPanel");
-		Calls(pensBrushesPatterns.listPatterns, pensBrushesPatterns, "UpdatePattern");
+		SceneBuilder.Calls(toolbar.listColourSwatches, toolbar, "SetToolColourFromSwatch");
+		SceneBuilder.Calls(tools.listSubMenus, tools, "GoToSubMenu");
+		SceneBuilder.Calls(pensBrushes.listSubMenus, pensBrushes, "GotoPenBrush");
+		SceneBuilder.Calls(pensBrushesProperties.listSubMenus, pensBrushesProperties, "GoToPropertyPanel");
+		SceneBuilder.Calls(pensBrushesPatterns.listPatterns, pensBrushesPatterns, "UpdatePattern");
 		foreach (ColoursPanel panel in colours)
 		{
-			Calls(panel.listColours, panel, "UpdateToolColour");
+			SceneBuilder.Calls(panel.listColours, panel, "UpdateToolColour");
 		}
-		Calls(erasers.listErasers, erasers, "Erase");
-		Calls(shapes.listSubMenus, shapes, "CreateShape");
-		Calls(shapesProperties.listShapeTools, shapesProperties, "OnApplyToolEvent");
-		Calls(stampsGeneric.listStamps, stampsGeneric, "CreateStamp");
-		Calls(stampsFarmyard.listStamps, stampsFarmyard, "CreateStamp");
-		Calls(stampsKnights.listStamps, stampsKnights, "CreateStamp");
-		Calls(stampsSeascape.listStamps, stampsSeascape, "CreateStamp");
-		Calls(stampsNumberjacks.listStamps, stampsNumberjacks, "CreateStamp");
-		Calls(stampsSpace.listStamps, stampsSpace, "CreateStamp");
-		Calls(stampsProperties.listStampTools, stampsProperties, "OnApplyToolEvent");
-		Calls(textProperties.listSubMenus, textProperties, "GoToPropertyPanel");
-		Calls(textFont.listFonts, textFont, "UpdateTextLabel");
-		Calls(backgrounds.listSubMenus, backgrounds, "GoToBackground");
-		Calls(backgroundPatterns.listBackgrounds, backgroundPatterns, "CreateBackground");
-		Calls(backgroundLineArt.listLineArtBackgrounds, backgroundLineArt, "CreateBackground");
-		Calls(contentPackSelect.listSubMenus, contentPackSelect, "SelectContentPack");
-		Calls(diskFunctions.listSubMenus, diskFunctions, "DiskFunctions");
-		Calls(playRecord.listAudioControls, playRecord, "PlayRecord");
-		Calls(showMenu.btnClose, showMenu, "OnCloseAndShowMenuEvent");
-		Calls(showMenu.btnResetCamera, showMenu, "OnResetCameraEvent");
+		SceneBuilder.Calls(erasers.listErasers, erasers, "Erase");
+		SceneBuilder.Calls(shapes.listSubMenus, shapes, "CreateShape");
+		SceneBuilder.Calls(shapesProperties.listShapeTools, shapesProperties, "OnApplyToolEvent");
+		SceneBuilder.Calls(stampsGeneric.listStamps, stampsGeneric, "CreateStamp");
+		SceneBuilder.Calls(stampsFarmyard.listStamps, stampsFarmyard, "CreateStamp");
+		SceneBuilder.Calls(stampsKnights.listStamps, stampsKnights, "CreateStamp");
+		SceneBuilder.Calls(stampsSeascape.listStamps, stampsSeascape, "CreateStamp");
+		SceneBuilder.Calls(stampsNumberjacks.listStamps, stampsNumberjacks, "CreateStamp");
+		SceneBuilder.Calls(stampsSpace.listStamps, stampsSpace, "CreateStamp");
+		SceneBuilder.Calls(stampsProperties.listStampTools, stampsProperties, "OnApplyToolEvent");
+		SceneBuilder.Calls(textProperties.listSubMenus, textProperties, "GoToPropertyPanel");
+		SceneBuilder.Calls(textFont.listFonts, textFont, "UpdateTextLabel");
+		SceneBuilder.Calls(backgrounds.listSubMenus, backgrounds, "GoToBackground");
+		SceneBuilder.Calls(backgroundPatterns.listBackgrounds, backgroundPatterns, "CreateBackground");
+		SceneBuilder.Calls(backgroundLineArt.listLineArtBackgrounds, backgroundLineArt, "CreateBackground");
+		SceneBuilder.Calls(contentPackSelect.listSubMenus, contentPackSelect, "SelectContentPack");
+		SceneBuilder.Calls(diskFunctions.listSubMenus, diskFunctions, "DiskFunctions");
+		SceneBuilder.Calls(playRecord.listAudioControls, playRecord, "PlayRecord");
+		SceneBuilder.Calls(showMenu.btnClose, showMenu, "OnCloseAndShowMenuEvent");
+		SceneBuilder.Calls(showMenu.btnResetCamera, showMenu, "OnResetCameraEvent");
 
 		// The size slider calls its panel on each change of value; it starts in the middle, where
 		// GUIBackgroundPanel's last range value starts.
-		Calls(toolbar.guiSlider, toolbar, "UpdateRangeValue");
+		SceneBuilder.Calls(toolbar.guiSlider, toolbar, "UpdateRangeValue");
 		toolbar.guiSlider.Value = 0.5f;
 	}
 	#endregion
@@ -259,18 +250,6 @@ public static class ScenePaintApp
 		ColoursPanel panel = Panel<ColoursPanel>(menu, name);
 		panel.toolType = toolType;
 		return panel;
-	}
-
-	static void Calls(UIScrollList list, MonoBehaviour script, string method)
-	{
-		list.scriptWithMethodToInvoke = script;
-		list.methodToInvoke = method;
-	}
-
-	static void Calls(AutoSpriteControlBase control, MonoBehaviour script, string method)
-	{
-		control.scriptWithMethodToInvoke = script;
-		control.methodToInvoke = method;
 	}
 	#endregion
 }
