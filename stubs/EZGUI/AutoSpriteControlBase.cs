@@ -75,7 +75,7 @@ public class AutoSpriteControlBase : MonoBehaviour, IUIListObject
 	/// </summary>
 	public bool IsTappable()
 	{
-		return enabled && controlIsEnabled && !m_IsHidden && IsActiveInHierarchy(gameObject);
+		return enabled && controlIsEnabled && !m_IsHidden && gameObject.activeInHierarchy;
 	}
 
 	/// <summary>
@@ -134,19 +134,6 @@ public class AutoSpriteControlBase : MonoBehaviour, IUIListObject
 			}
 		}
 		Debug.Log("EZ GUI: " + script.GetType().Name + " has no method " + method);
-	}
-
-	/// <summary>True when the object and every object above it are active.</summary>
-	public static bool IsActiveInHierarchy(GameObject go)
-	{
-		for (Transform t = go.transform; null != t; t = t.parent)
-		{
-			if (!t.gameObject.activeSelf)
-			{
-				return false;
-			}
-		}
-		return true;
 	}
 	#endregion
 }

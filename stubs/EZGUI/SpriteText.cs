@@ -1,5 +1,4 @@
 // Stand-in for the EZ GUI plug-in's SpriteText (a text label: text, colour, font, size, word wrap).
-using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
@@ -20,8 +19,6 @@ public class SpriteText : MonoBehaviour
 	/// <summary>The width at which lines wrap, in world units; 0 = no wrapping.</summary>
 	public float maxWidth;
 
-	/// <summary>The labels in the scene (awake, not destroyed), for `show`.</summary>
-	internal static List<SpriteText> s_All = new List<SpriteText>();
 
 	protected string m_Text = "";
 	protected Material m_FontMaterial;
@@ -29,18 +26,6 @@ public class SpriteText : MonoBehaviour
 
 	/// <summary>How wide a character is, as a part of the character size.</summary>
 	const float CharacterWidth = 0.5f;
-	#endregion
-
-	#region Unity messages
-	void Awake()
-	{
-		s_All.Add(this);
-	}
-
-	void OnDestroy()
-	{
-		s_All.Remove(this);
-	}
 	#endregion
 
 	#region Text

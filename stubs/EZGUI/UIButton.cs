@@ -1,5 +1,4 @@
 // Stand-in for the EZ GUI plug-in's UIButton (a tappable button with a label).
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -8,20 +7,6 @@ using UnityEngine;
 public class UIButton : AutoSpriteControlBase
 {
 	#region Fields
-	/// <summary>The buttons in the scene (awake, not destroyed), for `show`.</summary>
-	internal static List<UIButton> s_All = new List<UIButton>();
-	#endregion
-
-	#region Unity messages
-	void Awake()
-	{
-		s_All.Add(this);
-	}
-
-	void OnDestroy()
-	{
-		s_All.Remove(this);
-	}
 	#endregion
 
 	#region Copy

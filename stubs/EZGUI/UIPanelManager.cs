@@ -15,8 +15,6 @@ public class UIPanelManager : MonoBehaviour
 	/// <summary>The name of the panel shown first; empty = none.</summary>
 	public string initialPanel = "";
 
-	/// <summary>The managers in the scene (awake, not destroyed), for `show`.</summary>
-	internal static List<UIPanelManager> s_All = new List<UIPanelManager>();
 
 	protected UIPanelBase m_CurrentPanel;
 	protected bool m_IsSetUp;
@@ -31,16 +29,6 @@ public class UIPanelManager : MonoBehaviour
 	#endregion
 
 	#region Unity messages
-	void Awake()
-	{
-		s_All.Add(this);
-	}
-
-	void OnDestroy()
-	{
-		s_All.Remove(this);
-	}
-
 	void Update()
 	{
 		if (!m_IsSetUp)

@@ -157,7 +157,7 @@ public class UIScrollList : MonoBehaviour
 	/// </summary>
 	public string TapItem(int index)
 	{
-		if (!controlIsEnabled || !enabled || !AutoSpriteControlBase.IsActiveInHierarchy(gameObject))
+		if (!controlIsEnabled || !enabled || !gameObject.activeInHierarchy)
 		{
 			return "the list is not enabled";
 		}
