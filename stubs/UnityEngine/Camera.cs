@@ -51,16 +51,6 @@ namespace UnityEngine
 			return transform.position + transform.rotation * local;
 		}
 
-		// World point -> screen pixels, z = distance in front of the camera.
-		public Vector3 WorldToScreenPoint(Vector3 world)
-		{
-			Vector3 local = Quaternion.Inverse(transform.rotation) * (world - transform.position);
-			Vector2 half = HalfExtents(local.z);
-			float nx = half.x != 0f ? local.x / half.x : 0f;
-			float ny = half.y != 0f ? local.y / half.y : 0f;
-			return new Vector3((nx + 1f) * 0.5f * Screen.width, (ny + 1f) * 0.5f * Screen.height, local.z);
-		}
-
 		// A ray from the near plane through the screen point.
 		public Ray ScreenPointToRay(Vector3 p)
 		{

@@ -31,7 +31,6 @@ namespace UnityEngine
 			public MonoBehaviour Target;
 			public string Method;
 			public float Time;
-			public float Rate;
 			public bool Removed;
 		}
 		#endregion
@@ -132,7 +131,7 @@ namespace UnityEngine
 			{
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb == null) continue;
-				StopCoroutines(mb, null, null);
+				StopCoroutines(mb);
 				if (mb.m_Live)
 				{
 					mb.m_Live = false;
@@ -220,7 +219,7 @@ namespace UnityEngine
 			if (m == null) return false;
 			object result = Call(mb, m);
 			IEnumerator routine = result as IEnumerator;
-			if (routine != null && !mb.m_Destroyed && mb.m_GameObject.activeInHierarchy) StartCoroutine(mb, routine, name);
+			if (routine != null && !mb.m_Destroyed && mb.m_GameObject.activeInHierarchy) StartCoroutine(mb, routine);
 			return true;
 		}
 
@@ -262,7 +261,7 @@ namespace UnityEngine
 		#endregion
 
 		#region Invoke
-		internal static void AddInvoke(MonoBehaviour mb, string name, float delay, float rate)
+		internal static void AddInvoke(MonoBehaviour mb, string name, float delay)
 		{
 			if (PickMethod(mb.GetType(), name) == null)
 			{
@@ -273,7 +272,6 @@ namespace UnityEngine
 			e.Target = mb;
 			e.Method = name;
 			e.Time = Time.time + delay;
-			e.Rate = rate;
 			s_Invokes.Add(e);
 		}
 
@@ -298,8 +296,7 @@ namespace UnityEngine
 				if (e.Removed) continue;
 				if (e.Target.m_Destroyed) { e.Removed = true; continue; }
 				if (Time.time + 1e-4f < e.Time) continue;
-				if (e.Rate >= 0f) e.Time += Math.Max(e.Rate, 1e-4f);
-				else e.Removed = true;
+				e.Removed = true;
 				CallMessage(e.Target, e.Method);
 			}
 			s_Invokes.RemoveAll(x => x.Removed);
@@ -307,7 +304,7 @@ namespace UnityEngine
 		#endregion
 
 		#region Coroutines
-		internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine, string name)
+		internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
 		{
 			if (routine == null) return null;
 			if (mb.m_Destroyed || mb.m_GameObject.m_IsAsset || !mb.m_GameObject.activeInHierarchy)
@@ -317,8 +314,6 @@ namespace UnityEngine
 			}
 			Coroutine c = new Coroutine();
 			c.m_Owner = mb;
-			c.m_MethodName = name;
-			c.m_Routine = routine;
 			c.m_Stack.Push(routine);
 			s_Coroutines.Add(c);
 			Advance(c);
@@ -378,15 +373,10 @@ namespace UnityEngine
 			s_Coroutines.RemoveAll(x => x.m_Done);
 		}
 
-		internal static void StopCoroutines(MonoBehaviour mb, string name, IEnumerator routine)
+		internal static void StopCoroutines(MonoBehaviour mb)
 		{
 			foreach (Coroutine c in s_Coroutines)
-			{
-				if (!ReferenceEquals(c.m_Owner, mb)) continue;
-				if (name != null && c.m_MethodName != name) continue;
-				if (routine != null && !ReferenceEquals(c.m_Routine, routine)) continue;
-				c.m_Done = true;
-			}
+				if (ReferenceEquals(c.m_Owner, mb)) c.m_Done = true;
 		}
 		#endregion
 
@@ -569,7 +559,7 @@ namespace UnityEngine
 			s_Behaviours.Remove(mb);
 			foreach (InvokeEntry e in s_Invokes)
 				if (ReferenceEquals(e.Target, mb)) e.Removed = true;
-			StopCoroutines(mb, null, null);
+			StopCoroutines(mb);
 		}
 
 		internal static void DontDestroyOnLoad(Object target)

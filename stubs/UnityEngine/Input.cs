@@ -56,7 +56,6 @@ namespace UnityEngine
 		private static bool s_Up;
 		private static HashSet<KeyCode> s_Keys = new HashSet<KeyCode>();
 		private static HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>();
-		private static HashSet<KeyCode> s_KeysUp = new HashSet<KeyCode>();
 
 		internal static bool Busy { get { return s_Queue.Count > 0 || s_Held || s_Keys.Count > 0; } }
 		#endregion
@@ -104,7 +103,7 @@ namespace UnityEngine
 			if (s.Press) { s_Down = true; s_Held = true; }
 			if (s.Release) { s_Up = true; s_Held = false; }
 			if (s.KeyDown != KeyCode.None) { s_KeysDown.Add(s.KeyDown); s_Keys.Add(s.KeyDown); }
-			if (s.KeyUp != KeyCode.None) { s_KeysUp.Add(s.KeyUp); s_Keys.Remove(s.KeyUp); }
+			if (s.KeyUp != KeyCode.None) s_Keys.Remove(s.KeyUp);
 		}
 
 		internal static void EndFrame()
@@ -113,7 +112,6 @@ namespace UnityEngine
 			s_Up = false;
 			s_MouseDelta = Vector2.zero;
 			s_KeysDown.Clear();
-			s_KeysUp.Clear();
 		}
 
 		internal static void Reset()
@@ -124,7 +122,6 @@ namespace UnityEngine
 			s_Held = s_Down = s_Up = false;
 			s_Keys.Clear();
 			s_KeysDown.Clear();
-			s_KeysUp.Clear();
 		}
 		#endregion
 
@@ -158,7 +155,6 @@ namespace UnityEngine
 		#region Keys
 		public static bool GetKey(KeyCode key) { return s_Keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_KeysDown.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return s_KeysUp.Contains(key); }
 		#endregion
 	}
 }

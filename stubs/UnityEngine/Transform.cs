@@ -43,8 +43,6 @@ namespace UnityEngine
 		private static float Div(float a, float b) { return Math.Abs(b) < 1e-12f ? a : a / b; }
 
 
-		public int childCount { get { return m_Children.Count; } }
-		public Transform GetChild(int index) { return m_Children[index]; }
 
 		// A child by name, or a path of names ("a/b/c"); inactive children are found too.
 		public Transform Find(string name)
