@@ -39,11 +39,6 @@ public static class ScenePaintApp
 		SceneBuilder.AddTo<PaintBrushSurface>(paintCamera.gameObject);
 		SceneBuilder.Shared["m_PaintBrushCamera"] = paintCamera;
 		SceneBuilder.Shared["paintSurfaceCamera"] = paintCamera;
-		foreach (string nib in new string[] { "Pen", "Pencil", "Crayon", "FeltTip", "PaintBrush", "Pattern" })
-		{
-			// The brush nibs are read as 128x128 textures (the art is not here: blank ones).
-			SceneBuilder.Shared["m_BrushTex_" + nib] = new Texture2D(128, 128);
-		}
 		Camera pageCamera = MakeCamera("Main Camera", PageOrthoSize, new Vector3(0f, 0f, -10f));
 		pageCamera.gameObject.tag = "MainCamera";
 		pageCamera.gameObject.AddComponent<BoxCollider>().center = new Vector3(0f, 0f, -1f);
