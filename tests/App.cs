@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -44,5 +45,23 @@ public class App
 	public string LastShow()
 	{
 		return Output.Substring(Output.LastIndexOf("> show"));
+	}
+
+	/// <summary>The commands in order: each part a command or a list of them.</summary>
+	public static string[] Seq(params object[] parts)
+	{
+		List<string> commands = new List<string>();
+		foreach (object part in parts)
+		{
+			if (part is string)
+			{
+				commands.Add((string)part);
+			}
+			else
+			{
+				commands.AddRange((IEnumerable<string>)part);
+			}
+		}
+		return commands.ToArray();
 	}
 }

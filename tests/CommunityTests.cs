@@ -43,11 +43,6 @@ public class CommunityTests
 		return app;
 	}
 
-	static string[] Input(params string[][] parts)
-	{
-		return parts.SelectMany(part => part).ToArray();
-	}
-
 	/// <summary>What each `show` printed.</summary>
 	static string[] Shows(App app)
 	{
@@ -130,7 +125,7 @@ public class CommunityTests
 			Picture(server, i <= 10 ? AnnCred : KidCred, i, "Sun" + i);
 		}
 		App app = AppOf(server);
-		app.Run(Input(CommunityPictures, new string[] { "show", "press CommunityGallery OnNext20ThumbsEvent", "wait 2", "show", "press CommunityGallery OnPrev20ThumbsEvent", "wait 2", "show",
+		app.Run(App.Seq(CommunityPictures, new string[] { "show", "press CommunityGallery OnNext20ThumbsEvent", "wait 2", "show", "press CommunityGallery OnPrev20ThumbsEvent", "wait 2", "show",
 			"press CommunityGallery OnViewMyPicturesOrStoriesEvent", "wait 2", "show", "press CommunityGallery OnAdminDeleteEvent", "wait 2" }));
 		string[] shows = Shows(app);
 		Assert.Contains("text: Artist: kid", shows[0]);
@@ -152,7 +147,7 @@ public class CommunityTests
 		Story(server, KidCred, 0x32, "Sea", 0, 0x23);
 		Chain(server);
 		App app = AppOf(server);
-		app.Run(Input(CommunityStories, new string[] { "show", "press CommunityGallery OnToggleStoryType", "wait 2", "show", "press CommunityGallery OnToggleStoryType", "wait 2",
+		app.Run(App.Seq(CommunityStories, new string[] { "show", "press CommunityGallery OnToggleStoryType", "wait 2", "show", "press CommunityGallery OnToggleStoryType", "wait 2",
 			"press CommunityGallery OnViewMyPicturesOrStoriesEvent", "wait 2", "show", "press CommunityGallery OnAdminDeleteEvent", "wait 2", "show" }));
 		string[] shows = Shows(app);
 		Assert.Contains("text: Author: kid", shows[0]);
@@ -176,7 +171,7 @@ public class CommunityTests
 		server.Ask("picture_ratepicture.php?" + AnnCred + "&picture_guid=" + G(2) + "&quality=2&difficulty=2");
 		App app = AppOf(server);
 		string month;
-		app.Run(Input(CommunityPictures, Search, new string[] { "press CommunitySearch OnAllTimeTop20Event", "wait 2", "show" }, Search,
+		app.Run(App.Seq(CommunityPictures, Search, new string[] { "press CommunitySearch OnAllTimeTop20Event", "wait 2", "show" }, Search,
 			new string[] { "press CommunitySearch OnThisMonthsTop20Event", "wait 2", "show" }, Search, LastMonth(out month), Search,
 			new string[] { "press CommunitySearch OnRatedSearchEvent", "wait 1", "press PopupRatingsSearch OnCancelEvent", "wait 1", "press CommunitySearch OnRatedSearchEvent", "wait 1",
 				"press PopupRatingsSearch UpdateStar04", "press PopupRatingsSearch OnOkEvent", "wait 2", "show" }, Search,
@@ -209,7 +204,7 @@ public class CommunityTests
 		Chain(server);
 		App app = AppOf(server);
 		string month;
-		app.Run(Input(CommunityStories, Search, LastMonth(out month), Search, new string[] { "press CommunitySearch OnWinnersSearchEvent", "wait 2", "show",
+		app.Run(App.Seq(CommunityStories, Search, LastMonth(out month), Search, new string[] { "press CommunitySearch OnWinnersSearchEvent", "wait 2", "show",
 			"press CommunityGallery OnToggleStoryType", "wait 2" }, Search,
 			new string[] { "type CommunitySearch txtFirstAuthorSearch kid", "press CommunitySearch OnFirstAuthorSearchEvent", "wait 2", "show" }, Search,
 			new string[] { "type CommunitySearch txtLastAuthorSearch kid", "press CommunitySearch OnLastAuthorSearchEvent", "wait 2", "show" }, Search,
@@ -236,7 +231,7 @@ public class CommunityTests
 		using ServerFixture server = Accounts();
 		Picture(server, AnnCred, 1, "Tree");
 		App app = AppOf(server);
-		app.Run(Input(CommunityPictures, View, new string[] { "show", "press ViewingGallery OnReportEvent", "wait 1", "press PopupMsgReportOk OnOkEvent", "wait 1",
+		app.Run(App.Seq(CommunityPictures, View, new string[] { "show", "press ViewingGallery OnReportEvent", "wait 1", "press PopupMsgReportOk OnOkEvent", "wait 1",
 			"press PopupMsgReportOk OnOkEvent", "wait 1", "press ViewingGallery OnRateEvent", "wait 1", "press PopupRatingsSearch UpdateStar05", "press PopupRatingsSearch OnOkEvent", "wait 1",
 			"press GuiConstants OnBackEvent", "wait 2" }, View, new string[] { "touch 512 384", "wait 1", "tap ViewingGallery btnRate", "press GuiConstants OnBackEvent", "wait 1" }));
 		Assert.Contains("panel: MenuPanelManager/ViewingGallery", Shows(app)[0]);
@@ -256,7 +251,7 @@ public class CommunityTests
 		Story(server, AnnCred, 0x31, "Moon", 0, 0x21, 0x22);
 		Chain(server);
 		App app = AppOf(server);
-		app.Run(Input(CommunityStories, View, new string[] { "press ViewingGallery OnPlayEvent", "wait 8", "press ViewingGallery OnRateEvent", "wait 1",
+		app.Run(App.Seq(CommunityStories, View, new string[] { "press ViewingGallery OnPlayEvent", "wait 8", "press ViewingGallery OnRateEvent", "wait 1",
 			"press PopupRatingsSearch UpdateStar04", "press PopupRatingsSearch OnOkEvent", "wait 1", "press GuiConstants OnBackEvent", "wait 2", "press CommunityGallery OnToggleStoryType", "wait 2" },
 			View, new string[] { "show", "press PopupChainedStory OnOkEvent", "wait 5", "press GuiConstants OnBackEvent", "wait 1" }));
 		Assert.Contains("Next page guid: " + G(0x21) + " at index: 0", app.Output);
@@ -272,7 +267,7 @@ public class CommunityTests
 	{
 		using ServerFixture server = Accounts();
 		App app = AppOf(server);
-		app.Run(Input(new string[] { Start, "press MainMenu OnPaintEvent", "wait 1" }, Paint, new string[] { "select ToolsMenuScript listSubMenus 5", "wait 1",
+		app.Run(App.Seq(new string[] { Start, "press MainMenu OnPaintEvent", "wait 1" }, Paint, new string[] { "select ToolsMenuScript listSubMenus 5", "wait 1",
 			"select DiskFunctionsScript listSubMenus 2", "wait 3", "select DiskFunctionsScript listSubMenus 2", "wait 3", "show", "press PopupMsgOk OnOkEvent", "wait 1",
 			"tap DiskFunctionsScript btnTop", "wait 1", "tap ToolsMenuScript btnExit", "wait 3" }, Paint, SaveAndExit, new string[] { "press Pictures OnGoToGalleryPicturesEvent", "wait 1",
 			"touch 391 458", "press PictureGallery OnUploadPictureEvent", "wait 1", "press PopupMsgCancelOk OnOkEvent", "wait 2", "show",
@@ -299,8 +294,8 @@ public class CommunityTests
 		App app = AppOf(server);
 		string[] story = { "press Stories OnNewStoryEvent", "wait 1", "press StoryEditor OnAddPageEvent", "wait 1", "touch 230 458", "press StoryAddPageGallery OnAddPageEvent", "wait 1",
 			"press GuiConstants OnBackEvent", "wait 1", "press PopupMsgFieldCancelOk OnOkEvent", "wait 1" };
-		app.Run(Input(new string[] { Start, "press MainMenu OnPaintEvent", "wait 1" }, Paint, SaveAndExit));
-		app.Run(Input(new string[] { Start, "press MainMenu OnStoriesEvent", "wait 1" }, story, story, new string[] { "press Stories OnGoToGalleryStoriesEvent", "wait 1",
+		app.Run(App.Seq(new string[] { Start, "press MainMenu OnPaintEvent", "wait 1" }, Paint, SaveAndExit));
+		app.Run(App.Seq(new string[] { Start, "press MainMenu OnStoriesEvent", "wait 1" }, story, story, new string[] { "press Stories OnGoToGalleryStoriesEvent", "wait 1",
 			"touch 230 458", "press StoryGallery OnUploadStoryEvent", "wait 1", "press PopupMsgFieldCancelOk OnOkEvent", "wait 3", "show",
 			"touch 391 458", "press StoryGallery OnUploadChainedStoryEvent", "wait 1", "press PopupMsgFieldCancelOk OnOkEvent", "wait 3", "show",
 			"touch 230 458", "press StoryGallery OnUploadStoryEvent", "wait 1", "press PopupMsgFieldCancelOk OnOkEvent", "wait 3", "show" }));
@@ -318,7 +313,7 @@ public class CommunityTests
 		using ServerFixture server = Accounts();
 		Story(server, KidCred, 0x33, "Chain", 1, 0x24);
 		App app = AppOf(server, "ann", "pw");
-		app.Run(Input(CommunityStories, new string[] { "press CommunityGallery OnToggleStoryType", "wait 2" }, View, new string[] { "press PopupChainedStory OnOkEvent", "wait 5",
+		app.Run(App.Seq(CommunityStories, new string[] { "press CommunityGallery OnToggleStoryType", "wait 2" }, View, new string[] { "press PopupChainedStory OnOkEvent", "wait 5",
 			"press ViewingGallery OnAddPageEvent", "wait 3", "drag 300 300 600 500", "wait 1", "tap ColoursScript btnTop", "wait 1", "tap ToolsMenuScript btnExit", "wait 1", "show",
 			"press PopupMsgCancelNoYes OnOkEvent", "wait 4", "show" }));
 		string[] shows = Shows(app);

@@ -11,19 +11,11 @@ public class ContentPackTests
 		"press Pictures OnNewPictureEvent", "wait 2", "select ToolsMenuScript listSubMenus 2", "wait 1"
 	};
 
-	static string[] Then(params string[] commands)
-	{
-		string[] all = new string[ToStampPacks.Length + commands.Length];
-		ToStampPacks.CopyTo(all, 0);
-		commands.CopyTo(all, ToStampPacks.Length);
-		return all;
-	}
-
 	[Fact]
 	public void ThemePackStampIsPlacedAndSavedWithItsPack()
 	{
 		App app = new App();
-		app.Run(Then("select ContentPackSelectScript listSubMenus 1", "wait 1", "show", "select StampsFarmyardScript listStamps 0", "wait 1",
+		app.Run(App.Seq(ToStampPacks, "select ContentPackSelectScript listSubMenus 1", "wait 1", "show", "select StampsFarmyardScript listStamps 0", "wait 1",
 			"tap BackgroundPanelScript btnBack", "wait 1", "tap BackgroundPanelScript btnBack", "wait 1",
 			"select ToolsMenuScript listSubMenus 5", "wait 1", "select DiskFunctionsScript listSubMenus 0", "wait 2"));
 		Assert.Contains("panel: MenuPanelManager/StampsFarmyard", app.Output);
@@ -36,7 +28,7 @@ public class ContentPackTests
 	public void WrongAccessCodeIsRefusedAndThePackStaysLocked()
 	{
 		App app = new App();
-		app.Run(Then("select ContentPackSelectScript listSubMenus 5", "wait 1", "show",
+		app.Run(App.Seq(ToStampPacks, "select ContentPackSelectScript listSubMenus 5", "wait 1", "show",
 			"type PopupMsgFieldOk txtField not-the-code", "press PopupMsgFieldOk OnOkEvent", "wait 2", "show"));
 		Assert.Contains(TextManager.GetText("MSG_STAMPS_BLOCKED"), app.Output);
 		Assert.Contains(TextManager.GetText("MSG_WBD_CODE_FAILED"), app.LastShow());

@@ -57,31 +57,13 @@ public class PictureStoryTests
 		}
 		return guids;
 	}
-
-	/// <summary>The commands in order: each part a command or a list of them.</summary>
-	static string[] Seq(params object[] parts)
-	{
-		List<string> commands = new List<string>();
-		foreach (object part in parts)
-		{
-			if (part is string)
-			{
-				commands.Add((string)part);
-			}
-			else
-			{
-				commands.AddRange((IEnumerable<string>)part);
-			}
-		}
-		return commands.ToArray();
-	}
 	#endregion
 
 	[Fact]
 	public void NewPicturesArePaintedSavedAndListedWithTheirThumbnails()
 	{
 		App app = new App();
-		app.Run(Seq(Pictures(2), "show", "press Pictures OnGoToGalleryPicturesEvent", "wait 1", "show"));
+		app.Run(App.Seq(Pictures(2), "show", "press Pictures OnGoToGalleryPicturesEvent", "wait 1", "show"));
 		string[] pictures = Guids(app, "LocalPictures.xml");
 		Assert.Equal(2, pictures.Length);
 		Assert.Contains("panel: MenuPanelManager/Pictures", app.Output);
@@ -97,9 +79,9 @@ public class PictureStoryTests
 	public void PictureGalleryPagesViewDeleteEditAndAStoryPictureKept()
 	{
 		App app = new App();
-		app.Run(Seq(Pictures(8)));
+		app.Run(App.Seq(Pictures(8)));
 		string[] pictures = Guids(app, "LocalPictures.xml");
-		app.Run(Seq(Start, "press MainMenu OnStoriesEvent", "wait 1", "press Stories OnNewStoryEvent", "wait 1", "press StoryEditor OnAddPageEvent", "wait 1",
+		app.Run(App.Seq(Start, "press MainMenu OnStoriesEvent", "wait 1", "press Stories OnNewStoryEvent", "wait 1", "press StoryEditor OnAddPageEvent", "wait 1",
 			Touch(1), "press StoryAddPageGallery OnNextPageEvent", "wait 1", Touch(7), "press StoryAddPageGallery OnAddPageEvent", "wait 1",
 			Touch(0), "press StoryEditor OnDeletePageEvent", "wait 1", "show", "press PopupMsgCancelOk OnCancelEvent", "wait 1",
 			"press GuiConstants OnBackEvent", "wait 1", "type PopupMsgFieldCancelOk txtField Farm", "press PopupMsgFieldCancelOk OnOkEvent", "wait 1",
@@ -128,14 +110,14 @@ public class PictureStoryTests
 	public void ViewingOwnStoryPlaysPagesBackAndForthThenOwnPictureDeletedAndEdited()
 	{
 		App app = new App();
-		app.Run(Seq(Pictures(3)));
+		app.Run(App.Seq(Pictures(3)));
 		string[] pictures = Guids(app, "LocalPictures.xml");
 		string[] toStory = { Start, "press MainMenu OnStoriesEvent", "wait 1", "press Stories OnGoToGalleryStoriesEvent", "wait 1", Touch(0),
 			"press StoryGallery OnPlayStoryEvent", "wait 1", "press ViewingGallery OnPlayEvent", "wait 1" };
-		app.Run(Seq(Start, "press MainMenu OnStoriesEvent", "wait 1", Story("Farm", 0, 1), "press GuiConstants OnBackEvent", "wait 1", toStory));
+		app.Run(App.Seq(Start, "press MainMenu OnStoriesEvent", "wait 1", Story("Farm", 0, 1), "press GuiConstants OnBackEvent", "wait 1", toStory));
 		Assert.False(GameObject.Find("ViewingGallery").GetComponent<ViewingGalleryPanel>().btnNextPage.IsHidden());
 
-		app.Run(Seq(toStory, "press ViewingGallery OnNextPageEvent", "wait 1", "press ViewingGallery OnPrevPageEvent", "wait 7",
+		app.Run(App.Seq(toStory, "press ViewingGallery OnNextPageEvent", "wait 1", "press ViewingGallery OnPrevPageEvent", "wait 7",
 			"press ViewingGallery OnEditEvent", "wait 1", "show", "press GuiConstants OnBackEvent", "wait 1", "press GuiConstants OnBackEvent", "wait 1",
 			"press GuiConstants OnBackEvent", "wait 1", "press MainMenu OnPaintEvent", "wait 1", "press Pictures OnGoToGalleryPicturesEvent", "wait 1",
 			Touch(2), Touch(2), "wait 1", "press ViewingGallery OnDeleteEvent", "wait 1", "press PopupMsgCancelOk OnOkEvent", "wait 1",
@@ -181,7 +163,7 @@ public class PictureStoryTests
 		{
 			commands.AddRange(Story("Tale" + i, 0));
 		}
-		app.Run(Seq(commands, "press Stories OnGoToGalleryStoriesEvent", "wait 1", "press StoryGallery OnNextPageEvent", "wait 1", Touch(6), "show",
+		app.Run(App.Seq(commands, "press Stories OnGoToGalleryStoriesEvent", "wait 1", "press StoryGallery OnNextPageEvent", "wait 1", Touch(6), "show",
 			"press StoryGallery OnPlayStoryEvent", "wait 1", "press ViewingGallery OnPlayEvent", "wait 4", "press GuiConstants OnBackEvent", "wait 1",
 			Touch(6), "press StoryGallery OnEditStoryEvent", "wait 1", "show", Touch(0), "press StoryEditor OnDeletePageEvent", "wait 1", "show",
 			"press PopupMsgCancelOk OnCancelEvent", "wait 1", "press GuiConstants OnBackEvent", "wait 1",
@@ -202,9 +184,9 @@ public class PictureStoryTests
 	public void StoryEditorAddsNewDuplicatesReordersDeletesPagesAndSaves()
 	{
 		App app = new App();
-		app.Run(Seq(Pictures(2)));
+		app.Run(App.Seq(Pictures(2)));
 		string[] pictures = Guids(app, "LocalPictures.xml");
-		app.Run(Seq(Start, "press MainMenu OnStoriesEvent", "wait 1", "press Stories OnNewStoryEvent", "wait 1", "press StoryEditor OnAddPageEvent", "wait 1",
+		app.Run(App.Seq(Start, "press MainMenu OnStoriesEvent", "wait 1", "press Stories OnNewStoryEvent", "wait 1", "press StoryEditor OnAddPageEvent", "wait 1",
 			Touch(0), Touch(1), "press StoryAddPageGallery OnAddPageEvent", "wait 1", "press StoryEditor OnNewPageEvent", Paint,
 			Touch(1), "press StoryEditor OnDuplicatePageEvent", "wait 1", "drag 310 458 335 458", "wait 1",
 			Touch(2), "press StoryEditor OnDeletePageEvent", "wait 1", "press PopupMsgCancelOk OnOkEvent", "wait 1",
@@ -221,9 +203,9 @@ public class PictureStoryTests
 	public void StoryEditorBackCancelNoSaveAndPlayAndEditPage()
 	{
 		App app = new App();
-		app.Run(Seq(Pictures(2)));
+		app.Run(App.Seq(Pictures(2)));
 		string[] pictures = Guids(app, "LocalPictures.xml");
-		app.Run(Seq(Start, "press MainMenu OnStoriesEvent", "wait 1", "press Stories OnNewStoryEvent", "wait 1", "press StoryEditor OnAddPageEvent", "wait 1",
+		app.Run(App.Seq(Start, "press MainMenu OnStoriesEvent", "wait 1", "press Stories OnNewStoryEvent", "wait 1", "press StoryEditor OnAddPageEvent", "wait 1",
 			Touch(0), "press StoryAddPageGallery OnAddPageEvent", "wait 1",
 			"press StoryEditor OnSaveStoryEvent", "wait 1", "type PopupMsgFieldCancelOk txtField Farm", "press PopupMsgFieldCancelOk OnOkEvent", "wait 1",
 			"press StoryEditor OnAddPageEvent", "wait 1", Touch(1), "press StoryAddPageGallery OnAddPageEvent", "wait 1",
@@ -236,7 +218,7 @@ public class PictureStoryTests
 		Assert.Contains("panel: MenuPanelManager/Stories", shows[3]);
 		Assert.Equal(new string[] { pictures[0] }, Guids(app, story));
 
-		app.Run(Seq(Start, "press MainMenu OnStoriesEvent", "wait 1", "press Stories OnGoToGalleryStoriesEvent", "wait 1", Touch(0),
+		app.Run(App.Seq(Start, "press MainMenu OnStoriesEvent", "wait 1", "press Stories OnGoToGalleryStoriesEvent", "wait 1", Touch(0),
 			"press StoryGallery OnEditStoryEvent", "wait 1", Touch(0), "press StoryEditor OnEditPageEvent", Paint,
 			"press StoryEditor OnPlayStoryEvent", "wait 1", "show", "press PopupMsgFieldOk OnOkEvent", "wait 1", "show",
 			"press GuiConstants OnBackEvent", "wait 1", "press GuiConstants OnBackEvent", "wait 1", "show"));
