@@ -31,9 +31,8 @@ public class DisplayPictures : MonoBehaviour
 		PageMode = ePageMode.GETTING_LIST;
 		ItemList = new FSItemList();
 		
-		// Requests the quality-sorted community list with no filters; the list loads over later
-		// frames through UpdateLoad.
-		ItemList.StartLoad_Web_CommunityPictures( eFSSearchType.Quality, string.Empty, 0, 0, 0, 0, string.Empty, 0);
+		// Requests the user's own pictures; the list loads over later frames through UpdateLoad.
+		ItemList.StartLoad_Web_MyPictures();
 
 		CurIndex = 0;
 	}

@@ -389,10 +389,12 @@ public class BackgroundsPanel : GUIPanel
 
 		if (targetBackground == "BackgroundLineArt")
 		{
+			PaintAppManager.instance.CurrentContentPack = eContentPack.GENERIC;
 			panelManager.BringIn("BackgroundLineArt");
 		}
 		else if (targetBackground == "BackgroundPatterned")
 		{
+			PaintAppManager.instance.CurrentContentPack = eContentPack.GENERIC;
 			panelManager.BringIn("BackgroundPatterns");
 		}
 		else if (targetBackground == "BackgroundPlain")

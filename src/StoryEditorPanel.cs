@@ -868,11 +868,11 @@ public class StoryEditorPanel : GUIBasePanel, IPopupPanel
 			return;
 		}		
 		
-		thumbnailRenderer.SetInputEnabled(false);
 		// currentIndex follows the renderer selection through Update. An invalid index makes the
-		// tap do nothing, though input stays disabled.
+		// tap do nothing.
 		if(pageList != null && pageList.IsItemIndexValid(currentIndex))
 		{
+			thumbnailRenderer.SetInputEnabled(false);
 			EditPage();
 		}
 	}	

@@ -31,6 +31,7 @@ public class StoryGalleryPanel : GUIBasePanel, IPopupPanel
 	private int currentIndex;
 	private int currentPage;
 	private bool isCheckingLastUploadTime;
+	private bool isUploadChained;
 	
 	private ThumbnailGalleryRenderer thumbnailRenderer;
 	private bool thumbnailListSet;
@@ -252,7 +253,7 @@ public class StoryGalleryPanel : GUIBasePanel, IPopupPanel
 				storyList.RandomiseItemGuid( thumbnailRenderer.GetSelectedItem() );
 				
 				// try upload again.
-				storyList.StartUpload_Story( thumbnailRenderer.GetSelectedItem(), false );
+				storyList.StartUpload_Story( thumbnailRenderer.GetSelectedItem(), isUploadChained );
 				// Setting this flag again hands the retry back to the upload branch on later
 				// frames.
 				isStoryToBeUploaded = true;
@@ -320,6 +321,7 @@ public class StoryGalleryPanel : GUIBasePanel, IPopupPanel
 
 			// Uploads the renderer's selected item, which may differ from currentIndex if the
 			// selection changed while the popup was open.
+			isUploadChained = false;
 			storyList.StartUpload_Story( thumbnailRenderer.GetSelectedItem(), false );
 			isStoryToBeUploaded = true;
 			
@@ -327,6 +329,7 @@ public class StoryGalleryPanel : GUIBasePanel, IPopupPanel
 			
 		case eUserAction.UPLOAD_CHAINED_STORY:
 
+			isUploadChained = true;
 			storyList.StartUpload_Story( thumbnailRenderer.GetSelectedItem(), true );
 			isStoryToBeUploaded = true;
 			

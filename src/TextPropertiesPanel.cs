@@ -31,7 +31,9 @@ public class TextPropertiesPanel : GUIPanel, IPopupPanel
 	public void OnPopupNoEvent() 
 	{}
 	public void OnPopupCancelEvent() 
-	{}
+	{
+		scriptTextField.controlIsEnabled = true;
+	}
 
 	public PageText CurrentTextLabel
 	{
@@ -184,7 +186,7 @@ public class TextPropertiesPanel : GUIPanel, IPopupPanel
 			else
 			{
 				ShowTextBox();
-				// Disabled while the popup is open; OnPopupOkEvent enables it again.
+				// Disabled while the popup is open; OK or Cancel enables it again.
 				scriptTextField.controlIsEnabled = false;
 			}
 		}

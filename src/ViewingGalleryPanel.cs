@@ -338,6 +338,7 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 	   		break ;
 		case (int)ePaintMode.VIEW_STORY :
 			PlayerPrefs.SetString("DisplayThisMenuPanel","StoryEditor") ;
+			PlayerPrefs.SetString("StoryEditorEntryMode","editstory") ;
 			OnExitEvent() ;
 	   		break ;
 		}

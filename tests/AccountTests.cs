@@ -118,13 +118,18 @@ public class AccountTests
 	{
 		using ServerFixture server = ServerWithKid();
 		UploadPictureAndStory(server);
+		server.Ask("ig_register.php?username=bob&password=pw&email=bob%40mail.example");
+		server.Ask("picture_submitpicture.php?password=pw&username=bob%40mail.example&picture_guid=00000000000000C1&picture_name=Star&platform=0&contentpack="
+			+ "&filesize_thumb=1&filesize_surface=1&filesize_detail=1&orig_picture_guid=04&partofstory=0", "fileupload");
 		App app = new App { Proxy = server.Proxy };
 		app.Run(Start, "load Frontend", "click Register", "field 0 ann", "field 1 ann@mail.example", "field 2 pw", "click Register", "wait 1",
 			"click Back", "click Login", "field 0 kid@mail.example", "field 1 secret", "click Login", "wait 1", "click Back",
 			"click My Online Pictures", "wait 1", "show", "click Back", "click My Online Stories", "wait 1", "show");
 		Assert.Contains("REGISTRATION: Registered ann.", app.Output);
 		Assert.Contains("LOGIN: Logged in as kid.", app.Output);
-		Assert.Contains("[label] name: Sun", app.Output);
+		string pictures = app.Output.Split("> show")[1];
+		Assert.Contains("[label] name: Sun", pictures);
+		Assert.DoesNotContain("Star", pictures);
 		Assert.Contains("[label] name: Moon", app.LastShow());
 	}
 }

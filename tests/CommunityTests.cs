@@ -305,6 +305,13 @@ public class CommunityTests
 		Assert.Contains(TextManager.GetText("MSG_PIC_GALLERY_UPLOAD_DELAYED_1_1") + " 3 ", shows[2]);
 		Assert.Contains("<searchcount>1</searchcount>", server.Ask("story_getuserstoryinfo.php?" + KidCred + "&getchainstories=0"));
 		Assert.Contains("<searchcount>1</searchcount>", server.Ask("story_getuserstoryinfo.php?" + KidCred + "&getchainstories=1"));
+
+		// Three minutes on, the chained story goes up again, chained, under a new GUID.
+		AMonthAgo(server);
+		app.Run(Start, "press MainMenu OnStoriesEvent", "wait 1", "press Stories OnGoToGalleryStoriesEvent", "wait 1",
+			"touch 391 458", "press StoryGallery OnUploadChainedStoryEvent", "wait 1", "press PopupMsgFieldCancelOk OnOkEvent", "wait 3");
+		Assert.Contains("Uploading story again with new Guid", app.Output);
+		Assert.Contains("<searchcount>2</searchcount>", server.Ask("story_getuserstoryinfo.php?" + KidCred + "&getchainstories=1"));
 	}
 
 	[Fact]

@@ -22,6 +22,16 @@ public class ContentPackTests
 		Assert.Contains("<contentpack>FARMYARD</contentpack>", File.ReadAllText(Path.Combine(app.DataPath, "LocalPictures.xml")));
 		string guid = PlayerPrefs.GetString("CurrentPictureGUID");
 		Assert.Contains("<prefab>pfbStampSchool01</prefab>", File.ReadAllText(Path.Combine(app.DataPath, guid + ".xml")));
+
+		// A line art chosen after a Numberjacks stamp was placed and undone is saved as generic.
+		app = new App();
+		app.Run(App.Seq(ToStampPacks, "select ContentPackSelectScript listSubMenus 3", "wait 1", "select StampsNumberjacksScript listStamps 0", "wait 1",
+			"tap BackgroundPanel btnUndo", "tap BackgroundPanelScript btnBack", "wait 1", "tap BackgroundPanelScript btnBack", "wait 1", "select ToolsMenuScript listSubMenus 1",
+			"select BackgroundsScript listSubMenus 0", "select BackgroundLineArtScript listLineArtBackgrounds 2", "tap BackgroundLineArt btnBack", "tap Backgrounds btnBack",
+			"select ToolsMenuScript listSubMenus 5", "wait 1", "select DiskFunctionsScript listSubMenus 0", "wait 2"));
+		Assert.Contains("<contentpack>GENERIC</contentpack>", File.ReadAllText(Path.Combine(app.DataPath, "LocalPictures.xml")));
+		guid = PlayerPrefs.GetString("CurrentPictureGUID");
+		Assert.Contains("<contentpack>" + (int)eContentPack.GENERIC + "</contentpack><texture>LineArt", File.ReadAllText(Path.Combine(app.DataPath, guid + ".xml")));
 	}
 
 	[Fact]

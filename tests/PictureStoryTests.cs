@@ -133,6 +133,23 @@ public class PictureStoryTests
 	}
 
 	[Fact]
+	public void EditInTheViewerOpensTheStoryViewedAndEachStoryKeepsItsPages()
+	{
+		App app = new App();
+		app.Run(App.Seq(Pictures(3)));
+		string[] pictures = Guids(app, "LocalPictures.xml");
+		// Farm gets a page in the editor opened from the gallery, which returns to the gallery.
+		app.Run(App.Seq(Start, "press MainMenu OnStoriesEvent", "wait 1", Story("Farm", 0, 1), Story("Pond", 2), "press Stories OnGoToGalleryStoriesEvent", "wait 1",
+			Touch(0), "press StoryGallery OnEditStoryEvent", "wait 1", "press StoryEditor OnAddPageEvent", "wait 1", Touch(2), "press StoryAddPageGallery OnAddPageEvent", "wait 1",
+			"press GuiConstants OnBackEvent", "wait 1", "press PopupMsgFieldCancelOk OnOkEvent", "wait 1", Touch(1), "press StoryGallery OnPlayStoryEvent", "wait 1",
+			"press ViewingGallery OnPlayEvent", "wait 4", "press ViewingGallery OnEditEvent", "wait 1", "show"));
+		string[] stories = Guids(app, "LocalStories.xml");
+		Assert.Contains("text: Pond", app.LastShow());
+		Assert.Equal(new string[] { pictures[0], pictures[1], pictures[2] }, Guids(app, stories[0] + ".xml"));
+		Assert.Equal(new string[] { pictures[2] }, Guids(app, stories[1] + ".xml"));
+	}
+
+	[Fact]
 	public void StoriesPanelOpensANewStoryAndMyStories()
 	{
 		App app = new App();
@@ -219,7 +236,7 @@ public class PictureStoryTests
 		Assert.Equal(new string[] { pictures[0] }, Guids(app, story));
 
 		app.Run(App.Seq(Start, "press MainMenu OnStoriesEvent", "wait 1", "press Stories OnGoToGalleryStoriesEvent", "wait 1", Touch(0),
-			"press StoryGallery OnEditStoryEvent", "wait 1", Touch(0), "press StoryEditor OnEditPageEvent", Paint,
+			"press StoryGallery OnEditStoryEvent", "wait 1", "press StoryEditor OnEditPageEvent", "wait 1", Touch(0), "press StoryEditor OnEditPageEvent", Paint,
 			"press StoryEditor OnPlayStoryEvent", "wait 1", "show", "press PopupMsgFieldOk OnOkEvent", "wait 1", "show",
 			"press GuiConstants OnBackEvent", "wait 1", "press GuiConstants OnBackEvent", "wait 1", "show"));
 		shows = app.Output.Split("> show");
