@@ -131,7 +131,13 @@ public static class Prefabs
 			GameObject go = new GameObject(name);
 			foreach (Type component in components)
 			{
-				Renderer renderer = go.AddComponent(component) as Renderer;
+				Component added = go.AddComponent(component);
+				Renderer renderer = added as Renderer;
+				if (added is BoxCollider)
+				{
+					// The art is flat: its collider has no depth, so a touch finds the object drawn in front.
+					((BoxCollider)added).size = new Vector3(1f, 1f, 0f);
+				}
 				if (null != renderer)
 				{
 					// The art's material: the code tints and textures the renderer's copy of it.

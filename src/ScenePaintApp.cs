@@ -195,8 +195,8 @@ public static class ScenePaintApp
 
 		// The size slider calls its panel on each change of value; it starts in the middle, where
 		// GUIBackgroundPanel's last range value starts.
-		SceneBuilder.Calls(toolbar.guiSlider, toolbar, "UpdateRangeValue");
 		toolbar.guiSlider.Value = 0.5f;
+		SceneBuilder.Calls(toolbar.guiSlider, toolbar, "UpdateRangeValue");
 	}
 	#endregion
 

@@ -2,7 +2,8 @@
 using UnityEngine;
 
 /// <summary>
-/// A slider: its value runs from 0 to 1; input delegates as every control.
+/// A slider: its value runs from 0 to 1; input delegates as every control. A change of value, from
+/// a drag or from code, moves the knob and calls methodToInvoke.
 /// </summary>
 public class UISlider : AutoSpriteControlBase
 {
@@ -14,7 +15,15 @@ public class UISlider : AutoSpriteControlBase
 	public float Value
 	{
 		get { return m_Value; }
-		set { m_Value = (value < 0f) ? 0f : ((value > 1f) ? 1f : value); }
+		set
+		{
+			float knob = (value < 0f) ? 0f : ((value > 1f) ? 1f : value);
+			if (knob != m_Value)
+			{
+				m_Value = knob;
+				InvokeByName(scriptWithMethodToInvoke, methodToInvoke);
+			}
+		}
 	}
 	#endregion
 }
