@@ -60,7 +60,7 @@ internal static class ServerProgram
 
 		CommunityServer server = new CommunityServer(dataDir, port);
 		server.Start();
-		Console.WriteLine("Community server listening on " + server.EndPoint + " (data: " + server.DataDir + ")");
+		Console.WriteLine("Community server listening on 127.0.0.1:" + server.Port + " (data: " + server.DataDir + ")");
 
 		ManualResetEventSlim stopped = new ManualResetEventSlim(false);
 		Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stopped.Set(); };
