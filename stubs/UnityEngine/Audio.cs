@@ -3,38 +3,19 @@ namespace UnityEngine
 {
 	public class AudioClip : Object
 	{
-		internal float m_Length;
-
-		public float length { get { return m_Length; } }
-
-		// A clip of that many samples (nothing is heard here: only its length counts).
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-		{
-			AudioClip c = new AudioClip();
-			c.name = name;
-			c.m_Length = frequency > 0 ? lengthSamples / (float)frequency : 0f;
-			return c;
-		}
+		// The sound files are not here: a placeholder clip lasts no time.
+		public float length { get { return 0f; } }
 	}
 
 	public class AudioSource : Behaviour
 	{
-		private float m_StartTime = -1f;
-
 		public AudioClip clip;
 
-		// Plays for the clip's length (in frame time).
-		public bool isPlaying
-		{
-			get
-			{
-				if (m_StartTime < 0f || clip == null) return false;
-				return Time.time < m_StartTime + clip.length;
-			}
-		}
+		// A clip of no length is over as soon as it starts.
+		public bool isPlaying { get { return false; } }
 
-		public void Play() { m_StartTime = clip != null ? Time.time : -1f; }
-		public void Stop() { m_StartTime = -1f; }
+		public void Play() { }
+		public void Stop() { }
 	}
 
 	public static class AudioListener
