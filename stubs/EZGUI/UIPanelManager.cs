@@ -7,18 +7,13 @@ using UnityEngine;
 /// a UIPanel). One panel at a time is current and active; BringIn activates a panel by its object's
 /// name (or child index) and deactivates the current one; Dismiss deactivates the current one.
 /// The panels start active so that every Start runs; at its first Update the manager hides all
-/// but the current panel: initialPanel, or the one brought in before then.
+/// but the current panel, the one brought in before then (if any).
 /// </summary>
 public class UIPanelManager : MonoBehaviour
 {
 	#region Fields
-	/// <summary>The name of the panel shown first; empty = none.</summary>
-	public string initialPanel = "";
-
-
 	protected UIPanelBase m_CurrentPanel;
 	protected bool m_IsSetUp;
-	protected bool m_IsChanged;
 	#endregion
 
 	#region Properties
@@ -70,14 +65,10 @@ public class UIPanelManager : MonoBehaviour
 		return null;
 	}
 
-	/// <summary>Hides all panels but the current one (initialPanel unless one was brought in or dismissed already).</summary>
+	/// <summary>Hides all panels but the current one (the one brought in already, if any).</summary>
 	void SetUp()
 	{
 		m_IsSetUp = true;
-		if (!m_IsChanged)
-		{
-			m_CurrentPanel = string.IsNullOrEmpty(initialPanel) ? null : FindPanel(initialPanel);
-		}
 		foreach (UIPanelBase panel in Panels)
 		{
 			if (panel != m_CurrentPanel)
@@ -117,7 +108,6 @@ public class UIPanelManager : MonoBehaviour
 
 	public void BringIn(UIPanelBase panel)
 	{
-		m_IsChanged = true;
 		if (panel == m_CurrentPanel && panel.gameObject.activeSelf)
 		{
 			return;
@@ -133,7 +123,6 @@ public class UIPanelManager : MonoBehaviour
 	/// <summary>Hides the current panel; then there is none.</summary>
 	public void Dismiss()
 	{
-		m_IsChanged = true;
 		if (null != m_CurrentPanel)
 		{
 			m_CurrentPanel.gameObject.SetActive(false);

@@ -275,20 +275,6 @@ namespace UnityEngine
 			s_Invokes.Add(e);
 		}
 
-		internal static void CancelInvoke(MonoBehaviour mb, string name)
-		{
-			foreach (InvokeEntry e in s_Invokes)
-				if (ReferenceEquals(e.Target, mb) && (name == null || e.Method == name)) e.Removed = true;
-			s_Invokes.RemoveAll(x => x.Removed);
-		}
-
-		internal static bool IsInvoking(MonoBehaviour mb, string name)
-		{
-			foreach (InvokeEntry e in s_Invokes)
-				if (!e.Removed && ReferenceEquals(e.Target, mb) && (name == null || e.Method == name)) return true;
-			return false;
-		}
-
 		private static void RunInvokes()
 		{
 			foreach (InvokeEntry e in s_Invokes.ToArray())
@@ -562,16 +548,6 @@ namespace UnityEngine
 			StopCoroutines(mb);
 		}
 
-		internal static void DontDestroyOnLoad(Object target)
-		{
-			GameObject go = target as GameObject;
-			if (go == null && target is Component) go = ((Component)target).gameObject;
-			if (go == null) return;
-			Transform t = go.m_Transform;
-			while (t.m_Parent != null) t = t.m_Parent;
-			t.gameObject.m_DontDestroy = true;
-		}
-
 		private static void RunDestroys()
 		{
 			while (s_PendingDestroy.Count > 0)
@@ -589,7 +565,7 @@ namespace UnityEngine
 			s_PendingLevel = name;
 		}
 
-		// Destroys the scene (but the objects kept by DontDestroyOnLoad), then builds the named one and wakes it.
+		// Destroys the scene, then builds the named one and wakes it.
 		internal static void LoadLevelNow(string name)
 		{
 			Action builder;
@@ -599,7 +575,7 @@ namespace UnityEngine
 				return;
 			}
 			foreach (GameObject go in s_Objects.ToArray())
-				if (!go.m_Destroyed && go.m_Transform.m_Parent == null && !go.m_DontDestroy) DestroyGameObject(go);
+				if (!go.m_Destroyed && go.m_Transform.m_Parent == null) DestroyGameObject(go);
 			Application.s_LoadedLevelName = name;
 			s_Defer++;
 			try { builder(); }

@@ -11,7 +11,6 @@ namespace UnityEngine
 		internal Transform m_Transform;
 		internal bool m_ActiveSelf = true;
 		internal bool m_IsAsset;
-		internal bool m_DontDestroy;
 		private string m_Tag = "Untagged";
 		public int layer;
 		#endregion

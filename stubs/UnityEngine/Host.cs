@@ -235,7 +235,7 @@ namespace UnityEngine
 			}
 		}
 
-		// Destroys the current scene (but DontDestroyOnLoad objects) and builds the named one now.
+		// Destroys the current scene and builds the named one now.
 		public static void LoadScene(string name)
 		{
 			Engine.LoadLevelNow(name);

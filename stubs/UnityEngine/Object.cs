@@ -62,7 +62,6 @@ namespace UnityEngine
 		#region Destroy
 		// At the end of the frame.
 		public static void Destroy(Object obj) { Engine.Destroy(obj); }
-		public static void DontDestroyOnLoad(Object target) { Engine.DontDestroyOnLoad(target); }
 		#endregion
 
 		#region Find

@@ -10,7 +10,7 @@ namespace UnityEngine
 	public static class PlayerPrefs
 	{
 		#region Storage
-		// File format: one entry a line, "TYPE<tab>KEY<tab>VALUE" (TYPE i, f or s; \\, \t, \n, \r escaped).
+		// File format: one entry a line, "TYPE<tab>KEY<tab>VALUE" (TYPE i or s; \\, \t, \n, \r escaped).
 		private const string FileName = "PlayerPrefs.txt";
 		private static Dictionary<string, object> s_Values;
 
@@ -40,7 +40,6 @@ namespace UnityEngine
 				switch (parts[0])
 				{
 					case "i": d[key] = int.Parse(value, CultureInfo.InvariantCulture); break;
-					case "f": d[key] = float.Parse(value, CultureInfo.InvariantCulture); break;
 					default: d[key] = value; break;
 				}
 			}
@@ -52,8 +51,8 @@ namespace UnityEngine
 			StringBuilder sb = new StringBuilder();
 			foreach (KeyValuePair<string, object> kv in Values)
 			{
-				string type = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-				string value = kv.Value is float ? ((float)kv.Value).ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
+				string type = kv.Value is int ? "i" : "s";
+				string value = Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
 				sb.Append(type).Append('\t').Append(Escape(kv.Key)).Append('\t').Append(Escape(value)).Append('\n');
 			}
 			Directory.CreateDirectory(Host.DataPath);
@@ -92,13 +91,6 @@ namespace UnityEngine
 			return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
 		}
 		public static void SetInt(string key, int value) { Values[key] = value; Save(); }
-
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue)
-		{
-			object v;
-			return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
-		}
 
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue)

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine's WWW and WWWForm: real HTTP through one HttpClient (through Host.Proxy when set), polled each frame (members src calls only).
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
@@ -133,60 +132,17 @@ namespace UnityEngine
 	#region WWWForm
 	public class WWWForm
 	{
-		private class Field
+		// The file data src adds, sent as multipart/form-data (each part a file named fieldName.dat).
+		private MultipartFormDataContent m_Content = new MultipartFormDataContent();
+
+		public void AddBinaryData(string fieldName, byte[] contents)
 		{
-			public string Name;
-			public string Value;
-			public byte[] Data;
-			public string FileName;
-			public string MimeType;
+			ByteArrayContent part = new ByteArrayContent(contents ?? new byte[0]);
+			part.Headers.ContentType = new MediaTypeHeaderValue("application/octet-stream");
+			m_Content.Add(part, "\"" + fieldName + "\"", "\"" + fieldName + ".dat\"");
 		}
 
-		private List<Field> m_Fields = new List<Field>();
-		private bool m_HasFiles;
-
-		public void AddField(string fieldName, string value) { m_Fields.Add(new Field { Name = fieldName, Value = value ?? "" }); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-
-		// File data: named fieldName.png / image/png when the bytes are a PNG, else fieldName.dat / application/octet-stream.
-		public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, null, null); }
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName) { AddBinaryData(fieldName, contents, fileName, null); }
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
-		{
-			bool png = contents != null && contents.Length > 8 && contents[0] == 0x89 && contents[1] == (byte)'P' && contents[2] == (byte)'N' && contents[3] == (byte)'G';
-			m_Fields.Add(new Field
-			{
-				Name = fieldName,
-				Data = contents ?? new byte[0],
-				FileName = fileName ?? fieldName + (png ? ".png" : ".dat"),
-				MimeType = mimeType ?? (png ? "image/png" : "application/octet-stream"),
-			});
-			m_HasFiles = true;
-		}
-
-		// multipart/form-data when the form holds file data, else url-encoded.
-		internal HttpContent Content()
-		{
-			if (!m_HasFiles)
-			{
-				List<KeyValuePair<string, string>> pairs = new List<KeyValuePair<string, string>>();
-				foreach (Field f in m_Fields) pairs.Add(new KeyValuePair<string, string>(f.Name, f.Value));
-				return new FormUrlEncodedContent(pairs);
-			}
-			MultipartFormDataContent multi = new MultipartFormDataContent();
-			foreach (Field f in m_Fields)
-			{
-				if (f.Data == null)
-				{
-					multi.Add(new StringContent(f.Value, Encoding.UTF8), "\"" + f.Name + "\"");
-					continue;
-				}
-				ByteArrayContent part = new ByteArrayContent(f.Data);
-				part.Headers.ContentType = new MediaTypeHeaderValue(f.MimeType);
-				multi.Add(part, "\"" + f.Name + "\"", "\"" + f.FileName + "\"");
-			}
-			return multi;
-		}
+		internal HttpContent Content() { return m_Content; }
 	}
 	#endregion
 }
