@@ -61,7 +61,7 @@ public class iTween : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Stops every tween of that name and puts its target back to the scale it started from.
+	/// Stops and removes every tween of that name.
 	/// </summary>
 	public static void StopByName(string name)
 	{
@@ -74,7 +74,6 @@ public class iTween : MonoBehaviour
 			else if (tween.tweenName == name)
 			{
 				tween.stopped = true;
-				tween.transform.localScale = tween.startScale;
 				s_Tweens.Remove(tween);
 				Destroy(tween);
 			}
