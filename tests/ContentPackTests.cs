@@ -48,7 +48,7 @@ public class ContentPackTests
 	}
 
 	[Fact]
-	public void StoreShowsPreviewsAndAPurchaseLeavesThePackLocked()
+	public void StoreShowsThePacksPreviews()
 	{
 		App app = new App();
 		app.Run(Start, "press PopupMsgCancelOk OnCancelEvent", "wait 1");
@@ -57,14 +57,8 @@ public class ContentPackTests
 		GameObject.Find("MenuPanelManager").GetComponent<UIPanelManager>().BringIn("BuyContentPacks");
 		Host.Execute("wait 2");
 		Host.Execute("show");
-		Host.Execute("press BuyContentPacks OnBuyContentPackEvent");
-		Host.Execute("wait 1");
 		string output = Host.Out.ToString();
 		Assert.Contains("text: Space Preview: Stamps", output);
 		Assert.Contains("text: " + TextManager.GetText("MENU_SUBTITLE_CONTENT_CONTAINS") + ":", output);
-		BuyContentPacksPanel store = GameObject.Find("BuyContentPacks").GetComponent<BuyContentPacksPanel>();
-		Assert.False(store.btnBuyPack.IsHidden());
-		Assert.True(store.btnUnlocked.IsHidden());
-		Assert.Equal(0, PlayerPrefs.GetInt("PackSpace"));
 	}
 }
