@@ -2,8 +2,9 @@
 using UnityEngine;
 
 /// <summary>
-/// A slider: its value runs from 0 to 1; input delegates as every control. A change of value, from
-/// a drag or from code, moves the knob and calls methodToInvoke.
+/// A slider: its value runs from 0 to 1; input delegates as every control. A drag calls
+/// methodToInvoke at once (the `slide` command); a change of value from code reaches it as Unity's
+/// Invoke does, on a later frame.
 /// </summary>
 public class UISlider : AutoSpriteControlBase
 {
@@ -17,13 +18,20 @@ public class UISlider : AutoSpriteControlBase
 		get { return m_Value; }
 		set
 		{
-			float knob = (value < 0f) ? 0f : ((value > 1f) ? 1f : value);
-			if (knob != m_Value)
+			if (MoveKnob(value) && null != scriptWithMethodToInvoke)
 			{
-				m_Value = knob;
-				InvokeByName(scriptWithMethodToInvoke, methodToInvoke);
+				scriptWithMethodToInvoke.Invoke(methodToInvoke, 0f);
 			}
 		}
+	}
+
+	/// <summary>Moves the knob to the value (clamped to 0..1); false when it was there already.</summary>
+	internal bool MoveKnob(float value)
+	{
+		float knob = (value < 0f) ? 0f : ((value > 1f) ? 1f : value);
+		bool moved = knob != m_Value;
+		m_Value = knob;
+		return moved;
 	}
 	#endregion
 }
