@@ -133,10 +133,11 @@ public static class Prefabs
 			{
 				Component added = go.AddComponent(component);
 				Renderer renderer = added as Renderer;
-				if (added is BoxCollider)
+				BoxCollider collider = added as BoxCollider;
+				if (null != collider)
 				{
 					// The art is flat: its collider has no depth, so a touch finds the object drawn in front.
-					((BoxCollider)added).size = new Vector3(1f, 1f, 0f);
+					collider.size = new Vector3(1f, 1f, 0f);
 				}
 				if (null != renderer)
 				{
