@@ -243,6 +243,7 @@ public class EditUploadDeletePanel : MonoBehaviour, IPopupPanel
 						{
 							Debug.Log("Starting to delete current picture / story.");
 							pictureOrStoryList.DeleteItem(i);
+							i--;
 
 							switch (PlayerPrefs.GetInt("PaintAppMode"))
 							{
