@@ -93,7 +93,8 @@ public class BackgroundsLineArtPanel : GUIPanel, IPopupPanel
 	private enum eUserAction
 	{
 		NULL = 0,
-		CHECK_ACCESS_CODE
+		CHECK_ACCESS_CODE,
+		CHANGE_BACKGROUND
 	}
 	
 	private eUserAction currentAction = eUserAction.NULL;
@@ -129,6 +130,9 @@ public class BackgroundsLineArtPanel : GUIPanel, IPopupPanel
 			{
 				Invoke("ShowPackUnlockFailedMessage", 0.5f);
 			}
+			break;
+		case eUserAction.CHANGE_BACKGROUND:
+			PaintAppManager.instance.UpdateBackground(lastSelectedBackground);
 			break;
 		}
 
@@ -179,7 +183,7 @@ public class BackgroundsLineArtPanel : GUIPanel, IPopupPanel
 		}
 
 		isPopupPanelActive = true;
-		currentAction = eUserAction.NULL;
+		currentAction = eUserAction.CHANGE_BACKGROUND;
 		popupMsgCancelOkPanel.OnShowPanelEvent(this, TextManager.GetText("MSG_BACKGROUNDS_DESTROY_FLOODFILLS"));
 	}
 
