@@ -30,6 +30,10 @@ public class GUICameraIcons : MonoBehaviour {
 		GUIPanel.ToolIconTouchedEvent -= OnIconTouchedEvent;
 	}
 
+	void OnEnable() {
+		GUIPanel.ToolIconTouchedEvent += OnIconTouchedEvent;
+	}
+
 	// Use this for initialization
 	void Start () {
 		iconLocalStartPos = new Vector3( 2.58f, -8.75f, 1.0f );
@@ -38,7 +42,6 @@ public class GUICameraIcons : MonoBehaviour {
 		iconAlignTopPos = new Vector3( iconLocalStartPos.x, -iconLocalStartPos.y - 1.8f, iconLocalStartPos.z );
 		iconAlignOffScreen = new Vector3( iconLocalStartPos.x, -iconLocalStartPos.y - 50.0f, iconLocalStartPos.z );
 
-		GUIPanel.ToolIconTouchedEvent += OnIconTouchedEvent;
 		UIManager.instance.AddNonUIHitDelegate( ManageNonEZGUITouches );
 	}
 
