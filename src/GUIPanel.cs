@@ -274,13 +274,17 @@ public class GUIPanel : MonoBehaviour
             //Always align BackgroundPanel bottom when "ToolsMenu" GUI panel
             isPanelAlignedScreenTop = false;
 
-            // On/Redo-style "on" events are not subscribed here, unlike OnEnable, so only the
-            // help-mode rebinds are active for ToolsMenu until it is enabled again.
+            // Both the "on" events and the help-mode "off" events are subscribed here, as in
+            // OnEnable.
             GUIBackgroundPanel.RedoOffEvent += OnRedoOffHelpEvent;
+            GUIBackgroundPanel.RedoOnEvent += OnRedoOnEvent;
             GUIBackgroundPanel.UndoOffEvent += OnUndoOffHelpEvent;
+            GUIBackgroundPanel.UndoOnEvent += OnUndoOnEvent;
             GUIBackgroundPanel.StampFeatureOffEvent += OnStampFeatureOffHelpEvent;
+            GUIBackgroundPanel.StampFeatureOnEvent += OnStampFeatureOnEvent;
 
             GUIBackgroundPanel.BackOffEvent += OnBackOffHelpEvent;
+            GUIBackgroundPanel.BackOnEvent += OnBackOnEvent;
 
             //Determine to show Panel on the top or the bottom
             if (isPanelAlignedScreenTop)
