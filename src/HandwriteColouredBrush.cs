@@ -68,10 +68,10 @@ public class BitmapData
 			YRatio = (float)srcheight /(float) dstheight;
 			
 			// Converts to the 0..1 texture coordinates that GetPixelBilinear expects, measured on
-			// a 1024-pixel texture page. XRatio 2 becomes 0.001953, so x=100 samples at 0.195,
-			// which is pixel 200 of 1024.
-			XRatio = XRatio / 1024f;
-			YRatio = YRatio / 1024f;
+			// a texture page of texpagesize pixels. On a 1024-pixel page, XRatio 2 becomes 0.001953,
+			// so x=100 samples at 0.195, which is pixel 200 of 1024.
+			XRatio = XRatio / (float)texpagesize;
+			YRatio = YRatio / (float)texpagesize;
     }
 	
 	public Color getPixelColor( int x, int y)
