@@ -488,8 +488,9 @@ public class MainCamera : MonoBehaviour
 			// Clamps so the view never leaves the page: x within ±maxDragWidth, y within ±10. When
 			// the view is wider than the page (iPhone width, size 10: half-width 15 vs 15), x is
 			// pinned by the later check.
-			if ( true == isDragUpdateRequired )
+			if ( true == isDragUpdateRequired || true == isZoomUpdateRequired )
 			{
+				isDragUpdateRequired = true;
 				if ( currentPosition.x - adjustedWidth < -maxDragWidth )
 				{
 					currentPosition = new Vector3( -maxDragWidth + adjustedWidth, currentPosition.y, 0.0f );
