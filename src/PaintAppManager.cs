@@ -403,8 +403,7 @@ public class PaintAppManager : MonoBehaviour
 		
 		foregroundDummyObject.texture = texture;
 		
-		paintSurface.SetBackground(ResourcesPaintApp.instance.GetTexture(texture));
-		paintSurface.SetBackgroundColour(Color.white);
+		paintSurface.SetForeground(ResourcesPaintApp.instance.GetTexture(texture));
 		
 		paintSurface.ClearFillActions();
 		paintSurface.RedrawPicture(1f, 0);
