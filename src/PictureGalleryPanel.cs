@@ -520,7 +520,7 @@ public class PictureGalleryPanel : GUIBasePanel, IPopupPanel
 	/// </summary>
 	void OnDeletePictureEvent()
 	{
-		if (isLoadingPictureList == true)
+		if (isLoadingPictureList == true || isPictureToBeUploaded == true || isCheckingLastUploadTime == true)
 		{
 			return;
 		}
@@ -534,6 +534,7 @@ public class PictureGalleryPanel : GUIBasePanel, IPopupPanel
 			// A negative index means nothing is selected.
 			if (0 > thumbnailRenderer.GetSelectedItem())
 			{
+				currentAction = eUserAction.NULL;
 				PopupManager.instance.ShowMessageOk(this, TextManager.GetText("MSG_PIC_GALLERY_NO_DOODLE_SELECTED"));
 			}
 			else

@@ -629,8 +629,8 @@ public class StoryGalleryPanel : GUIBasePanel, IPopupPanel
 		if ( true == isPopupPanelActive )
 			return;
 		
-		// check if still loading
-		if ( true == isLoadingStoryList )
+		// check if still loading or uploading
+		if ( true == isLoadingStoryList || true == isStoryToBeUploaded || true == isCheckingLastUploadTime )
 			return;
 	
 		// check for help mode
