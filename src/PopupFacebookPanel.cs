@@ -78,8 +78,9 @@ public class PopupFacebookPanel : MonoBehaviour
 		PaintAppManager.instance.LastFacebookComment = scriptTextField.Text;
 		
 		// targetPanel may be null when shown with a null target; this call and the one in
-		// OnCloseEvent do not check it.
-		targetPanel.OnPopupOkEvent();
+		// OnCloseEvent check it.
+		if (targetPanel != null)
+			targetPanel.OnPopupOkEvent();
 			
 		// Dismissed 0.2 seconds later rather than at once.
 		Invoke("ExitPanel", 0.2f);
@@ -89,7 +90,8 @@ public class PopupFacebookPanel : MonoBehaviour
 	
 	private void OnCloseEvent ()
 	{
-		targetPanel.OnPopupCancelEvent();
+		if (targetPanel != null)
+			targetPanel.OnPopupCancelEvent();
 		
 		Invoke("ExitPanel", 0.2f);
 	}
