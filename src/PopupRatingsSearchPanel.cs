@@ -18,7 +18,7 @@ public class PopupRatingsSearchPanel : MonoBehaviour
 	private bool isStartEventComplete = false;
 	
 	/// <summary>
-	/// Always 1 to 5 once the panel has been enabled again; OnEnable resets it to three stars.
+	/// Always 1 to 5; OnEnable resets it to three stars.
 	/// </summary>
 	private int rating = 0;
 	
@@ -66,6 +66,7 @@ public class PopupRatingsSearchPanel : MonoBehaviour
 	void Start()
 	{
 		isStartEventComplete = true;
+		OnEnable();
 	}
 
 	

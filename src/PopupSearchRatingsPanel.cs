@@ -90,6 +90,7 @@ public class PopupSearchRatingsPanel : MonoBehaviour
 	private void Start ()
 	{
 		isStartEventComplete = true;
+		OnEnable();
 	}
 	
 	
