@@ -752,7 +752,7 @@ public class FSItemList {
         string sPassword = "null";
 
         sEMail = PlayerPrefs.GetString("ProfileEmail");
-        sPassword = PlayerPrefs.GetString("ProfilePassword");
+        sPassword = WWW.EscapeURL(PlayerPrefs.GetString("ProfilePassword"));
 
         //Send request
         string url = m_ServerURL + "ig_deleteuser.php" +
@@ -1341,7 +1341,7 @@ public class FSItemList {
 
         bool loggedon = (PlayerPrefs.GetInt( "ProfileLoginOK") == 1) ? true : false;
         field_EMail = PlayerPrefs.GetString("ProfileEmail");
-        field_Password = PlayerPrefs.GetString("ProfilePassword");
+        field_Password = WWW.EscapeURL(PlayerPrefs.GetString("ProfilePassword"));
 
         return loggedon;
     }

@@ -170,7 +170,7 @@ public class RegisterPanel : GUIBasePanel, IPopupPanel
 				
 				if(hasError)
 				{
-					string strLoginCred = serverURL + "ig_register.php?username=" + txtName.text + "&password=" + txtPassword.text + "&email=" + WWW.EscapeURL(txtEmail.text);
+					string strLoginCred = serverURL + "ig_register.php?username=" + WWW.EscapeURL(txtName.text) + "&password=" + WWW.EscapeURL(txtPassword.text) + "&email=" + WWW.EscapeURL(txtEmail.text);
 					curWebRequest = new WWW(strLoginCred);
 					
 					isRegistering = true;
@@ -200,7 +200,7 @@ public class RegisterPanel : GUIBasePanel, IPopupPanel
 					
 					GuiConstantsPanel.instance.SetUserName(txtName.Text, false);
 					
-					string strLoginCred = serverURL + "ig_login_returnusername.php?&password=" + txtPassword.text + "&username=" + WWW.EscapeURL(txtEmail.text);
+					string strLoginCred = serverURL + "ig_login_returnusername.php?&password=" + WWW.EscapeURL(txtPassword.text) + "&username=" + WWW.EscapeURL(txtEmail.text);
 					curWebRequest = new WWW(strLoginCred);
 					
 					isLoggingIn = true;
@@ -346,7 +346,7 @@ public class RegisterPanel : GUIBasePanel, IPopupPanel
 			}
 			else
 			{
-				string strLoginCred = serverURL + "ig_login_returnusername.php?&password=" + txtPassword.text + "&username=" + WWW.EscapeURL(txtEmail.text);
+				string strLoginCred = serverURL + "ig_login_returnusername.php?&password=" + WWW.EscapeURL(txtPassword.text) + "&username=" + WWW.EscapeURL(txtEmail.text);
 				curWebRequest = new WWW(strLoginCred);
 				isLoggingIn = true;
 			}

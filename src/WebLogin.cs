@@ -59,7 +59,7 @@ public class WebLogin : MonoBehaviour
 		GUI.enabled = (null == request);
 		if (GUI.Button(new Rect(60, 240, 120, 30), "Login"))
 		{
-			string url = ServerInfo.instance.ServerURL + "ig_login_returnusername.php?&password=" + password + "&username=" + WWW.EscapeURL(email);
+			string url = ServerInfo.instance.ServerURL + "ig_login_returnusername.php?&password=" + WWW.EscapeURL(password) + "&username=" + WWW.EscapeURL(email);
 			request = new WWW(url);
 			message = "Logging in...";
 		}

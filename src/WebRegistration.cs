@@ -61,7 +61,7 @@ public class WebRegistration : MonoBehaviour
 		GUI.enabled = (null == request);
 		if (GUI.Button(new Rect(60, 240, 120, 30), "Register"))
 		{
-			string url = ServerInfo.instance.ServerURL + "ig_register.php?username=" + userName + "&password=" + password + "&email=" + WWW.EscapeURL(email);
+			string url = ServerInfo.instance.ServerURL + "ig_register.php?username=" + WWW.EscapeURL(userName) + "&password=" + WWW.EscapeURL(password) + "&email=" + WWW.EscapeURL(email);
 			request = new WWW(url);
 			message = "Registering...";
 		}

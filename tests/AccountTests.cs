@@ -56,6 +56,13 @@ public class AccountTests
 			"type Register txtName ann", "type Register txtEmail kid@mail.example", "type Register txtPassword other", "press Register OnCheckProfileThenRegisterEvent", "wait 1", "show");
 		Assert.Contains(TextManager.GetText("MSG_REGISTRATION_USERNAME_UNAVAILABLE"), app.Output);
 		Assert.Contains(TextManager.GetText("MSG_REGISTRATION_EMAIL_UNAVAILABLE"), app.LastShow());
+
+		// A password with an ampersand and a plus is registered and logs in as typed.
+		app = new App { Proxy = server.Proxy };
+		app.Run(Start, "press PopupMsgCancelOk OnOkEvent", "wait 1", "type Register txtName ann", "type Register txtEmail ann@mail.example",
+			"type Register txtPassword p&ss+1", "press Register OnCheckProfileThenRegisterEvent", "wait 1", "show");
+		Assert.Contains(TextManager.GetText("MSG_LOGIN_SUCCESS"), app.LastShow());
+		Assert.Equal("TRUE#ann", server.Ask("ig_login_returnusername.php?&password=p%26ss%2B1&username=ann%40mail.example"));
 	}
 
 	[Fact]
