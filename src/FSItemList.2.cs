@@ -2028,7 +2028,7 @@ public class FSItemList {
             CurFile.Write("\t<fsitem>\n");
             CurFile.Write("\t\t<guid>" + ExportList[i].guid + "</guid>\n");
             CurFile.Write("\t\t<orig_guid>" + ExportList[i].orig_guid + "</orig_guid>\n");
-            CurFile.Write("\t\t<name>" + ExportList[i].name + "</name>\n");
+            CurFile.Write("\t\t<name>" + System.Security.SecurityElement.Escape(ExportList[i].name) + "</name>\n");
             CurFile.Write("\t\t<author_email>" + ExportList[i].author_email + "</author_email>\n");
             CurFile.Write("\t\t<date_uploaded>" + ExportList[i].date_uploaded + "</date_uploaded>\n");
             CurFile.Write("\t\t<contentpack>" + ExportList[i].contentpack + "</contentpack>\n");

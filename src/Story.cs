@@ -290,7 +290,7 @@ public class Story : MonoBehaviour
                                    "id=\"" + text.id + "\" " +
                                    "type=\"" + text.type + "\">");
                             xml.Append("<contentpack>" + (int)text.contentPack + "</contentpack>");
-                            xml.Append("<text>" + text.text + "</text>");
+                            xml.Append("<text>" + System.Security.SecurityElement.Escape(text.text) + "</text>");
                             xml.Append("<font>" + text.fontIndex + "</font>");
                             xml.Append("<posx>" + text.position.x + "</posx>");
                             xml.Append("<posy>" + text.position.y + "</posy>");

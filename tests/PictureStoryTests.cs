@@ -138,8 +138,9 @@ public class PictureStoryTests
 		App app = new App();
 		app.Run(App.Seq(Pictures(3)));
 		string[] pictures = Guids(app, "LocalPictures.xml");
-		// Farm gets a page in the editor opened from the gallery, which returns to the gallery.
-		app.Run(App.Seq(Start, "press MainMenu OnStoriesEvent", "wait 1", Story("Farm", 0, 1), Story("Pond", 2), "press Stories OnGoToGalleryStoriesEvent", "wait 1",
+		// Farm gets a page in the editor opened from the gallery, which returns to the gallery. The
+		// third story's name holds markup characters.
+		app.Run(App.Seq(Start, "press MainMenu OnStoriesEvent", "wait 1", Story("Farm", 0, 1), Story("Pond", 2), Story("Tom & <Jerry>", 0), "press Stories OnGoToGalleryStoriesEvent", "wait 1",
 			Touch(0), "press StoryGallery OnEditStoryEvent", "wait 1", "press StoryEditor OnAddPageEvent", "wait 1", Touch(2), "press StoryAddPageGallery OnAddPageEvent", "wait 1",
 			"press GuiConstants OnBackEvent", "wait 1", "press PopupMsgFieldCancelOk OnOkEvent", "wait 1", Touch(1), "press StoryGallery OnPlayStoryEvent", "wait 1",
 			"press ViewingGallery OnPlayEvent", "wait 4", "press ViewingGallery OnEditEvent", "wait 1", "show"));
