@@ -882,11 +882,13 @@ public partial class PaintBrushSurface : MonoBehaviour
 		
 		//Draw!
 		bool bFirstPaintAction = true;
-		// The brush texture is rebuilt only when type, pattern or colour differ from the previous
-		// BrushChange in this replay. The first one always rebuilds.
+		// The brush texture is rebuilt only when type, pattern, colour, radius or hardness differ
+		// from the previous BrushChange in this replay. The first one always rebuilds.
 		BrushType LastBrushType = BrushType.Pencil;
 		Texture2D LastBrushPatTex = null;
 		Color LastBrushColour = Color.white;
+		float LastBrushRadius = 0.0f;
+		float LastBrushHardness = 0.0f;
 		for ( int i=StartIndex; i<LastActionIdx; ++i )
 		{
 			switch ( m_PaintActions[i].Type )
@@ -897,8 +899,9 @@ public partial class PaintBrushSurface : MonoBehaviour
 					m_CurBrushPattern = ResourcesPaintApp.instance.GetTexture(m_PaintActions[i].BrushPattern);
 					m_CurBrushColour = m_PaintActions[i].BrushColour;
 					m_CurBrushRadius = m_PaintActions[i].BrushRadius;
+					m_CurBrushHardness = m_PaintActions[i].BrushHardness;
 					
-					//Only generate a new one if our type, pattern or colour has changed
+					//Only generate a new one if our type, pattern, colour, radius or hardness has changed
 					//Else it's wasteful
 					bool bRefresh = false;
 					if ( bFirstPaintAction )
@@ -919,11 +922,17 @@ public partial class PaintBrushSurface : MonoBehaviour
 						{
 							bRefresh = true;
 						}
+						else if ( m_CurBrushRadius != LastBrushRadius || m_CurBrushHardness != LastBrushHardness )
+						{
+							bRefresh = true;
+						}
 					}
 					
 					LastBrushType = m_CurBrushType;
 					LastBrushPatTex = m_CurBrushPattern;
 					LastBrushColour = m_CurBrushColour; 
+					LastBrushRadius = m_CurBrushRadius;
+					LastBrushHardness = m_CurBrushHardness;
 					bFirstPaintAction = false;
 					
 					if ( bRefresh )

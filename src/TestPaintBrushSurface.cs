@@ -406,16 +406,14 @@ public partial class TestPaintBrushSurface : MonoBehaviour {
 		FullPath += ".bin";
 
 
+		FileStream fs = new FileStream(FullPath, FileMode.Open);
+		BinaryReader reader = new BinaryReader(fs);
+
 		m_PaintActions.Clear();
 		m_RedoPaintActions.Clear();
 
 
-
-		FileStream fs = new FileStream(FullPath, FileMode.Open);
-		BinaryReader reader = new BinaryReader(fs);
-
-
-		// An empty file leaves both action lists cleared, because they were emptied above before
+		// An empty file leaves both action lists cleared, because they were emptied above once
 		// the file was opened.
 		if (fs.Length == 0)
 		{
@@ -663,6 +661,8 @@ public partial class TestPaintBrushSurface : MonoBehaviour {
 		BrushType bs = BrushType.Pencil;
 		Texture2D ps = null;
 		Color cs = Color.white;
+		float rs = 0.0f;
+		float hs = 0.0f;
 
 		//Setup the state all over again
 		bFirstBrushsequence = true;
@@ -677,6 +677,7 @@ public partial class TestPaintBrushSurface : MonoBehaviour {
 				m_CurBrushPattern = null;
 				m_CurBrushColour = m_PaintActions[i].BrushColour;
 				m_CurBrushRadius = m_PaintActions[i].BrushRadius;
+				m_CurBrushHardness = m_PaintActions[i].BrushHardness;
 
 				bool newbrush = false;
 				if ( bFirstBrushsequence )
@@ -685,11 +686,13 @@ public partial class TestPaintBrushSurface : MonoBehaviour {
 				}
 				else
 				{
-					// A brush texture is rebuilt only when type, pattern or colour changes. A
-					// change of radius alone updates m_CurBrushRadius without a rebuild.
+					// A brush texture is rebuilt only when type, pattern, colour, radius or
+					// hardness changes.
 					if (( m_CurBrushType != bs ) ||
 					( m_CurBrushPattern != ps ) ||
-					( m_CurBrushColour != cs ))
+					( m_CurBrushColour != cs ) ||
+					( m_CurBrushRadius != rs ) ||
+					( m_CurBrushHardness != hs ))
 					{
 						newbrush = true;
 					}
@@ -699,6 +702,8 @@ public partial class TestPaintBrushSurface : MonoBehaviour {
 				bs = m_CurBrushType;
 				ps = m_CurBrushPattern;
 				cs = m_CurBrushColour;
+				rs = m_CurBrushRadius;
+				hs = m_CurBrushHardness;
 				bFirstBrushsequence = false;
 
 				//Calling redraw rebuilds the brush as soon as it sees a brushchange, but we can optimise by checking for match
@@ -918,7 +923,7 @@ public partial class TestPaintBrushSurface : MonoBehaviour {
 			}
 
 			//Step 2: Check below
-			if ( ( seg.Y < 767 )&&(seg.bCheckBelow) )
+			if ( ( seg.Y < 1023 )&&(seg.bCheckBelow) )
 			{
 				int SegYOff = (seg.Y +1 )*1024;
 
@@ -1024,6 +1029,12 @@ public partial class TestPaintBrushSurface : MonoBehaviour {
 		//Get the current pixel from the screenshot
 		int FillXcP = (int)X;
 		int FillYcP = (int)Y;
+		if ( ( FillXcP < 0 ) || ( FillXcP > 1023 ) || ( FillYcP < 0 ) || ( FillYcP > 1023 ) )
+		{
+			pinnedArray.Free();
+			GL.PopMatrix();
+			return;
+		}
 		// The seed pixel index is row * 1024 + column, so X and Y must lie inside the 1024 by 1024
 		// buffer.
 		Color FillCurChromaPixel = PixelBuffer[(FillYcP*1024) + FillXcP];
@@ -1080,7 +1091,11 @@ public partial class TestPaintBrushSurface : MonoBehaviour {
 			{
 				//On actual hardware, we need to use the nudged colour to prevent accumulative flood errors.
 				col32int = nudgedcol32int;
+				FloodFill(PixelBuffer, FillXcP, FillYcP, (Color)FillCurChromaPixel, NudgedColour);
+				FillCurChromaPixel = NudgedColour;
 			}
+
+			FloodFill(PixelBuffer, FillXcP, FillYcP, (Color)FillCurChromaPixel, FillColour);
 		}
 
 		//Full buffer upload
