@@ -237,7 +237,7 @@ public class ThumbGalleryRenderMultSelect : MonoBehaviour {
 		
 		if( m_bThumbCircleMouseDown )
 		{
-			float MouseDelt = 0;
+			float MouseDelt = m_ThumbCircleMouseStartX - Input.mousePosition.x;
 			
 			MouseDelt /= 600.0f;
 			
