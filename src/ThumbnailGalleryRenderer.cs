@@ -356,7 +356,7 @@ public class ThumbnailGalleryRenderer : MonoBehaviour
 		
 		if( m_bThumbCircleMouseDown == true )
 		{
-			float	MouseDelta = 0;
+			float	MouseDelta = m_ThumbCircleMouseStartX - Input.mousePosition.x;
 			MouseDelta /= 600.0f;
 			if( MouseDelta > 4.0f )	MouseDelta = 4.0f;
 			if( MouseDelta < -4.0f )	MouseDelta = -4.0f;
