@@ -336,6 +336,7 @@ public class ThumbnailGalleryRenderer02 : MonoBehaviour
           {
             if (Input.GetMouseButtonUp(0))
             {
+              bool bItemPressed = m_bDragMouseDown;
               m_bDragMouseDown = false;
               m_bThumbCircleMouseDown = false;
               m_bDragThumbOn = false;
@@ -346,7 +347,7 @@ public class ThumbnailGalleryRenderer02 : MonoBehaviour
               {
                 // A release with no movement on the item that was already selected counts as a
                 // repeat tap.
-                if (m_LastSelectedItem == m_SelectedItem)
+                if (bItemPressed && m_LastSelectedItem == m_SelectedItem)
                   ThumbnailDoubleTapped();
               }
 
@@ -371,7 +372,7 @@ public class ThumbnailGalleryRenderer02 : MonoBehaviour
               }
               else
               {
-                if (Vector3.Magnitude(Input.mousePosition - m_DragPosStart) > 2.5f)
+                if (m_bDragMouseDown && Vector3.Magnitude(Input.mousePosition - m_DragPosStart) > 2.5f)
                 {
                   m_bDragPageOn = false;
                   m_bDragThumbOn = true;
@@ -409,9 +410,7 @@ public class ThumbnailGalleryRenderer02 : MonoBehaviour
 
     if (m_bThumbCircleMouseDown)
     {
-      // The magnitude is always zero here, so holding the mouse down keeps the target at the page
-      // where the press began.
-      float fMag = 0.0f;
+      float fMag = m_ThumbCircleMouseStartX - Input.mousePosition.x;
       fMag /= 600.0f;
 
       if (fMag > 4.0f)
