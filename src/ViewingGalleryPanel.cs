@@ -417,6 +417,7 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 		isCommentsAvailable = true ;
 		isRatingsAvailable = true ;
 		isReportsAvailable = true ;
+		isUploadsAvailable = true ;
 		// Clears any leftover comment state from an earlier viewing.
 		PlayerPrefs.SetInt("UserCommentProfanityIssue",0) ;
 		PlayerPrefs.SetString("UserCommentString","") ;
@@ -788,6 +789,7 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 				{
 					Debug.Log("Warning: upload time retrieval error.") ;
 					isCheckingLastUploadTime = false ;
+					isViewingPicture = true ;
 					return ;
 				}
 				int lastUploadTimeInMins = pictureList.GetReturnValue1() ;
@@ -803,6 +805,7 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 						MIN_MINUTES_BETWEEN_UPLOADS.ToString() + " " +
 						TextManager.GetText("MSG_PIC_GALLERY_UPLOAD_DELAYED_1_2")) ;
 					isCheckingLastUploadTime = false ;
+					isViewingPicture = true ;
 					return ;
 				}
 				
