@@ -24,18 +24,18 @@ public class BackPanelPaintApp : MonoBehaviour
 	{
 		instance = this;
 
-		GameObject actualCameraObject = null;
+		GameObject panelManagerObject = null;
 
 		if (null == backPanelManager)
 		{
-			actualCameraObject = GameObject.Find("GUICamera/BackPanelManager");
-			backPanelManager = actualCameraObject.GetComponent<UIPanelManager>();
+			panelManagerObject = GameObject.Find("GUICamera/BackPanelManager");
+			backPanelManager = panelManagerObject.GetComponent<UIPanelManager>();
 		}
 
 		if (null == menuPanelManager)
 		{
-			actualCameraObject = GameObject.Find("GUICamera/MenuPanelManager");
-			menuPanelManager = actualCameraObject.GetComponent<UIPanelManager>();
+			panelManagerObject = GameObject.Find("GUICamera/MenuPanelManager");
+			menuPanelManager = panelManagerObject.GetComponent<UIPanelManager>();
 		}
 	}
 

@@ -933,17 +933,16 @@ public class GUIBackgroundPanel : MonoBehaviour
     }
     
     /// <summary>
-    /// Converts 0..255 channel values into Unity's 0..1 floats. Despite the names h, s and v, the
-    /// values are plain RGBA.
+    /// Converts 0..255 channel values into Unity's 0..1 floats.
     /// </summary>
     Color GetColorFromRGB(int r, int g, int b, int a)
     {  
-      	float h,s,v;
-      	float x = 0;
-      	h = r/255.0f;
-      	s = g/255.0f;
-      	v = b/255.0f;
-      	x = a/255.0f;
-      	return new Color(h,s,v,x);  
+      	float red,green,blue;
+      	float alpha = 0;
+      	red = r/255.0f;
+      	green = g/255.0f;
+      	blue = b/255.0f;
+      	alpha = a/255.0f;
+      	return new Color(red,green,blue,alpha);  
     }
 }

@@ -2168,8 +2168,8 @@ public partial class PaintBrushSurface : MonoBehaviour
 					SinIn = 1.0f - (SinIn - 1.0f);
 				}
 
-				float Wut = Mathf.Acos(1.0f - SinIn);
-				float JumpUp = Mathf.Sin(Wut) * EraserSize;
+				float Angle = Mathf.Acos(1.0f - SinIn);
+				float JumpUp = Mathf.Sin(Angle) * EraserSize;
 
 				int JumpUpIdxl = (int)JumpUp;
 				

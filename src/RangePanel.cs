@@ -99,14 +99,14 @@ public class RangePanel : GUIPanel
 		case "ToolWidth":
 		case "ToolHardness":
 			GameObject goPaintSurface = GameObject.Find("PaintSurfaceCamera");
-			PaintBrushSurface thumbnailRenderer = null;
+			PaintBrushSurface paintSurface = null;
 			if (goPaintSurface)
 			{
-				thumbnailRenderer = goPaintSurface.GetComponent<PaintBrushSurface>();
+				paintSurface = goPaintSurface.GetComponent<PaintBrushSurface>();
 			}
 			else
 			{
-				// Only logged; the setup calls below still dereference thumbnailRenderer.
+				// Only logged; the setup calls below still dereference paintSurface.
 				Debug.Log("Error: Couldn't find paint surface camera - no paint surface or thumbnail renderer referenced.");
 			}
 			
@@ -116,35 +116,35 @@ public class RangePanel : GUIPanel
 				switch (type)
 				{
 				case ePageObjectToolType.PENCIL:
-					thumbnailRenderer.SetupBrushRadius(1.5f + (lastRangeValue * (6.5f - 1.5f)));
+					paintSurface.SetupBrushRadius(1.5f + (lastRangeValue * (6.5f - 1.5f)));
 					GUIBackgroundPanel.instance.SetToolIconSize(lastRangeValue, 1.5f, 5f);
 					break;
 				case ePageObjectToolType.PAINTBRUSH:
-					thumbnailRenderer.SetupBrushRadius(10f + (lastRangeValue * (71.5f - 10f)));
+					paintSurface.SetupBrushRadius(10f + (lastRangeValue * (71.5f - 10f)));
 					GUIBackgroundPanel.instance.SetToolIconSize(lastRangeValue, 10, 61.5f);
 					break;
 				case ePageObjectToolType.CRAYON:
-					thumbnailRenderer.SetupBrushRadius(5f + (lastRangeValue * (17f - 5f)));
+					paintSurface.SetupBrushRadius(5f + (lastRangeValue * (17f - 5f)));
 					GUIBackgroundPanel.instance.SetToolIconSize(lastRangeValue, 5, 12);
 					break;
 				case ePageObjectToolType.PEN:
 					// Gives 1.5 to 63 over the slider range.
-					thumbnailRenderer.SetupBrushRadius(1.5f + (lastRangeValue * 61.5f));
+					paintSurface.SetupBrushRadius(1.5f + (lastRangeValue * 61.5f));
 					GUIBackgroundPanel.instance.SetToolIconSize(lastRangeValue, 1.5f, 61.5f);
 					break;
 				case ePageObjectToolType.CHALK:
-					thumbnailRenderer.SetupBrushRadius(10f + (lastRangeValue * (34f - 10f)));
+					paintSurface.SetupBrushRadius(10f + (lastRangeValue * (34f - 10f)));
 					GUIBackgroundPanel.instance.SetToolIconSize(lastRangeValue, 10, 24);
 					break;
 				case ePageObjectToolType.PATTERNBRUSH:
-					thumbnailRenderer.SetupBrushRadius(10f + (lastRangeValue * (71.5f - 10f)));
+					paintSurface.SetupBrushRadius(10f + (lastRangeValue * (71.5f - 10f)));
 					GUIBackgroundPanel.instance.SetToolIconSize(lastRangeValue, 10, 61.5f);
 					break;
 				}
 			}
 			else if (PlayerPrefs.GetString("RangeFunction") == "ToolHardness")
 			{
-				thumbnailRenderer.SetupBrushHardness(lastRangeValue);
+				paintSurface.SetupBrushHardness(lastRangeValue);
 			}
 			break;
 		}

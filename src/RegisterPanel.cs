@@ -307,27 +307,27 @@ public class RegisterPanel : GUIBasePanel, IPopupPanel
 		else if (isRegistering)
 			return;
 			
-		bool hasError = true;
+		bool isInputValid = true;
 		
 		if (!CheckName())
 		{
 			txtName.Text = string.Empty;
-			hasError = false;
+			isInputValid = false;
 		}
 		
 		if (!CheckEmail())
 		{
 			txtEmail.Text = string.Empty;
-			hasError = false;
+			isInputValid = false;
 		}
 		
 		if (!CheckPassword())
 		{
 			txtPassword.Text = string.Empty;
-			hasError = false;
+			isInputValid = false;
 		}
 		
-		if (hasError)
+		if (isInputValid)
 		{		
 			SetName();
 			SetEmail();

@@ -906,11 +906,11 @@ public class StoryEditorPanel : GUIBasePanel, IPopupPanel
 		{
 			string duplicateItem = pageList.GetItem(currentIndex).guid;
 			
-			FSItemList storiesList = new FSItemList();
-			storiesList.Load_Local_MyPictures(MainMenuManager.instance.GetCurrentUserEmail());
+			FSItemList picturesList = new FSItemList();
+			picturesList.Load_Local_MyPictures(MainMenuManager.instance.GetCurrentUserEmail());
 			
-			int newPicIndex = storiesList.AddPicture();
-			FSItem newPic = storiesList.GetItem(newPicIndex);
+			int newPicIndex = picturesList.AddPicture();
+			FSItem newPic = picturesList.GetItem(newPicIndex);
 			newPic.author_email = MainMenuManager.instance.GetCurrentUserEmail();
 			string newPicGUID = newPic.guid;
 			
@@ -925,7 +925,7 @@ public class StoryEditorPanel : GUIBasePanel, IPopupPanel
 				Debug.Log("Error duplicating files: "+duplicateItem);
 				
 				// error
-				storiesList.DeleteItem(newPicIndex);
+				picturesList.DeleteItem(newPicIndex);
 				
 				return;
 			}
@@ -935,7 +935,7 @@ public class StoryEditorPanel : GUIBasePanel, IPopupPanel
 			int index = pageList.AddPicture();
 			pageList.GetItem(index).guid = newPicGUID;
 
-			storiesList.Save_Local_MyPictures();
+			picturesList.Save_Local_MyPictures();
 			
 			SaveLocalStory();
 			

@@ -1759,10 +1759,10 @@ public partial class TestPaintBrushSurface : MonoBehaviour {
 		    		else
 		    		{
 						//Render gradient along non zero hardness
-						float fghr = ( ( src.magnitude - ( Hardness * Radius ) ) / ( ( ( 1.0f - Hardness ) * Radius ) ) );
-						fghr = 1.0f - fghr;
-						fghr *= 255.0f;
-						SetBrushTexturePixMirror( i, j, (byte)fghr, BrushCol_R, BrushCol_G, BrushCol_B );
+						float Falloff = ( ( src.magnitude - ( Hardness * Radius ) ) / ( ( ( 1.0f - Hardness ) * Radius ) ) );
+						Falloff = 1.0f - Falloff;
+						Falloff *= 255.0f;
+						SetBrushTexturePixMirror( i, j, (byte)Falloff, BrushCol_R, BrushCol_G, BrushCol_B );
 		    		}
 	    		}
 			}
@@ -1937,12 +1937,12 @@ public partial class TestPaintBrushSurface : MonoBehaviour {
 			{
 				//We need to draw a deterministic random smattering of quads with different rotations, so create a sadly necessary local copy that we can modify with a random offset
 				RandomSeedOffset = RandomSeedOffset * 67812387;
-				int gfd = RandomSeedOffset;
-				float rr = GetFixedRandom(0, Mathf.PI * 2, ref gfd);
+				int Seed = RandomSeedOffset;
+				float rr = GetFixedRandom(0, Mathf.PI * 2, ref Seed);
 				// Jitter grows with the brush. For example, radius 24 gives at most 24 / 64 * 28 =
 				// 10.5 pixels of offset, in a random direction.
 				float jit = ( m_CurBrushRadius / 64 ) * 28;
-				jit *= GetFixedRandom(0, 1, ref gfd);
+				jit *= GetFixedRandom(0, 1, ref Seed);
 				StartX += Mathf.Sin(rr) * jit;
 				StartY += Mathf.Cos(rr) * jit;
 
@@ -1950,7 +1950,7 @@ public partial class TestPaintBrushSurface : MonoBehaviour {
 				// The rotation is drawn after the two jitter values, so the order of these calls
 				// fixes which random numbers each one gets. Reordering them changes every saved
 				// pattern stroke on replay.
-				float rot = GetFixedRandom(0, Mathf.PI * 2, ref gfd);
+				float rot = GetFixedRandom(0, Mathf.PI * 2, ref Seed);
 
 				Vector2 t = new Vector2(StartX, StartY);
 				Vector2 tl = new Vector2(-m_CurBrushRadius, -m_CurBrushRadius);

@@ -407,11 +407,11 @@ public class ThumbGalleryRenderMultSelect : MonoBehaviour {
 		if(MouseX > 0.0f && MouseX < m_PageWidth &&
 			MouseY > 0.0f && MouseY < m_PageHeight	)
 		{
-			int IdealHeight = (m_GalleryWidth * m_BlockIdealWidth) + ( (m_GalleryWidth-1) * m_GalleryGridSpacing );
-			int IdealWidth = (m_GalleryHeight * m_BlockIdealHeight) + ( (m_GalleryHeight-1) * m_GalleryGridSpacing );
+			int IdealWidth = (m_GalleryWidth * m_BlockIdealWidth) + ( (m_GalleryWidth-1) * m_GalleryGridSpacing );
+			int IdealHeight = (m_GalleryHeight * m_BlockIdealHeight) + ( (m_GalleryHeight-1) * m_GalleryGridSpacing );
 			
-			float fMultX = (float)m_PageWidth/(float)IdealHeight;
-			float fMultY = (float)m_PageHeight/(float)IdealWidth;
+			float fMultX = (float)m_PageWidth/(float)IdealWidth;
+			float fMultY = (float)m_PageHeight/(float)IdealHeight;
 			
 			int GridSquareWidth  = (int)(m_BlockIdealWidth  * fMultX);
 			int GridSquareHeight = (int)(m_BlockIdealHeight * fMultY);

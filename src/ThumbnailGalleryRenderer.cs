@@ -408,12 +408,12 @@ public class ThumbnailGalleryRenderer : MonoBehaviour
 		{
 			if( Input.GetMouseButtonDown( 0 ) && m_bInputEnabled )
 			{
-				int	IsWithinWidth = m_PageWidth;
-				int	IsWithinHeight = m_PageHeight;
+				int	PageWidth = m_PageWidth;
+				int	PageHeight = m_PageHeight;
 				
 				// m_ThumbCentreY is measured top-down, but Input.mousePosition is bottom-up, hence
 				// the flip.
-				if( IsMouseWithin( m_ThumbCentreX - IsWithinWidth / 2, Screen.height - m_ThumbCentreY - IsWithinHeight / 2, IsWithinWidth, IsWithinHeight ) == true )
+				if( IsMouseWithin( m_ThumbCentreX - PageWidth / 2, Screen.height - m_ThumbCentreY - PageHeight / 2, PageWidth, PageHeight ) == true )
 				{
 					m_bThumbCircleMouseDown = true;
 					m_ThumbCircleMouseStartX = Input.mousePosition.x;
@@ -564,7 +564,7 @@ public class ThumbnailGalleryRenderer : MonoBehaviour
 			if( ThisOffset <= -Diameter )		continue;
 			if( ThisOffset >= Diameter )		continue;
 			
-			FSItem	CurItemList = m_CurItemList.GetItem( i+1 );
+			FSItem	CurItem = m_CurItemList.GetItem( i+1 );
 			
 			float	ThisTurn = ThisOffset;
 			

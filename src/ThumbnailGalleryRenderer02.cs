@@ -433,9 +433,9 @@ public class ThumbnailGalleryRenderer02 : MonoBehaviour
         m_DestThumbCirclePos = Mathf.Floor(m_DestThumbCirclePos + 0.5f);
 
         Vector2 MoveVector = new Vector2(Input.mousePosition.x - m_ThumbCircleMouseStartX, Input.mousePosition.y - m_ThumbCircleMouseStartY);
-        float fSquareMag = MoveVector.magnitude;
+        float fMoveMag = MoveVector.magnitude;
 
-        if (fSquareMag < m_DragTolerance)
+        if (fMoveMag < m_DragTolerance)
         {
           //It's a click
 
@@ -680,7 +680,7 @@ public class ThumbnailGalleryRenderer02 : MonoBehaviour
       float fUOffset = (float)HorzIndex * fThumbTexCoordMaxX;
       float fVOffset = (float)VertIndex * fThumbTexCoordMaxY;
 
-      Color Clear = new Color(1.0f, 1.0f, 1.0f, 1.0f);
+      Color White = new Color(1.0f, 1.0f, 1.0f, 1.0f);
 
       for (int y = 0; y < m_GalleryHeight; y++)
       {
@@ -720,7 +720,7 @@ public class ThumbnailGalleryRenderer02 : MonoBehaviour
             if (bRender == false)
               continue;
 
-            RenderGridThumb(bHighlighted, CurTexIndex, fUOffset, fVOffset, CurGridPosX, CurGridPosY, GridThumbRenderWidth, GridThumbRenderHeight, Clear);
+            RenderGridThumb(bHighlighted, CurTexIndex, fUOffset, fVOffset, CurGridPosX, CurGridPosY, GridThumbRenderWidth, GridThumbRenderHeight, White);
           }
         }
       }
@@ -735,7 +735,7 @@ public class ThumbnailGalleryRenderer02 : MonoBehaviour
         {
           if (m_CurItemList.GetItem(m_DragSelectedItem).selected_item)
           {
-            Color Clear = new Color(1.0f, 1.0f, 1.0f, 1.0f);
+            Color White = new Color(1.0f, 1.0f, 1.0f, 1.0f);
             int CurGridPosX = (int)Input.mousePosition.x;
             int CurGridPosY = (int)(Screen.height - Input.mousePosition.y);
 
@@ -748,7 +748,7 @@ public class ThumbnailGalleryRenderer02 : MonoBehaviour
 
             CurTexIndex = GetThumbScreenshot(CurItem.guid);
 
-            RenderGridThumb(true, CurTexIndex, 0.0f, 0.0f, CurGridPosX, CurGridPosY, GridThumbRenderWidth, GridThumbRenderHeight, Clear);
+            RenderGridThumb(true, CurTexIndex, 0.0f, 0.0f, CurGridPosX, CurGridPosY, GridThumbRenderWidth, GridThumbRenderHeight, White);
           }
         }
       }

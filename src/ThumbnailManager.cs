@@ -162,12 +162,12 @@ public class ThumbnailManager : MonoBehaviour
 							string thisSaveFile = sPath + "/" + m_NetCurDLThumb[n].guid + ".jpg";
 									if (System.IO.File.Exists(thisSaveFile) )
 									{
-										FileStream writerFileStream = new FileStream(thisSaveFile, FileMode.Open);
-										BinaryReader br = new BinaryReader(writerFileStream);
-										DataSize = (int)writerFileStream.Length;
+										FileStream readerFileStream = new FileStream(thisSaveFile, FileMode.Open);
+										BinaryReader br = new BinaryReader(readerFileStream);
+										DataSize = (int)readerFileStream.Length;
 										byte[] _data = br.ReadBytes(DataSize);
 										br.Close();
-										writerFileStream.Close();
+										readerFileStream.Close();
 					
 										StoreThumb( DataSize, _data, m_NetCurDLThumb[n].guid );
 									}

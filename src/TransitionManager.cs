@@ -48,7 +48,7 @@ public class TransitionManager : MonoBehaviour
 
 	public void StartTransition(eTransitionType TransitionType, float TransitionLength)
 	{
-		bool flag = false;
+		bool isStarted = false;
 		if (TransitionType == eTransitionType.TT_FADEIN)
 		{
 			m_TransitionLength = TransitionLength;
@@ -58,7 +58,7 @@ public class TransitionManager : MonoBehaviour
 			m_FadeSprite.SetColor(m_CurColour);
 			m_FadeObject.SetActive(true);
 			m_State = eTransitionState.TS_FADEIN;
-			flag = true;
+			isStarted = true;
 		}
 		else if (TransitionType == eTransitionType.TT_FADEOUT)
 		{
@@ -66,9 +66,9 @@ public class TransitionManager : MonoBehaviour
 			{
 				if (m_State == eTransitionState.TS_FADEIN)
 				{
-					float num = m_CurrentTransitionTime / m_TransitionLength;
+					float progress = m_CurrentTransitionTime / m_TransitionLength;
 					m_TransitionLength = TransitionLength;
-					m_CurrentTransitionTime = (1f - num) * TransitionLength;
+					m_CurrentTransitionTime = (1f - progress) * TransitionLength;
 				}
 				else
 				{
@@ -79,7 +79,7 @@ public class TransitionManager : MonoBehaviour
 				m_CurColour.a = 0f;
 				m_FadeObject.SetActive(true);
 				m_State = eTransitionState.TS_FADEOUT;
-				flag = true;
+				isStarted = true;
 			}
 		}
 		else if (TransitionType == eTransitionType.TT_WHITEOUT)
@@ -90,7 +90,7 @@ public class TransitionManager : MonoBehaviour
 			m_CurColour.a = 0f;
 			m_FadeObject.SetActive(true);
 			m_State = eTransitionState.TS_WHITEOUT;
-			flag = true;
+			isStarted = true;
 		}
 		else
 		{
@@ -98,7 +98,7 @@ public class TransitionManager : MonoBehaviour
 			m_CurrentTransitionTime = 0f;
 			m_State = eTransitionState.TS_IDLE;
 		}
-		if (flag && TransitionStarted != null)
+		if (isStarted && TransitionStarted != null)
 		{
 			TransitionStarted();
 		}
@@ -133,67 +133,67 @@ public class TransitionManager : MonoBehaviour
 		{
 			return;
 		}
-		float num = 0f;
+		float progress = 0f;
 		switch (m_State)
 		{
 		case eTransitionState.TS_FADEIN:
-			num = m_CurrentTransitionTime / m_TransitionLength;
-			if (num < 0f)
+			progress = m_CurrentTransitionTime / m_TransitionLength;
+			if (progress < 0f)
 			{
-				num = 0f;
+				progress = 0f;
 			}
-			if (num > 1f)
+			if (progress > 1f)
 			{
-				num = 1f;
+				progress = 1f;
 			}
 			m_CurColour.r = (m_CurColour.g = (m_CurColour.b = 0f));
-			m_CurColour.a = 1f - num;
+			m_CurColour.a = 1f - progress;
 			m_FadeSprite.SetColor(m_CurColour);
 			break;
 		case eTransitionState.TS_WHITEOUT:
 			if (m_CurrentTransitionTime < m_TransitionLength / 2f)
 			{
-				num = m_CurrentTransitionTime / (m_TransitionLength / 2f);
-				if (num < 0f)
+				progress = m_CurrentTransitionTime / (m_TransitionLength / 2f);
+				if (progress < 0f)
 				{
-					num = 0f;
+					progress = 0f;
 				}
-				if (num > 1f)
+				if (progress > 1f)
 				{
-					num = 1f;
+					progress = 1f;
 				}
 				m_CurColour.r = (m_CurColour.g = (m_CurColour.b = 1f));
-				m_CurColour.a = num;
+				m_CurColour.a = progress;
 				m_FadeSprite.SetColor(m_CurColour);
 			}
 			else
 			{
-				num = (m_CurrentTransitionTime - m_TransitionLength / 2f) / (m_TransitionLength / 2f);
-				if (num < 0f)
+				progress = (m_CurrentTransitionTime - m_TransitionLength / 2f) / (m_TransitionLength / 2f);
+				if (progress < 0f)
 				{
-					num = 0f;
+					progress = 0f;
 				}
-				if (num > 1f)
+				if (progress > 1f)
 				{
-					num = 1f;
+					progress = 1f;
 				}
 				m_CurColour.r = (m_CurColour.g = (m_CurColour.b = 1f));
-				m_CurColour.a = 1f - num;
+				m_CurColour.a = 1f - progress;
 				m_FadeSprite.SetColor(m_CurColour);
 			}
 			break;
 		case eTransitionState.TS_FADEOUT:
-			num = m_CurrentTransitionTime / m_TransitionLength;
-			if (num < 0f)
+			progress = m_CurrentTransitionTime / m_TransitionLength;
+			if (progress < 0f)
 			{
-				num = 0f;
+				progress = 0f;
 			}
-			if (num > 1f)
+			if (progress > 1f)
 			{
-				num = 1f;
+				progress = 1f;
 			}
 			m_CurColour.r = (m_CurColour.g = (m_CurColour.b = 0f));
-			m_CurColour.a = num;
+			m_CurColour.a = progress;
 			m_FadeSprite.SetColor(m_CurColour);
 			break;
 		}
