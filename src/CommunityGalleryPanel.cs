@@ -696,15 +696,9 @@ public class CommunityGalleryPanel : GUIBasePanel, IPopupPanel
 				// Stories are not downloaded here. Their page GUIDs, authors and title are handed
 				// to the next scene through PlayerPrefs, and the rating check starts at once.
 				FSItem currentItem = itemList.GetItem(currentIndex);
-				List<string> temp1 = currentItem.picture_guidlist;
-				string[] tempStringArray1 = temp1.ToArray();
+				PlayerPrefsX.SetStringArray("CommunityStoryListForViewing", currentItem.picture_guidlist.ToArray() );
 
-				PlayerPrefsX.SetStringArray("CommunityStoryListForViewing", tempStringArray1 );
-
-				List<string> temp2 = currentItem.picture_authorlist;
-				string[] tempStringArray2 = temp2.ToArray();
-
-				PlayerPrefsX.SetStringArray("CommunityAuthorListForViewing", tempStringArray2 );
+				PlayerPrefsX.SetStringArray("CommunityAuthorListForViewing", currentItem.picture_authorlist.ToArray() );
 
 				PlayerPrefs.SetString("CommunityTitleForViewing", currentItem.name );
 

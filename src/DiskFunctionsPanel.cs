@@ -251,8 +251,7 @@ public class DiskFunctionsPanel : GUIPanel, IPopupPanel
     
     private bool CheckUserIsLoggedIn()
     {
-        bool result = (PlayerPrefs.GetInt("ProfileLoginOK") == 1) ? true : false;
-        return result;
+        return PlayerPrefs.GetInt("ProfileLoginOK") == 1;
     }
     
     private void OnFacebookLoginEvent()

@@ -52,7 +52,7 @@ public class DisplayPictures : MonoBehaviour
 					// The thumbnail renderer is handed the list only after loading, so it never
 					// sees a partial list; this needs a "Main Camera" object with a
 					// ThumbnailRenderer component.
-					GameObject camera_object      = ( GameObject)GameObject.Find( "Main Camera");
+					GameObject camera_object      = GameObject.Find( "Main Camera");
 					ThumbnailRenderer thumb_rend = ( ThumbnailRenderer)camera_object.GetComponent( "ThumbnailRenderer");
 					thumb_rend.SetItemList( ItemList);
 					// Starts fetching only the first picture; later indices are not requested
@@ -92,7 +92,7 @@ public class DisplayPictures : MonoBehaviour
 				// Guards the empty list: with zero items nothing is drawn and CurIndex stays 0.
 				if ( ItemList.IsItemIndexValid( CurIndex) )
 				{
-					FSItem item = ( FSItem)ItemList.GetItem( CurIndex);
+					FSItem item = ItemList.GetItem( CurIndex);
 					
 					GUI.Label( new Rect(10, 50, 300, 20), "Item: " + (CurIndex+1));
 					GUI.Label( new Rect(10, 65, 300, 20), "guid: " + item.guid);

@@ -84,14 +84,12 @@ public class FSItemList {
 
     //Adds an item and returns the index of that item
     public int AddPicture() {
-        int idx = AddItem(0);
-        return idx;
+        return AddItem(0);
     }
 
     //Adds an item and returns the index of that item
     public int AddStory() {
-        int idx = AddItem(1);
-        return idx;
+        return AddItem(1);
     }
 
     //Deletes all the items of one person from the list
@@ -173,9 +171,7 @@ public class FSItemList {
         item.selected_item = false;
 
         m_ItemList.Add(item);
-        int lastin = m_ItemList.Count-1;
-
-        return lastin;
+        return m_ItemList.Count-1;
     }
 
     //Generates random GUID string
@@ -191,8 +187,7 @@ public class FSItemList {
                 hCharArr[i] = (char)((iRandNum - 10) + 'A'); //cast range 10-15 (A-F) to actual letters
             }
         }
-        string hRes = new String(hCharArr);
-        return hRes;
+        return new String(hCharArr);
     }
 
     public int GetNumItems() {

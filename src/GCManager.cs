@@ -128,8 +128,7 @@ public class GCManager : MonoBehaviour
 	{
 		// The trophy check starts only when this PlayerPrefs flag is exactly 1. A missing key
 		// reads as 0.
-		bool TrueFalse = ( PlayerPrefs.GetInt("ProfileLoginOK") == 1 ) ? true : false;
-		return TrueFalse;
+		return PlayerPrefs.GetInt("ProfileLoginOK") == 1;
 	}
 	
 	private float AchievementCheckTimer;

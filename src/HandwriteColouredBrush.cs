@@ -102,7 +102,6 @@ public class BitmapData
 		float disty = y * 0.995f * YRatio;
 				
 				
-		Color tempcol = tex.GetPixelBilinear( distx, disty);
- 		return tempcol;
+		return tex.GetPixelBilinear( distx, disty);
 	}
 }

@@ -860,15 +860,15 @@ public partial class PaintBrushSurface : MonoBehaviour
 			GL.Vertex3(0,0,-100);
 			
 			//Top left
-			GL.TexCoord2(0,1.0f-((float)m_PaintSurfaceDisplayHeight/(float)m_PaintSurfaceHeight));
+			GL.TexCoord2(0,1.0f-(m_PaintSurfaceDisplayHeight/m_PaintSurfaceHeight));
 			GL.Vertex3(0,m_PaintSurfaceDisplayHeight,-100);
 			
 			//Top right
-			GL.TexCoord2(((float)m_PaintSurfaceDisplayWidth/(float)m_PaintSurfaceWidth),1.0f-((float)m_PaintSurfaceDisplayHeight/(float)m_PaintSurfaceHeight));
+			GL.TexCoord2((m_PaintSurfaceDisplayWidth/m_PaintSurfaceWidth),1.0f-(m_PaintSurfaceDisplayHeight/m_PaintSurfaceHeight));
 			GL.Vertex3(m_PaintSurfaceDisplayWidth,m_PaintSurfaceDisplayHeight,-100);
 			
 			//Bottom right
-			GL.TexCoord2(((float)m_PaintSurfaceDisplayWidth/(float)m_PaintSurfaceWidth),1);
+			GL.TexCoord2((m_PaintSurfaceDisplayWidth/m_PaintSurfaceWidth),1);
 			GL.Vertex3(m_PaintSurfaceDisplayWidth,0,-100);
 			
 			GL.End();
@@ -1144,7 +1144,7 @@ public partial class PaintBrushSurface : MonoBehaviour
 			
 			if ( Seg.Y > 0 && Seg.bCheckAbove )
 			{
-				int YPix = (int)(Seg.Y - 1) * (1024);
+				int YPix = (Seg.Y - 1) * (1024);
 				
 				for ( int j=Seg.MinX; j<Seg.MaxX; ++j )
 				{
@@ -1184,7 +1184,7 @@ public partial class PaintBrushSurface : MonoBehaviour
 			
 			if ( Seg.Y < 767 && Seg.bCheckBelow )
 			{
-				int YPix = (int)(Seg.Y + 1) * (1024);
+				int YPix = (Seg.Y + 1) * (1024);
 				
 				for ( int j=Seg.MinX; j<Seg.MaxX; ++j )
 				{

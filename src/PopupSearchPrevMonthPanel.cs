@@ -121,7 +121,7 @@ public class PopupSearchPrevMonthPanel : MonoBehaviour
 				newListItem = (UIListItem)listDates.CreateItem(pfbListItem);
 				newListItem.Text  = dates[j] + " " + (i + 2012);
 				// Data counts months after December 2011: January 2012 is 1, January 2013 is 13.
-				newListItem.Data = (int)(i*12 + j + 1); // the first is a dummy, so the index has to be offset by 1
+				newListItem.Data = i*12 + j + 1; // the first is a dummy, so the index has to be offset by 1
 			}
 		}
 	}

@@ -341,8 +341,8 @@ public partial class TestPaintBrushSurface : MonoBehaviour {
 
 
 				//Always write the start position, as understanding the start is important
-				w.Write((System.Int16)PrevLastPosX);
-				w.Write((System.Int16)PrevLastPosY);
+				w.Write(PrevLastPosX);
+				w.Write(PrevLastPosY);
 
 
 				//We need to send all diffs, until we get a 9999 code, at which point we should stop
@@ -354,8 +354,8 @@ public partial class TestPaintBrushSurface : MonoBehaviour {
 					short diffy = (short)m_PaintActions[i].PaintCurPos.y;
 					diffy -= PrevLastPosY;
 
-					w.Write((System.Int16)diffx);
-					w.Write((System.Int16)diffy);
+					w.Write(diffx);
+					w.Write(diffy);
 
 					PrevLastPosX = (short)m_PaintActions[i].PaintCurPos.x;
 					PrevLastPosY = (short)m_PaintActions[i].PaintCurPos.y;
@@ -450,8 +450,8 @@ public partial class TestPaintBrushSurface : MonoBehaviour {
 
 				item.BrushColour = col;
 
-				item.BrushRadius = (float)reader.ReadSingle();
-				item.BrushHardness = (float)reader.ReadSingle();
+				item.BrushRadius = reader.ReadSingle();
+				item.BrushHardness = reader.ReadSingle();
 
 				m_PaintActions.Add(item);
 			}
@@ -1079,11 +1079,11 @@ public partial class TestPaintBrushSurface : MonoBehaviour {
 			// repaint the area.
 			if ( DoColoursMatch(FillCurChromaPixel, FillColour))
 			{
-				FloodFill(PixelBuffer, FillXcP, FillYcP, (Color)FillCurChromaPixel, NudgedColour);
+				FloodFill(PixelBuffer, FillXcP, FillYcP, FillCurChromaPixel, NudgedColour);
 				FillCurChromaPixel = NudgedColour;
 			}
 
-			FloodFill(PixelBuffer, FillXcP, FillYcP, (Color)FillCurChromaPixel, FillColour);
+			FloodFill(PixelBuffer, FillXcP, FillYcP, FillCurChromaPixel, FillColour);
 		}
 		else
 		{
@@ -1091,11 +1091,11 @@ public partial class TestPaintBrushSurface : MonoBehaviour {
 			{
 				//On actual hardware, we need to use the nudged colour to prevent accumulative flood errors.
 				col32int = nudgedcol32int;
-				FloodFill(PixelBuffer, FillXcP, FillYcP, (Color)FillCurChromaPixel, NudgedColour);
+				FloodFill(PixelBuffer, FillXcP, FillYcP, FillCurChromaPixel, NudgedColour);
 				FillCurChromaPixel = NudgedColour;
 			}
 
-			FloodFill(PixelBuffer, FillXcP, FillYcP, (Color)FillCurChromaPixel, FillColour);
+			FloodFill(PixelBuffer, FillXcP, FillYcP, FillCurChromaPixel, FillColour);
 		}
 
 		//Full buffer upload
@@ -1487,10 +1487,10 @@ public partial class TestPaintBrushSurface : MonoBehaviour {
 		GL.Vertex3(0,  Screen.height - m_PaintSurfaceDisplayHeight,   m_RenderZValue);
 		GL.TexCoord2(0.0f, 0.0f);
 		GL.Vertex3(0,  Screen.height,   m_RenderZValue);
-		GL.TexCoord2((float)m_PaintSurfaceDisplayWidth / m_PaintSurfaceWidth, 0.0f);
-		GL.Vertex3(0 + (float)m_PaintSurfaceDisplayWidth,  Screen.height,   m_RenderZValue);
-		GL.TexCoord2((float)m_PaintSurfaceDisplayWidth / m_PaintSurfaceWidth, m_PaintSurfaceDisplayHeight / m_PaintSurfaceHeight);
-		GL.Vertex3(0 + (float)m_PaintSurfaceDisplayWidth,  Screen.height - m_PaintSurfaceDisplayHeight,   m_RenderZValue);
+		GL.TexCoord2(m_PaintSurfaceDisplayWidth / m_PaintSurfaceWidth, 0.0f);
+		GL.Vertex3(0 + m_PaintSurfaceDisplayWidth,  Screen.height,   m_RenderZValue);
+		GL.TexCoord2(m_PaintSurfaceDisplayWidth / m_PaintSurfaceWidth, m_PaintSurfaceDisplayHeight / m_PaintSurfaceHeight);
+		GL.Vertex3(0 + m_PaintSurfaceDisplayWidth,  Screen.height - m_PaintSurfaceDisplayHeight,   m_RenderZValue);
 		GL.End();
 
 		//Apply the foreground overlay (maybe remove)
@@ -1507,10 +1507,10 @@ public partial class TestPaintBrushSurface : MonoBehaviour {
 			GL.Vertex3(0,  Screen.height - m_PaintSurfaceDisplayHeight,   m_RenderZValue + 1);
 			GL.TexCoord2(0.0f, m_PaintSurfaceDisplayHeight / m_PaintSurfaceHeight);
 			GL.Vertex3(0,  Screen.height,   m_RenderZValue + 1);
-			GL.TexCoord2((float)m_PaintSurfaceDisplayWidth / m_PaintSurfaceWidth, m_PaintSurfaceDisplayHeight / m_PaintSurfaceHeight);
-			GL.Vertex3(0 + (float)m_PaintSurfaceDisplayWidth,  Screen.height,   m_RenderZValue + 1);
-			GL.TexCoord2((float)m_PaintSurfaceDisplayWidth / m_PaintSurfaceWidth, 0.0f);
-			GL.Vertex3(0 + (float)m_PaintSurfaceDisplayWidth,  Screen.height - m_PaintSurfaceDisplayHeight,   m_RenderZValue + 1);
+			GL.TexCoord2(m_PaintSurfaceDisplayWidth / m_PaintSurfaceWidth, m_PaintSurfaceDisplayHeight / m_PaintSurfaceHeight);
+			GL.Vertex3(0 + m_PaintSurfaceDisplayWidth,  Screen.height,   m_RenderZValue + 1);
+			GL.TexCoord2(m_PaintSurfaceDisplayWidth / m_PaintSurfaceWidth, 0.0f);
+			GL.Vertex3(0 + m_PaintSurfaceDisplayWidth,  Screen.height - m_PaintSurfaceDisplayHeight,   m_RenderZValue + 1);
 			GL.End();
 		}
 

@@ -36,8 +36,7 @@ public class TextFontPanel : GUIPanel
 			if(null != PaintAppManager.instance.CurrentObject && 
 				PaintAppManager.instance.CurrentObject.Type == ePageObjectToolType.TEXT)
 			{
-				PageText pageText = (PageText)PaintAppManager.instance.CurrentObject;
-				currentTextLabel = pageText;
+				currentTextLabel = (PageText)PaintAppManager.instance.CurrentObject;
 			}
 		}
 	}
@@ -101,8 +100,7 @@ public class TextFontPanel : GUIPanel
 		// it up here.
 		if(PaintAppManager.instance.CurrentObject.Type == ePageObjectToolType.TEXT)
 		{
-			PageText pageText = (PageText)PaintAppManager.instance.CurrentObject;
-			currentTextLabel = pageText;
+			currentTextLabel = (PageText)PaintAppManager.instance.CurrentObject;
 		}
 		
 		if(null == currentTextLabel)

@@ -424,8 +424,8 @@ public class ThumbGalleryRenderMultSelect : MonoBehaviour {
 		
 			MouseX = MouseX/GridX;
 			MouseY = MouseY/GridY;
-			SelectedOffset.x = ((float)MouseX - (float)Mathf.FloorToInt(MouseX))*GridX;
-			SelectedOffset.y = ((float)MouseY - (float)Mathf.FloorToInt(MouseY))*GridY;
+			SelectedOffset.x = (MouseX - (float)Mathf.FloorToInt(MouseX))*GridX;
+			SelectedOffset.y = (MouseY - (float)Mathf.FloorToInt(MouseY))*GridY;
 			
 			// Cell column plus row times 3. For example, column 1, row 1 on page 2 gives 4 + 12 =
 			// 16.
@@ -848,7 +848,7 @@ public class ThumbGalleryRenderMultSelect : MonoBehaviour {
 	void DeltaTend(ref float Current, float Target, float DeltaMult, float fDeltaTime)
 	{
 		float StepTime = 0.2f;
-		float DeltaTime = fDeltaTime * (float)DeltaMult;
+		float DeltaTime = fDeltaTime * DeltaMult;
 		DeltaTime /= StepTime;
 		
 		int Steps = (int)DeltaTime;

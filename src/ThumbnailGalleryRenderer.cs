@@ -566,9 +566,7 @@ public class ThumbnailGalleryRenderer : MonoBehaviour
 			
 			FSItem	CurItem = m_CurItemList.GetItem( i+1 );
 			
-			float	ThisTurn = ThisOffset;
-			
-			float	ScreenX = ThisTurn;
+			float	ScreenX = ThisOffset;
 			ScreenX *= (float)Screen.width;
 			ScreenX += m_ThumbCentreX;
 			float	ScreenY = m_ThumbCentreY;

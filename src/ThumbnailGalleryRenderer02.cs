@@ -536,11 +536,11 @@ public class ThumbnailGalleryRenderer02 : MonoBehaviour
       float Convert2RealWorldWidth = (float)m_PageWidth / (float)GridPixelX;
       float Convert2RealWorldHeight = (float)m_PageHeight / (float)GridPixelY;
 
-      int NewThumbRenderWidth = (int)((float)m_BlockIdealWidth * (float)Convert2RealWorldWidth);
-      int NewThumbRenderHeight = (int)((float)m_BlockIdealHeight * (float)Convert2RealWorldHeight);
+      int NewThumbRenderWidth = (int)((float)m_BlockIdealWidth * Convert2RealWorldWidth);
+      int NewThumbRenderHeight = (int)((float)m_BlockIdealHeight * Convert2RealWorldHeight);
 
-      int NewGridWidth = (int)((float)m_GalleryGridSpacing * (float)Convert2RealWorldWidth);
-      int NewGridHeight = (int)((float)m_GalleryGridSpacing * (float)Convert2RealWorldHeight);
+      int NewGridWidth = (int)((float)m_GalleryGridSpacing * Convert2RealWorldWidth);
+      int NewGridHeight = (int)((float)m_GalleryGridSpacing * Convert2RealWorldHeight);
 
       float XAddWidth = (float)NewThumbRenderWidth + (float)NewGridWidth;
       float YAddHeight = (float)NewThumbRenderHeight + (float)NewGridHeight;
@@ -657,11 +657,11 @@ public class ThumbnailGalleryRenderer02 : MonoBehaviour
     float Convert2RealWorldWidth = (float)m_PageWidth / (float)GridX;
     float Convert2RealWorldHeight = (float)m_PageHeight / (float)GridY;
 
-    int GridThumbRenderWidth = (int)((float)m_BlockIdealWidth * (float)Convert2RealWorldWidth);
-    int GridThumbRenderHeight = (int)((float)m_BlockIdealHeight * (float)Convert2RealWorldHeight);
+    int GridThumbRenderWidth = (int)((float)m_BlockIdealWidth * Convert2RealWorldWidth);
+    int GridThumbRenderHeight = (int)((float)m_BlockIdealHeight * Convert2RealWorldHeight);
 
-    int GridWidth = (int)((float)m_GalleryGridSpacing * (float)Convert2RealWorldWidth);
-    int GridHeight = (int)((float)m_GalleryGridSpacing * (float)Convert2RealWorldHeight);
+    int GridWidth = (int)((float)m_GalleryGridSpacing * Convert2RealWorldWidth);
+    int GridHeight = (int)((float)m_GalleryGridSpacing * Convert2RealWorldHeight);
 
     GL.PushMatrix();
     GL.LoadPixelMatrix();
@@ -697,7 +697,7 @@ public class ThumbnailGalleryRenderer02 : MonoBehaviour
             // Item index is the page times 6 plus the row times 3 plus the column.
             int ImageID = (int)cCircle.ThumbIndex * m_GalleryImagesPerPage;
             ImageID += x;
-            ImageID += (int)y * m_GalleryWidth;
+            ImageID += y * m_GalleryWidth;
 
             bool bHighlighted = false;
             bool bRender = true;
