@@ -259,10 +259,10 @@ public class CommunityGalleryPanel : GUIBasePanel, IPopupPanel
 				{
 					// Searches 9 to 16 are fixed "top 20" lists and are always loaded with offset
 					// 0, so paging is hidden for them.
-					if ( ( PlayerPrefs.GetInt("CurrentCommunitySearch") == 9 ) || (PlayerPrefs.GetInt("CurrentCommunitySearch") == 10 ) 
-					  || ( PlayerPrefs.GetInt("CurrentCommunitySearch") == 13 ) || (PlayerPrefs.GetInt("CurrentCommunitySearch") == 14 ) 
-					  || ( PlayerPrefs.GetInt("CurrentCommunitySearch") == 11 ) || (PlayerPrefs.GetInt("CurrentCommunitySearch") == 12 ) 
-					  || ( PlayerPrefs.GetInt("CurrentCommunitySearch") == 15 ) || (PlayerPrefs.GetInt("CurrentCommunitySearch") == 16 ) )
+					if ( ( PlayerPrefs.GetInt("CurrentCommunitySearch") == (int)eCommunitySearch.ALL_TIME_TOP_20_PICTURES ) || (PlayerPrefs.GetInt("CurrentCommunitySearch") == (int)eCommunitySearch.ALL_TIME_TOP_20_STORIES ) 
+					  || ( PlayerPrefs.GetInt("CurrentCommunitySearch") == (int)eCommunitySearch.ANY_MONTHS_TOP_20_PICTURES ) || (PlayerPrefs.GetInt("CurrentCommunitySearch") == (int)eCommunitySearch.ANY_MONTHS_TOP_20_STORIES ) 
+					  || ( PlayerPrefs.GetInt("CurrentCommunitySearch") == (int)eCommunitySearch.THIS_MONTHS_TOP_20_PICTURES ) || (PlayerPrefs.GetInt("CurrentCommunitySearch") == (int)eCommunitySearch.THIS_MONTHS_TOP_20_STORIES ) 
+					  || ( PlayerPrefs.GetInt("CurrentCommunitySearch") == (int)eCommunitySearch.TOP_20_WINNING_PICTURES ) || (PlayerPrefs.GetInt("CurrentCommunitySearch") == (int)eCommunitySearch.TOP_20_WINNING_STORIES ) )
 					{
 						btnNext20Thumbs.Hide(true);
 						btnPrev20Thumbs.Hide(true);
@@ -781,13 +781,13 @@ public class CommunityGalleryPanel : GUIBasePanel, IPopupPanel
 
 			if ( PlayerPrefs.GetString( "NextPanelFunction" ) == "CommunityPicturesGallery" ) 
 			{
-				PlayerPrefs.SetInt( "CurrentCommunitySearch", 3 );
+				PlayerPrefs.SetInt( "CurrentCommunitySearch", (int)eCommunitySearch.VIEW_MY_PICTURES );
 
 				itemList.StartLoad_Web_MyPictures();
 			} 
 			else 
 			{
-				PlayerPrefs.SetInt( "CurrentCommunitySearch", 4 );
+				PlayerPrefs.SetInt( "CurrentCommunitySearch", (int)eCommunitySearch.VIEW_MY_STORIES );
 
 				// Calls the MyStories load directly instead of going through SetFSItemListSearch,
 				// so the logged-in "!EMAIL!" query in case 4 is not used on this path.
@@ -928,11 +928,11 @@ public class CommunityGalleryPanel : GUIBasePanel, IPopupPanel
 		
 		if ( PlayerPrefs.GetString( "NextPanelFunction" ) == "CommunityPicturesGallery" ) 
 		{
-			PlayerPrefs.SetInt( "CurrentCommunitySearch", 1 );
+			PlayerPrefs.SetInt( "CurrentCommunitySearch", (int)eCommunitySearch.VIEW_ALL_PICTURES );
 		} 
 		else if ( PlayerPrefs.GetString( "NextPanelFunction" ) == "CommunityStoriesGallery" ) 
 		{
-			PlayerPrefs.SetInt( "CurrentCommunitySearch", 2 );
+			PlayerPrefs.SetInt( "CurrentCommunitySearch", (int)eCommunitySearch.VIEW_ALL_STORIES );
 		} 
 
 
@@ -1151,7 +1151,7 @@ public class CommunityGalleryPanel : GUIBasePanel, IPopupPanel
 			PlayerPrefs.SetString( "CurrentPictureGUID", "download" );
 			PlayerPrefs.SetString( "CommunityPictureGUID", item.guid );
 
-			PlayerPrefs.SetInt( "PaintAppMode", 2 );
+			PlayerPrefs.SetInt( "PaintAppMode", (int)ePaintMode.VIEW_COMMUNITY_PICTURE );
 
 			ratingList.StartCheckingPictureRated( PlayerPrefs.GetString( "CommunityPictureGUID" ) );
 		}
@@ -1173,7 +1173,7 @@ public class CommunityGalleryPanel : GUIBasePanel, IPopupPanel
 			}
 		}
 
-			PlayerPrefs.SetInt( "PaintAppMode", 6 );
+			PlayerPrefs.SetInt( "PaintAppMode", (int)ePaintMode.VIEW_COMMUNITY_STORY );
 
 			ratingList.StartCheckingStoryRated( PlayerPrefs.GetString( "CommunityStoryGUID" ) );
 		}
@@ -1200,75 +1200,75 @@ public class CommunityGalleryPanel : GUIBasePanel, IPopupPanel
 	{
 		switch( PlayerPrefs.GetInt("CurrentCommunitySearch") )
 		{
-			case 1:
+			case (int)eCommunitySearch.VIEW_ALL_PICTURES:
 				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_VIEW_ALL_PICTURES" );
 				break;
 				
-			case 2:
+			case (int)eCommunitySearch.VIEW_ALL_STORIES:
 				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_VIEW_ALL_STORIES" );
 				break;
 				
-			case 3:
+			case (int)eCommunitySearch.VIEW_MY_PICTURES:
 				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_VIEW_MY_PICTURES" );
 				break;
 				
-			case 4:
+			case (int)eCommunitySearch.VIEW_MY_STORIES:
 				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_VIEW_MY_STORIES" );
 				break;
 
-			case 5:
+			case (int)eCommunitySearch.USER_NAME_PICTURES:
 				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_USER_NAME_PICTURES" ) + " " + PlayerPrefs.GetString( "CommunitySearchUserName" );
 				break;
 				
-			case 6:
+			case (int)eCommunitySearch.USER_NAME_STORIES:
 				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_USER_NAME_STORIES" ) + " " + PlayerPrefs.GetString( "CommunitySearchUserName" );
 				break;
 				
-			case 7:
+			case (int)eCommunitySearch.RATINGS_PICTURES:
 				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_RATINGS_PICTURES" ) + " " + PlayerPrefs.GetInt( "CommunitySearchRating" ) + " stars";
 				break;
 				
-			case 8:
+			case (int)eCommunitySearch.RATINGS_STORIES:
 				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_RATINGS_STORIES" ) + " " + PlayerPrefs.GetInt( "CommunitySearchRating" ) + " stars";
 				break;
 
-			case 9:
+			case (int)eCommunitySearch.ALL_TIME_TOP_20_PICTURES:
 				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_ALL_TIME_TOP_20_PICTURES" );
 				break;
 				
-			case 10:
+			case (int)eCommunitySearch.ALL_TIME_TOP_20_STORIES:
 				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_ALL_TIME_TOP_20_STORIES" );
 				break;
 
-			case 11:
+			case (int)eCommunitySearch.THIS_MONTHS_TOP_20_PICTURES:
 				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_THIS_MONTHS_TOP_20_PICTURES" );
 				break;
 				
-			case 12:
+			case (int)eCommunitySearch.THIS_MONTHS_TOP_20_STORIES:
 				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_THIS_MONTHS_TOP_20_STORIES" );
 				break;
 
-			case 13:
+			case (int)eCommunitySearch.ANY_MONTHS_TOP_20_PICTURES:
 				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_ANY_MONTHS_TOP_20_PICTURES" ) + " " + GetMonth( PlayerPrefs.GetInt( "CommunitySearchMonth" ) ) + ", " + PlayerPrefs.GetInt( "CommunitySearchYear" );
 				break;
 				
-			case 14:
+			case (int)eCommunitySearch.ANY_MONTHS_TOP_20_STORIES:
 				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_ANY_MONTHS_TOP_20_STORIES" ) + " " + GetMonth( PlayerPrefs.GetInt( "CommunitySearchMonth" ) ) + ", " + PlayerPrefs.GetInt( "CommunitySearchYear" );
 				break;
 
-			case 15:
+			case (int)eCommunitySearch.TOP_20_WINNING_PICTURES:
 				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_TOP_20_WINNING_PICTURES" );
 				break;
 				
-			case 16:
+			case (int)eCommunitySearch.TOP_20_WINNING_STORIES:
 				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_TOP_20_WINNING_STORIES" );
 				break;
 				
-			case 17:
+			case (int)eCommunitySearch.THEMED_PICTURES:
 				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_THEMED_PICTURES" ) + ": " + PlayerPrefs.GetString( "CurrentThemeSearch" );
 				break;
 				
-			case 18:
+			case (int)eCommunitySearch.THEMED_STORIES:
 				lblCurrentSearch.Text = TextManager.GetText( "SEARCH_THEMED_STORIES" ) + ": " + PlayerPrefs.GetString( "CurrentThemeSearch" );
 				break;
 		}
@@ -1322,37 +1322,37 @@ public class CommunityGalleryPanel : GUIBasePanel, IPopupPanel
 
 		switch( communitySearch )
 		{
-			case 9: //TopPicturesAllTime
+			case (int)eCommunitySearch.ALL_TIME_TOP_20_PICTURES: //TopPicturesAllTime
 				itemList.StartLoad_Web_CommunityPictures( eFSSearchType.Quality, string.Empty, 0, 0, 0, 0, string.Empty, 0 );
 				break;
 
-			case 10: //TopStoriesAllTime
+			case (int)eCommunitySearch.ALL_TIME_TOP_20_STORIES: //TopStoriesAllTime
 				itemList.StartLoad_Web_CommunityStories( eFSSearchType.Quality, string.Empty, 0, 0, 0, 0, string.Empty, 0, isChainedStoriesSelected );
 				break;
 
-			case 15: //TopWinningPictures
+			case (int)eCommunitySearch.TOP_20_WINNING_PICTURES: //TopWinningPictures
 				itemList.StartLoad_Web_CommunityPictures( eFSSearchType.Prizewinners, string.Empty, 0, 0, 0, 0, string.Empty, 0 );
 				break;
 
-			case 16: //TopWinningStories
+			case (int)eCommunitySearch.TOP_20_WINNING_STORIES: //TopWinningStories
 				itemList.StartLoad_Web_CommunityStories( eFSSearchType.Prizewinners, string.Empty, 0, 0, 0, 0, string.Empty, 0, isChainedStoriesSelected );
 				break;
 
-			case 13: //TopPicturesAnyMonth
+			case (int)eCommunitySearch.ANY_MONTHS_TOP_20_PICTURES: //TopPicturesAnyMonth
 				int communityMonth = PlayerPrefs.GetInt("CommunitySearchMonth");
 				int communityYear = PlayerPrefs.GetInt("CommunitySearchYear");
 				
 				itemList.StartLoad_Web_CommunityPictures( eFSSearchType.SpecificMonth, string.Empty, communityMonth, communityYear, 0, 0, string.Empty, 0 );
 				break;
 				
-			case 14: //TopStoriesAnyMonth
+			case (int)eCommunitySearch.ANY_MONTHS_TOP_20_STORIES: //TopStoriesAnyMonth
 				communityMonth = PlayerPrefs.GetInt("CommunitySearchMonth");
 				communityYear = PlayerPrefs.GetInt("CommunitySearchYear");
 				
 				itemList.StartLoad_Web_CommunityStories( eFSSearchType.SpecificMonth, string.Empty, communityMonth, communityYear, 0, 0, string.Empty, 0, isChainedStoriesSelected );
 				break;
 
-			case 7: //SearchByRatingPictures
+			case (int)eCommunitySearch.RATINGS_PICTURES: //SearchByRatingPictures
 				int ratingMarginUpper = PlayerPrefs.GetInt("CommunitySearchRating");
 				// Rating search covers a one-star band below the chosen value, so a choice of 4
 				// queries the range 3 to 4.
@@ -1360,46 +1360,46 @@ public class CommunityGalleryPanel : GUIBasePanel, IPopupPanel
 				itemList.StartLoad_Web_CommunityPictures( eFSSearchType.SpecificQuality, string.Empty, 0, 0, ratingMarginLower, ratingMarginUpper, string.Empty, currentThumbOffset );
 				break;
 
-			case 8: //SearchByRatingStories
+			case (int)eCommunitySearch.RATINGS_STORIES: //SearchByRatingStories
 				ratingMarginUpper = PlayerPrefs.GetInt("CommunitySearchRating");
 				ratingMarginLower = ratingMarginUpper - 1;
 				itemList.StartLoad_Web_CommunityStories( eFSSearchType.SpecificQuality, string.Empty, 0, 0, ratingMarginLower, ratingMarginUpper, string.Empty, currentThumbOffset, isChainedStoriesSelected );
 				break;
 
-			case 11: //ThisMonthsTopPictures
+			case (int)eCommunitySearch.THIS_MONTHS_TOP_20_PICTURES: //ThisMonthsTopPictures
 				itemList.StartLoad_Web_CommunityPictures( eFSSearchType.ThisMonth, string.Empty, 0, 0, 0, 0, string.Empty, 0 );
 				break;
 
-			case 12: //ThisMonthsTopStories
+			case (int)eCommunitySearch.THIS_MONTHS_TOP_20_STORIES: //ThisMonthsTopStories
 				itemList.StartLoad_Web_CommunityStories( eFSSearchType.ThisMonth, string.Empty, 0, 0, 0, 0, string.Empty, 0, isChainedStoriesSelected );
 				break;
 
-			case 5: //Username
+			case (int)eCommunitySearch.USER_NAME_PICTURES: //Username
 				itemList.StartLoad_Web_CommunityPictures( eFSSearchType.Username, PlayerPrefs.GetString("CommunitySearchUserName"), 0, 0, 0, 0, string.Empty, currentThumbOffset );
 				break;
 
-			case 6: //Username
+			case (int)eCommunitySearch.USER_NAME_STORIES: //Username
 				itemList.StartLoad_Web_CommunityStories( eFSSearchType.UsernameChainPage_Any, PlayerPrefs.GetString("CommunitySearchUserName"), 0, 0, 0, 0, string.Empty, currentThumbOffset, isChainedStoriesSelected );
 				break;
 
-			case 20: //Username
+			case (int)eCommunitySearch.FIRST_AUTHOR_STORIES: //Username
 				itemList.StartLoad_Web_CommunityStories( eFSSearchType.UsernameChainPage_First, PlayerPrefs.GetString("CommunitySearchUserName"), 0, 0, 0, 0, string.Empty, currentThumbOffset, isChainedStoriesSelected );
 				break;
 
-			case 21: //Username
+			case (int)eCommunitySearch.LAST_AUTHOR_STORIES: //Username
 				itemList.StartLoad_Web_CommunityStories( eFSSearchType.UsernameChainPage_Last, PlayerPrefs.GetString("CommunitySearchUserName"), 0, 0, 0, 0, string.Empty, currentThumbOffset, isChainedStoriesSelected );
 				break;
 
-			case 1: //TopPicturesAvailable
+			case (int)eCommunitySearch.VIEW_ALL_PICTURES: //TopPicturesAvailable
 				// "Show all" is limited to the rating band 4 to 5.
 				itemList.StartLoad_Web_CommunityPictures( eFSSearchType.Quality, string.Empty, 0, 0, 4, 5, string.Empty, currentThumbOffset );
 				break;
 
-			case 2: //TopStoriesAvailable
+			case (int)eCommunitySearch.VIEW_ALL_STORIES: //TopStoriesAvailable
 				itemList.StartLoad_Web_CommunityStories( eFSSearchType.Quality, string.Empty, 0, 0, 4, 5, string.Empty, currentThumbOffset, isChainedStoriesSelected );
 				break;
 
-			case 3: //MyPictures
+			case (int)eCommunitySearch.VIEW_MY_PICTURES: //MyPictures
 				if ( PlayerPrefs.GetInt("ProfileLoginOK") == 1 ) 
 				{
 					// When logged in, "my items" becomes a username search on the
@@ -1414,7 +1414,7 @@ public class CommunityGalleryPanel : GUIBasePanel, IPopupPanel
 				}
 				break;
 				
-			case 4: //MyStories
+			case (int)eCommunitySearch.VIEW_MY_STORIES: //MyStories
 				if ( PlayerPrefs.GetInt("ProfileLoginOK") == 1 ) 
 				{
 					string authorPlusEmail = "!EMAIL!" + PlayerPrefs.GetString("ProfileEmail");

@@ -291,9 +291,9 @@ public class MainCamera : MonoBehaviour
 				if ( Input.GetKey(KeyCode.I) ) //Zoom In
 				{
 					currentOrthoSize -= zoomStep;
-					if ( 3.0f > currentOrthoSize )
+					if ( maxZoom > currentOrthoSize )
 					{
-						currentOrthoSize = 3.0f;
+						currentOrthoSize = maxZoom;
 					}
 					
 					UpdateToolbarSlider();
@@ -303,11 +303,11 @@ public class MainCamera : MonoBehaviour
 				else if ( Input.GetKey(KeyCode.O) ) //Zoom Out
 				{
 					currentOrthoSize += zoomStep;
-					if ( 10.0f < currentOrthoSize )
+					if ( minZoom < currentOrthoSize )
 					{
 						// Fully zoomed out, the view is recentred and a move is flagged so
 						// LateUpdate applies it.
-						currentOrthoSize = 10.0f;
+						currentOrthoSize = minZoom;
 						currentPosition = Vector3.zero;
 						isDragUpdateRequired = true;
 					}
@@ -409,9 +409,9 @@ public class MainCamera : MonoBehaviour
 									if ( f0f1Dist > lastf0f1Dist ) //Zoom In
 									{
 										currentOrthoSize -= zoomStep;
-										if ( 3.0f > currentOrthoSize )
+										if ( maxZoom > currentOrthoSize )
 										{
-											currentOrthoSize = 3.0f;
+											currentOrthoSize = maxZoom;
 										}
 										
 										float ortho = 1.0f - ((currentOrthoSize - 3.0f) / 7.0f);
@@ -427,9 +427,9 @@ public class MainCamera : MonoBehaviour
 									else if ( f0f1Dist < lastf0f1Dist ) //Zoom Out
 									{
 										currentOrthoSize += zoomStep;
-										if ( 10.0f < currentOrthoSize )
+										if ( minZoom < currentOrthoSize )
 										{
-											currentOrthoSize = 10.0f;
+											currentOrthoSize = minZoom;
 										}
 										
 										float ortho = 1.0f - ((currentOrthoSize - 3.0f) / 7.0f);

@@ -1095,14 +1095,14 @@ public class PaintAppManager : MonoBehaviour
 				
 		switch(PlayerPrefs.GetInt("PaintAppMode"))
 		{
-			case 1:
+			case (int)ePaintMode.VIEW_PICTURE:
 				UnityEngine.Debug.Log("PAINT MODE: VIEW_PICTURE");
 				isViewingPicture = true;
 				
 				// Load picture based on selected item in projects panel
 				paintSurface.LoadPicture(PlayerPrefs.GetString("CurrentPictureGUID"));
 				break;
-			case 2:
+			case (int)ePaintMode.VIEW_COMMUNITY_PICTURE:
 				UnityEngine.Debug.Log("PAINT MODE: VIEW_COMMUNITY_PICTURE");
 				isViewingCommunityPicture = true;
 				
@@ -1111,12 +1111,12 @@ public class PaintAppManager : MonoBehaviour
 				break;
 			// Mode 4 loads the current picture and mode 7 loads the story page being edited. Both
 			// then start in drawing mode with a paintbrush.
-			case 4:
-			case 7:
+			case (int)ePaintMode.EDIT_CURRENT_PICTURE:
+			case (int)ePaintMode.EDIT_STORY_PAGE:
 				UnityEngine.Debug.Log("PAINT MODE: EDIT_CURRENT_PICTURE");
 				
 				// Load picture based on selected item in projects panel
-				if (4 == PlayerPrefs.GetInt("PaintAppMode"))
+				if ((int)ePaintMode.EDIT_CURRENT_PICTURE == PlayerPrefs.GetInt("PaintAppMode"))
 					paintSurface.LoadPicture(PlayerPrefs.GetString("CurrentPictureGUID"));
 				else
 					paintSurface.LoadPicture(PlayerPrefs.GetString("StoryEditorPageGUID"));
@@ -1129,8 +1129,8 @@ public class PaintAppManager : MonoBehaviour
 				menuBgPanelManager.BringIn("BackgroundPanel");
 				
 				break;
-			case 3:
-			case 8:
+			case (int)ePaintMode.EDIT_NEW_PICTURE:
+			case (int)ePaintMode.EDIT_NEW_STORY_PAGE:
 				UnityEngine.Debug.Log("PAINT MODE: EDIT_NEW_PICTURE or EDIT_NEW_STORY_PAGE");
 				UIManager.instance.AddNonUIHitDelegate(paintSurface.UpdateInputDelegate);
 				backPanelManager.gameObject.SetActive(false);
@@ -1140,7 +1140,7 @@ public class PaintAppManager : MonoBehaviour
 				
 				CreatePageTool(ePageObjectToolType.PAINTBRUSH);
 				break;
-			case 5:
+			case (int)ePaintMode.VIEW_STORY:
 				UnityEngine.Debug.Log("PAINT MODE: VIEW_STORY");
 				isViewingStory = true;
 				
@@ -1150,7 +1150,7 @@ public class PaintAppManager : MonoBehaviour
 				// to index 0.
 				storyPageIndex = -1;
 				break;
-			case 6:
+			case (int)ePaintMode.VIEW_COMMUNITY_STORY:
 				UnityEngine.Debug.Log("PAINT MODE: VIEW_COMMUNITY_STORY: " + PlayerPrefs.GetString("CurrentStoryGUID"));
 				isViewingCommunityStory = true;
 				
@@ -1167,12 +1167,12 @@ public class PaintAppManager : MonoBehaviour
 		
 		// Story modes (5 and 6) load their pages in StoryDisplayNextPage instead. New pictures (3
 		// and 8) get a blank page in place of an imported XML file.
-		if (5 != PlayerPrefs.GetInt("PaintAppMode") && 6 != PlayerPrefs.GetInt("PaintAppMode"))
+		if ((int)ePaintMode.VIEW_STORY != PlayerPrefs.GetInt("PaintAppMode") && (int)ePaintMode.VIEW_COMMUNITY_STORY != PlayerPrefs.GetInt("PaintAppMode"))
 		{	
-			if (3 != PlayerPrefs.GetInt("PaintAppMode") && 8 != PlayerPrefs.GetInt("PaintAppMode"))
+			if ((int)ePaintMode.EDIT_NEW_PICTURE != PlayerPrefs.GetInt("PaintAppMode") && (int)ePaintMode.EDIT_NEW_STORY_PAGE != PlayerPrefs.GetInt("PaintAppMode"))
 			{
 				string pictureGUID = string.Empty;
-				if (7 == PlayerPrefs.GetInt("PaintAppMode"))
+				if ((int)ePaintMode.EDIT_STORY_PAGE == PlayerPrefs.GetInt("PaintAppMode"))
 				{
 					// If in EDIT_STORY_PAGE mode
 					pictureGUID = PlayerPrefs.GetString("StoryEditorPageGUID");
@@ -1225,7 +1225,7 @@ public class PaintAppManager : MonoBehaviour
 			DisplayPage(0);
 			
 			// Add an undo state for a blank screen when just opening a picture for viewing - this way, nothing undo-able comes into play
-			if (1 != PlayerPrefs.GetInt("PaintAppMode") && 2 != PlayerPrefs.GetInt("PaintAppMode"))
+			if ((int)ePaintMode.VIEW_PICTURE != PlayerPrefs.GetInt("PaintAppMode") && (int)ePaintMode.VIEW_COMMUNITY_PICTURE != PlayerPrefs.GetInt("PaintAppMode"))
 			{
 				SaveToUndoStack(eUndoRedoOrigin.PAGEOBJECT);
 				if (UndoOffEvent != null)
@@ -1728,7 +1728,7 @@ public class PaintAppManager : MonoBehaviour
 					{
 						// Upload again with new guid
 						int index = 0;
-						if (4 == PlayerPrefs.GetInt("PaintAppMode"))
+						if ((int)ePaintMode.EDIT_CURRENT_PICTURE == PlayerPrefs.GetInt("PaintAppMode"))
 						{
 							index = localPicListForUploading.GetItemIndexByGUID(PlayerPrefs.GetString("CurrentPictureGUID"));
 						}
@@ -2591,13 +2591,13 @@ public class PaintAppManager : MonoBehaviour
 		
 		switch (PlayerPrefs.GetInt("PaintAppMode"))
 		{
-			case 1:
+			case (int)ePaintMode.VIEW_PICTURE:
 				UnityEngine.Debug.Log("SAVE: VIEW_PICTURE");
 				break;
-			case 2:
+			case (int)ePaintMode.VIEW_COMMUNITY_PICTURE:
 				UnityEngine.Debug.Log("SAVE: VIEW_COMMUNITY_PICTURE");
 				break;
-			case 3:
+			case (int)ePaintMode.EDIT_NEW_PICTURE:
 			{
 				UnityEngine.Debug.Log("SAVE: EDIT_NEW_PICTURE");
 				index = pictureList.AddPicture();
@@ -2618,7 +2618,7 @@ public class PaintAppManager : MonoBehaviour
 				pictureList = null;
 				
 				// Change the mode from EDIT NEW PICTURE to EDIT CURRENT PICTURE
-				PlayerPrefs.SetInt("PaintAppMode", 4);
+				PlayerPrefs.SetInt("PaintAppMode", (int)ePaintMode.EDIT_CURRENT_PICTURE);
 				
 				// Append to chained stories?
 				if (PlayerPrefs.HasKey("IsCurrentStoryChained") && 1 == PlayerPrefs.GetInt("IsCurrentStoryChained"))
@@ -2634,7 +2634,7 @@ public class PaintAppManager : MonoBehaviour
 					
 				break;
 			}
-			case 4:
+			case (int)ePaintMode.EDIT_CURRENT_PICTURE:
 			{
 				UnityEngine.Debug.Log("SAVE: EDIT_CURRENT_PICTURE");
 				
@@ -2657,7 +2657,7 @@ public class PaintAppManager : MonoBehaviour
 				pictureList = null;
 				break;
 			}
-			case 7:
+			case (int)ePaintMode.EDIT_STORY_PAGE:
 			{
 				UnityEngine.Debug.Log("SAVE: EDIT_STORY_PAGE");
 				
@@ -2680,7 +2680,7 @@ public class PaintAppManager : MonoBehaviour
 				pictureList = null;
 				break;
 			}
-			case 8:
+			case (int)ePaintMode.EDIT_NEW_STORY_PAGE:
 			{
 				UnityEngine.Debug.Log("SAVE: EDIT_NEW_STORY_PAGE");
 				index = pictureList.AddPicture();
@@ -2739,7 +2739,7 @@ public class PaintAppManager : MonoBehaviour
 				}
 				
 				// Change the mode from EDIT_NEW_STORY_PAGE to EDIT_STORY_PAGE(displays ringbinder for insert/replace story pages)
-				PlayerPrefs.SetInt("PaintAppMode", 7);
+				PlayerPrefs.SetInt("PaintAppMode", (int)ePaintMode.EDIT_STORY_PAGE);
 				
 				break;
 			}
@@ -2764,14 +2764,14 @@ public class PaintAppManager : MonoBehaviour
 		isViewingPicture = false;
 		switch(PlayerPrefs.GetInt("PaintAppMode"))
 		{
-			case 5:
+			case (int)ePaintMode.VIEW_STORY:
 				PlayerPrefs.SetString("DisplayThisMenuPanel", "StoryEditor");
 				PlayerPrefs.SetString("StoryEditorEntryMode", "editstory");
 				OnBlockAllGuiInputEvent();
 				OnExitEvent();
 				return;
-			case 1:
-				PlayerPrefs.SetInt("PaintAppMode", 4);
+			case (int)ePaintMode.VIEW_PICTURE:
+				PlayerPrefs.SetInt("PaintAppMode", (int)ePaintMode.EDIT_CURRENT_PICTURE);
 				break;
 		}
 		
@@ -2900,7 +2900,7 @@ public class PaintAppManager : MonoBehaviour
 		
 		ContentPackManager.instance.ResetContentList();
 		
-		PlayerPrefs.SetInt("PaintAppMode", 3);
+		PlayerPrefs.SetInt("PaintAppMode", (int)ePaintMode.EDIT_NEW_PICTURE);
 		
 		menuBgPanelManager.BringIn("BackgroundPanel");
 		menuPanelManager.BringIn("ToolsMenu");
@@ -3065,9 +3065,9 @@ public class PaintAppManager : MonoBehaviour
 					case "BACKGROUND":
 						sBackground backgroundData = new sBackground();
 						backgroundData.id = (n.GetValue("@id") != null ? n.GetValue("@id") : "background_" + Time.time);
-						// A missing contentpack element defaults to the enum value 3. Parse calls
+						// A missing contentpack element defaults to GENERIC. Parse calls
 						// throw on malformed numbers.
-						backgroundData.contentPack = (eContentPack)((n.GetValue("contentpack>0>_text") != null) ? int.Parse(n.GetValue("contentpack>0>_text")) : 3);
+						backgroundData.contentPack = (eContentPack)((n.GetValue("contentpack>0>_text") != null) ? int.Parse(n.GetValue("contentpack>0>_text")) : (int)eContentPack.GENERIC);
 						
 						UnityEngine.Debug.Log("PAINTAPP->PARSEXML->BACKGROUND: " + ((int)backgroundData.contentPack));
 
@@ -3078,14 +3078,14 @@ public class PaintAppManager : MonoBehaviour
 					case "FOREGROUND":
 						sForeground foregroundData = new sForeground();
 						foregroundData.id = (n.GetValue("@id") != null ? n.GetValue("@id") : "foreground_" + Time.time);
-						foregroundData.contentPack = (eContentPack)((n.GetValue("contentpack>0>_text") != null) ? int.Parse(n.GetValue("contentpack>0>_text")) : 3);
+						foregroundData.contentPack = (eContentPack)((n.GetValue("contentpack>0>_text") != null) ? int.Parse(n.GetValue("contentpack>0>_text")) : (int)eContentPack.GENERIC);
 						foregroundData.texture = (n.GetValue("texture>0>_text") != null ? n.GetValue("texture>0>_text") : "PatternBg01");
 						story.AddObjectData(foregroundData);
 						break;
 					case "SHAPE":
 						sShape shapeData = new sShape();
 						shapeData.id = (n.GetValue("@id") != null ? n.GetValue("@id") : "shape_" + Time.time);
-						shapeData.contentPack = (eContentPack)((n.GetValue("contentpack>0>_text") != null) ? int.Parse(n.GetValue("contentpack>0>_text")) : 3);
+						shapeData.contentPack = (eContentPack)((n.GetValue("contentpack>0>_text") != null) ? int.Parse(n.GetValue("contentpack>0>_text")) : (int)eContentPack.GENERIC);
 						shapeData.prefab =  (n.GetValue("prefab>0>_text") != null ? n.GetValue("prefab>0>_text") : "pfbShapeSquare");
 						shapeData.position = (n.GetValue("posx>0>_text") != null ? new Vector3(float.Parse(n.GetValue("posx>0>_text")), float.Parse(n.GetValue("posy>0>_text")), float.Parse(n.GetValue("posz>0>_text"))) : Vector3.zero);
 						shapeData.rotation = (n.GetValue("rotx>0>_text") != null ? new Vector3(float.Parse(n.GetValue("rotx>0>_text")), float.Parse(n.GetValue("roty>0>_text")), float.Parse(n.GetValue("rotz>0>_text"))) : Vector3.zero);
@@ -3098,7 +3098,7 @@ public class PaintAppManager : MonoBehaviour
 					case "STAMP":
 						sStamp stampData = new sStamp();
 						stampData.id = (n.GetValue("@id") != null ? n.GetValue("@id") : "stamp_" + Time.time);
-						stampData.contentPack = (eContentPack)((n.GetValue("contentpack>0>_text") != null) ? int.Parse(n.GetValue("contentpack>0>_text")) : 3);
+						stampData.contentPack = (eContentPack)((n.GetValue("contentpack>0>_text") != null) ? int.Parse(n.GetValue("contentpack>0>_text")) : (int)eContentPack.GENERIC);
 						
 						UnityEngine.Debug.Log("STAMP->PAINTAPP->PARSEXML->: " + ((int)stampData.contentPack));
 						
@@ -3113,7 +3113,7 @@ public class PaintAppManager : MonoBehaviour
 					case "TEXT":
 						sTextField textData = new sTextField();
 						textData.id = (n.GetValue("@id") != null ? n.GetValue("@id") : "text_" + Time.time);
-						textData.contentPack = (eContentPack)((n.GetValue("contentpack>0>_text") != null) ? int.Parse(n.GetValue("contentpack>0>_text")) : 3);
+						textData.contentPack = (eContentPack)((n.GetValue("contentpack>0>_text") != null) ? int.Parse(n.GetValue("contentpack>0>_text")) : (int)eContentPack.GENERIC);
 						textData.text = (n.GetValue("text>0>_text") != null ? n.GetValue("text>0>_text") : "Doodle Tales");
 						textData.fontIndex = (n.GetValue("font>0>_text") != null ? int.Parse(n.GetValue("font>0>_text")) : 0);
 						textData.position = (n.GetValue("posx>0>_text") != null ? new Vector3(float.Parse(n.GetValue("posx>0>_text")), float.Parse(n.GetValue("posy>0>_text")), float.Parse(n.GetValue("posz>0>_text"))) : Vector3.zero);
@@ -3194,7 +3194,7 @@ public class PaintAppManager : MonoBehaviour
 			localPicListForUploading.Load_Local_MyPictures(GetCurrentUserEmail());
 			
 			int index = 0;
-			if (4 == PlayerPrefs.GetInt("PaintAppMode"))
+			if ((int)ePaintMode.EDIT_CURRENT_PICTURE == PlayerPrefs.GetInt("PaintAppMode"))
 			{
 				index = localPicListForUploading.GetItemIndexByGUID(PlayerPrefs.GetString("CurrentPictureGUID"));
 			}

@@ -739,7 +739,7 @@ public class PictureGalleryPanel : GUIBasePanel, IPopupPanel
 			{
 				// View mode opens a panel within this scene, while edit mode loads the paint app
 				// scene through the Loading scene.
-				PlayerPrefs.SetInt("PaintAppMode", 1);
+				PlayerPrefs.SetInt("PaintAppMode", (int)ePaintMode.VIEW_PICTURE);
 			
 				// Go to Panel
 				if (isNextPanelSet == false)
@@ -751,7 +751,7 @@ public class PictureGalleryPanel : GUIBasePanel, IPopupPanel
 			}
 			else
 			{
-				PlayerPrefs.SetInt("PaintAppMode", 4);
+				PlayerPrefs.SetInt("PaintAppMode", (int)ePaintMode.EDIT_CURRENT_PICTURE);
 				
 				PlayerPrefs.SetString("LoadingSceneTarget", "PaintApp");
 				Application.LoadLevel("Loading");

@@ -32,7 +32,7 @@ public class PicturesPanel : GUIBasePanel, IPopupPanel
 		// In any state other than NORMAL, the buttons show help text instead of acting.
 		if (PopupManager.instance.CurrentGuiState == eGuiState.NORMAL)
 		{
-			PlayerPrefs.SetInt("PaintAppMode", 3);
+			PlayerPrefs.SetInt("PaintAppMode", (int)ePaintMode.EDIT_NEW_PICTURE);
 			// Tells the menu scene to reopen this panel after returning from the paint app.
 			PlayerPrefs.SetString("DisplayThisMenuPanel", "Pictures");
 			PlayerPrefs.SetString("LoadingSceneTarget", "PaintApp");
@@ -71,7 +71,7 @@ public class PicturesPanel : GUIBasePanel, IPopupPanel
 			{
 				// Read by the next panel to decide which community view to open.
 				PlayerPrefs.SetString("NextPanelFunction", "CommunityPicturesGallery");
-				PlayerPrefs.SetInt("CurrentCommunitySearch",1);
+				PlayerPrefs.SetInt("CurrentCommunitySearch",(int)eCommunitySearch.VIEW_ALL_PICTURES);
 				
 				// Go to Panel
 				if (isNextPanelSet == false)

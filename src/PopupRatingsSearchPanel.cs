@@ -138,9 +138,9 @@ public class PopupRatingsSearchPanel : MonoBehaviour
 		if(isSearchMode)
 		{
 			if (PlayerPrefs.GetString("NextPanelFunction") == "CommunityPicturesGallery") {
-				PlayerPrefs.SetInt("CurrentCommunitySearch", 7);
+				PlayerPrefs.SetInt("CurrentCommunitySearch", (int)eCommunitySearch.RATINGS_PICTURES);
 			} else {
-				PlayerPrefs.SetInt("CurrentCommunitySearch", 8);
+				PlayerPrefs.SetInt("CurrentCommunitySearch", (int)eCommunitySearch.RATINGS_STORIES);
 			}
 		}
 
@@ -163,9 +163,9 @@ public class PopupRatingsSearchPanel : MonoBehaviour
 		if(isSearchMode)
 		{		
 			if (PlayerPrefs.GetString("NextPanelFunction") == "CommunityPicturesGallery") {
-				PlayerPrefs.SetInt("CurrentCommunitySearch", 9);
+				PlayerPrefs.SetInt("CurrentCommunitySearch", (int)eCommunitySearch.ALL_TIME_TOP_20_PICTURES);
 			} else {
-				PlayerPrefs.SetInt("CurrentCommunitySearch", 10);
+				PlayerPrefs.SetInt("CurrentCommunitySearch", (int)eCommunitySearch.ALL_TIME_TOP_20_STORIES);
 			}
 		}
 

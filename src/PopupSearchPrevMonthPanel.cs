@@ -220,7 +220,7 @@ public class PopupSearchPrevMonthPanel : MonoBehaviour
 			yield break;
 		}
 		
-		PlayerPrefs.SetInt("CurrentCommunitySearch", PlayerPrefs.GetString("NextPanelFunction") == "CommunityPicturesGallery" ? 13 : 14);
+		PlayerPrefs.SetInt("CurrentCommunitySearch", PlayerPrefs.GetString("NextPanelFunction") == "CommunityPicturesGallery" ? (int)eCommunitySearch.ANY_MONTHS_TOP_20_PICTURES : (int)eCommunitySearch.ANY_MONTHS_TOP_20_STORIES);
 		PlayerPrefs.SetInt("CommunitySearchMonth", currentMonth);
 		PlayerPrefs.SetInt("CommunitySearchYear", currentYear);		
 
@@ -237,7 +237,7 @@ public class PopupSearchPrevMonthPanel : MonoBehaviour
 		yield return new WaitForSeconds(0.2f);
 		
 		// Cancel sets the "show all" search of the screen.
-		PlayerPrefs.SetInt("CurrentCommunitySearch", PlayerPrefs.GetString("NextPanelFunction") == "CommunityPicturesGallery" ? 1 : 2);
+		PlayerPrefs.SetInt("CurrentCommunitySearch", PlayerPrefs.GetString("NextPanelFunction") == "CommunityPicturesGallery" ? (int)eCommunitySearch.VIEW_ALL_PICTURES : (int)eCommunitySearch.VIEW_ALL_STORIES);
 		
 		if(null != targetPanel)
 		{

@@ -104,8 +104,8 @@ public class PopupThemeSearchPanel : MonoBehaviour
 	{
 		yield return new WaitForSeconds(0.2f);
 		
-		// OK sets kind 17 even if no theme was ever picked, leaving an older theme key in force.
-		PlayerPrefs.SetInt("CurrentCommunitySearch", 17);
+		// OK sets THEMED_PICTURES even if no theme was ever picked, leaving an older theme key in force.
+		PlayerPrefs.SetInt("CurrentCommunitySearch", (int)eCommunitySearch.THEMED_PICTURES);
 		
 		if(null != targetPanel)
 		{
@@ -121,9 +121,9 @@ public class PopupThemeSearchPanel : MonoBehaviour
 		
 		// Cancel uses the same 9 or 10 numbers as the rating filter.
 		if (PlayerPrefs.GetString("NextPanelFunction") == "CommunityPicturesGallery") {
-			PlayerPrefs.SetInt("CurrentCommunitySearch", 9);
+			PlayerPrefs.SetInt("CurrentCommunitySearch", (int)eCommunitySearch.ALL_TIME_TOP_20_PICTURES);
 		} else {
-			PlayerPrefs.SetInt("CurrentCommunitySearch", 10);
+			PlayerPrefs.SetInt("CurrentCommunitySearch", (int)eCommunitySearch.ALL_TIME_TOP_20_STORIES);
 		}
 
 		if(null != targetPanel)

@@ -37,7 +37,7 @@ public class StartApp : MonoBehaviour {
         PlayerPrefs.SetString("CurrentStoryGUID", string.Empty);
         PlayerPrefs.SetString("CommunityPictureGUID", string.Empty);
         PlayerPrefs.SetString("CommunityStoryGUID", string.Empty);
-        PlayerPrefs.SetInt("CurrentCommunitySearch", 0);
+        PlayerPrefs.SetInt("CurrentCommunitySearch", (int)eCommunitySearch.NULL);
 
         Application.LoadLevel("MainMenu");
     }

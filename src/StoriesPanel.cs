@@ -95,7 +95,7 @@ public class StoriesPanel : GUIBasePanel, IPopupPanel
 			if(Application.internetReachability != NetworkReachability.NotReachable)
 			{
 				PlayerPrefs.SetString("NextPanelFunction", "CommunityStoriesGallery");
-				PlayerPrefs.SetInt("CurrentCommunitySearch", 2);
+				PlayerPrefs.SetInt("CurrentCommunitySearch", (int)eCommunitySearch.VIEW_ALL_STORIES);
 				if(!isNextPanelSet)
 				{
 					isNextPanelSet = true;

@@ -183,7 +183,7 @@ public class ToolsPanel : GUIPanel, IPopupPanel
 
 
 		//selecting one story piece and no chaining makes no sense...
-		if((PlayerPrefs.GetInt("PaintAppMode") == 7) || (PlayerPrefs.GetInt("PaintAppMode") == 8))
+		if((PlayerPrefs.GetInt("PaintAppMode") == (int)ePaintMode.EDIT_STORY_PAGE) || (PlayerPrefs.GetInt("PaintAppMode") == (int)ePaintMode.EDIT_NEW_STORY_PAGE))
 		{
 
 		}
