@@ -653,26 +653,26 @@ public partial class PaintBrushSurface : MonoBehaviour
 		m_RedoPaintActions.Clear();
 		
 		System.IO.FileStream file = new System.IO.FileStream(DocPathBin, System.IO.FileMode.Open);
-		System.IO.BinaryReader bw = new System.IO.BinaryReader(file);
+		System.IO.BinaryReader br = new System.IO.BinaryReader(file);
 
 		// An empty file leaves both histories empty.
 		if(file.Length == 0)
 		{
 			Debug.Log("LoadPicture failed because file was 0 bytes - guid " + guid);
 
-			bw.Close();
+			br.Close();
 			file.Close();
 			return;
 		}
 		
 		// The count includes every BrushPaint inside a run, so the run reader advances i once for
 		// each extra delta.
-		int NumPaintActions = bw.ReadInt32();
+		int NumPaintActions = br.ReadInt32();
 
 		System.Int16 paintActionType = 0;
 		for ( int i=0; i<NumPaintActions; ++i )
 		{
-			paintActionType = bw.ReadInt16();
+			paintActionType = br.ReadInt16();
 
 			switch ( (PaintActionType)paintActionType )
 			{
@@ -681,14 +681,14 @@ public partial class PaintBrushSurface : MonoBehaviour
 					PaintAction action = new PaintAction();
 					action.Type = PaintActionType.BrushChange;
 					
-					action.BrushType = (BrushType)bw.ReadInt32();
-					action.BrushPattern = bw.ReadString();
-					action.BrushColour.r = bw.ReadByte() / 255.0f;
-					action.BrushColour.g = bw.ReadByte() / 255.0f;
-					action.BrushColour.b = bw.ReadByte() / 255.0f;
-					action.BrushColour.a = bw.ReadByte() / 255.0f;
-					action.BrushRadius = bw.ReadSingle();
-					action.BrushHardness = bw.ReadSingle();
+					action.BrushType = (BrushType)br.ReadInt32();
+					action.BrushPattern = br.ReadString();
+					action.BrushColour.r = br.ReadByte() / 255.0f;
+					action.BrushColour.g = br.ReadByte() / 255.0f;
+					action.BrushColour.b = br.ReadByte() / 255.0f;
+					action.BrushColour.a = br.ReadByte() / 255.0f;
+					action.BrushRadius = br.ReadSingle();
+					action.BrushHardness = br.ReadSingle();
 					
 					m_PaintActions.Add(action);
 				}
@@ -700,17 +700,17 @@ public partial class PaintBrushSurface : MonoBehaviour
 				{
 					PaintAction action = new PaintAction();
 					action.Type = PaintActionType.StampRenderV2;
-					action.StampPosX = bw.ReadSingle();
-					action.StampPosY = bw.ReadSingle();
-					action.StampScale = bw.ReadSingle();
-					action.StampRotation = bw.ReadSingle();
-					action.StampPrefab = bw.ReadString();
+					action.StampPosX = br.ReadSingle();
+					action.StampPosY = br.ReadSingle();
+					action.StampScale = br.ReadSingle();
+					action.StampRotation = br.ReadSingle();
+					action.StampPrefab = br.ReadString();
 					action.StampXFlip = false;
 					action.StampYFlip = false;
-					action.StampColour.r = bw.ReadByte() / 255.0f;
-					action.StampColour.g = bw.ReadByte() / 255.0f;
-					action.StampColour.b = bw.ReadByte() / 255.0f;
-					action.StampColour.a = bw.ReadByte() / 255.0f;
+					action.StampColour.r = br.ReadByte() / 255.0f;
+					action.StampColour.g = br.ReadByte() / 255.0f;
+					action.StampColour.b = br.ReadByte() / 255.0f;
+					action.StampColour.a = br.ReadByte() / 255.0f;
 					
 					m_PaintActions.Add(action);
 				}
@@ -720,17 +720,17 @@ public partial class PaintBrushSurface : MonoBehaviour
 				{
 					PaintAction action = new PaintAction();
 					action.Type = PaintActionType.StampRender;
-					action.StampPosX = bw.ReadSingle();
-					action.StampPosY = bw.ReadSingle();
-					action.StampScale = bw.ReadSingle();
-					action.StampRotation = bw.ReadSingle();
-					action.StampPrefab = bw.ReadString();
-					action.StampXFlip = bw.ReadBoolean();
-					action.StampYFlip = bw.ReadBoolean();
-					action.StampColour.r = bw.ReadByte() / 255.0f;
-					action.StampColour.g = bw.ReadByte() / 255.0f;
-					action.StampColour.b = bw.ReadByte() / 255.0f;
-					action.StampColour.a = bw.ReadByte() / 255.0f;
+					action.StampPosX = br.ReadSingle();
+					action.StampPosY = br.ReadSingle();
+					action.StampScale = br.ReadSingle();
+					action.StampRotation = br.ReadSingle();
+					action.StampPrefab = br.ReadString();
+					action.StampXFlip = br.ReadBoolean();
+					action.StampYFlip = br.ReadBoolean();
+					action.StampColour.r = br.ReadByte() / 255.0f;
+					action.StampColour.g = br.ReadByte() / 255.0f;
+					action.StampColour.b = br.ReadByte() / 255.0f;
+					action.StampColour.a = br.ReadByte() / 255.0f;
 					
 					m_PaintActions.Add(action);
 				}
@@ -738,19 +738,19 @@ public partial class PaintBrushSurface : MonoBehaviour
 				
 				case PaintActionType.FloodFill:
 				{
-					Int16 PosX = bw.ReadInt16();
-					Int16 PosY = bw.ReadInt16();
+					Int16 PosX = br.ReadInt16();
+					Int16 PosY = br.ReadInt16();
 					
 					PaintAction action = new PaintAction();
 					action.Type = PaintActionType.FloodFill;
 					action.PaintLastPos = new Vector2(PosX,PosY);
 					
-					action.FillColour.r = bw.ReadByte() / 255.0f;
-					action.FillColour.g = bw.ReadByte() / 255.0f;
-					action.FillColour.b = bw.ReadByte() / 255.0f;
-					action.FillColour.a = bw.ReadByte() / 255.0f;
+					action.FillColour.r = br.ReadByte() / 255.0f;
+					action.FillColour.g = br.ReadByte() / 255.0f;
+					action.FillColour.b = br.ReadByte() / 255.0f;
+					action.FillColour.a = br.ReadByte() / 255.0f;
 					
-					action.FillTolerance = bw.ReadInt16();
+					action.FillTolerance = br.ReadInt16();
 
 					m_PaintActions.Add(action);
 				}
@@ -759,11 +759,11 @@ public partial class PaintBrushSurface : MonoBehaviour
 				case PaintActionType.BrushPaint:
 				{
 					//Read last pos
-					Int16 LastX = bw.ReadInt16();
-					Int16 LastY = bw.ReadInt16();
+					Int16 LastX = br.ReadInt16();
+					Int16 LastY = br.ReadInt16();
 					
-					Int16 DiffX = bw.ReadInt16();
-					Int16 DiffY = bw.ReadInt16();
+					Int16 DiffX = br.ReadInt16();
+					Int16 DiffY = br.ReadInt16();
 					
 					bool bDone = false;
 					while ( !bDone )
@@ -779,14 +779,14 @@ public partial class PaintBrushSurface : MonoBehaviour
 						LastX += DiffX;
 						LastY += DiffY;
 						
-						DiffX = bw.ReadInt16();
+						DiffX = br.ReadInt16();
 						if ( DiffX == 9999 )
 						{
 							bDone = true;
 						}
 						else
 						{
-							DiffY = bw.ReadInt16();
+							DiffY = br.ReadInt16();
 							++i;
 						}
 					}
@@ -821,7 +821,7 @@ public partial class PaintBrushSurface : MonoBehaviour
 			}
 		}
 		
-		bw.Close();
+		br.Close();
 		file.Close();
 	}
 	
