@@ -201,6 +201,8 @@ public class CommunityGalleryPanel : GUIBasePanel, IPopupPanel
 		isDeletingPictureOrStory = false;
 
 
+		currentThumbOffset = PlayerPrefs.GetInt( "LastCommunityThumbIndex" );
+
 		itemList = new FSItemList();
 		SetFSItemListSearch( PlayerPrefs.GetInt( "CurrentCommunitySearch" ) );
 
@@ -212,7 +214,6 @@ public class CommunityGalleryPanel : GUIBasePanel, IPopupPanel
 		isUpdatingThumbnailList = true;
 
 		currentIndex = 0;
-		currentThumbOffset = PlayerPrefs.GetInt( "LastCommunityThumbIndex" );
 
 		thumbnailRenderer.SetVisible(true);
 		thumbnailRenderer.SetInputEnabled(false);
