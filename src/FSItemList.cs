@@ -845,7 +845,9 @@ public class FSItemList {
         if (Admin) {
             //Send request
             string url = m_ServerURL + "adminpicture_deletepicture.php"
-                                + "?picture_guid=" + InGuid;
+                                + "?password=" + sPassword
+                                + "&username=" + WWW.EscapeURL(sEMail)
+                                + "&picture_guid=" + InGuid;
             m_CurWebRequest = new WWW(url);
         } else {
             if (sEMail.Length <= 0) {
@@ -887,7 +889,9 @@ public class FSItemList {
         if (Admin) {
             //Send request
             string url = m_ServerURL + "adminstory_deletestory.php"
-                                + "?story_guid=" + InGuid;
+                                + "?password=" + sPassword
+                                + "&username=" + WWW.EscapeURL(sEMail)
+                                + "&story_guid=" + InGuid;
             m_CurWebRequest = new WWW(url);
         } else {
             if (sEMail.Length <= 0) {

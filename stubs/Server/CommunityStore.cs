@@ -146,8 +146,9 @@ internal class CommunityStore
 				case "story_report.php": return ReportItem(q, STORY, "story_guid");
 				case "picture_commentonpicture.php": return CommentOn(q, PICTURE, "picture_guid");
 				case "story_commentonstory.php": return CommentOn(q, STORY, "story_guid");
-				case "adminpicture_deletepicture.php": return AdminDelete(q, PICTURE, "picture_guid");
-				case "adminstory_deletestory.php": return AdminDelete(q, STORY, "story_guid");
+				// No account here is an admin: an admin delete has the rights of the user's own delete.
+				case "adminpicture_deletepicture.php": return UserDelete(q, PICTURE, "picture_guid");
+				case "adminstory_deletestory.php": return UserDelete(q, STORY, "story_guid");
 				case "picture_deletepicture.php": return UserDelete(q, PICTURE, "picture_guid");
 				case "story_deletestory.php": return UserDelete(q, STORY, "story_guid");
 
@@ -636,18 +637,6 @@ internal class CommunityStore
 			return "FALSE#2";
 		}
 		item.Comments.Add(new Comment { Email = account.Email, Name = account.Name, Date = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), Text = text });
-		Save();
-		return "TRUE#";
-	}
-
-	private string AdminDelete(RequestArgs q, string type, string guidField)
-	{
-		Item item = FindItem(type, q.Raw(guidField));
-		if (item == null)
-		{
-			return "FALSE#";
-		}
-		DeleteItem(item);
 		Save();
 		return "TRUE#";
 	}
