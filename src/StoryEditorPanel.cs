@@ -153,6 +153,10 @@ public class StoryEditorPanel : GUIBasePanel, IPopupPanel
 				SaveLocalStoryToStories();
 				
 				PlayerPrefs.SetInt("StoryEditorCurStoryLocalChangeMade", 0);				
+				if(PlayerPrefs.GetString("StoryEditorCurStoryType") == "new")
+				{
+					PlayerPrefs.SetString("StoryEditorCurStoryType", "editingCurrent");
+				}
 				
 				thumbnailRenderer.SetInputEnabled(false);
 				ViewStory();

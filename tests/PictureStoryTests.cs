@@ -171,15 +171,15 @@ public class PictureStoryTests
 	public void StoryGalleryPagesPlayEditDelete()
 	{
 		App app = new App();
-		// Tale1 saved when played, then again on Back with a second page: one entry.
-		List<string> commands = new List<string>(Pictures(1)) { "press GuiConstants OnBackEvent", "wait 1", "press MainMenu OnStoriesEvent", "wait 1",
-			"press Stories OnNewStoryEvent", "wait 1", "press StoryEditor OnAddPageEvent", "wait 1", Touch(0), "press StoryAddPageGallery OnAddPageEvent", "wait 1",
-			"press StoryEditor OnPlayStoryEvent", "wait 1", "type PopupMsgFieldOk txtField Tale1", "press PopupMsgFieldOk OnOkEvent", "wait 1",
-			"press GuiConstants OnBackEvent", "wait 1", "press StoryEditor OnAddPageEvent", "wait 1", Touch(0), "press StoryAddPageGallery OnAddPageEvent", "wait 1",
-			"press GuiConstants OnBackEvent", "wait 1", "press PopupMsgFieldCancelOk OnOkEvent", "wait 1" };
-		for (int i = 2; i <= 7; i++)
+		// Tale1 and Tale2 saved when played, then given a second page: Tale1 saved again on Back (one
+		// entry), Tale2 left with No (the played version stays).
+		List<string> commands = new List<string>(Pictures(1)) { "press GuiConstants OnBackEvent", "wait 1", "press MainMenu OnStoriesEvent", "wait 1" };
+		for (int i = 1; i <= 7; i++)
 		{
-			commands.AddRange(Story("Tale" + i, 0));
+			commands.AddRange(i > 2 ? Story("Tale" + i, 0) : new string[] { "press Stories OnNewStoryEvent", "wait 1", "press StoryEditor OnAddPageEvent", "wait 1",
+				Touch(0), "press StoryAddPageGallery OnAddPageEvent", "wait 1", "press StoryEditor OnPlayStoryEvent", "wait 1", "type PopupMsgFieldOk txtField Tale" + i,
+				"press PopupMsgFieldOk OnOkEvent", "wait 1", "press GuiConstants OnBackEvent", "wait 1", "press StoryEditor OnAddPageEvent", "wait 1", Touch(0),
+				"press StoryAddPageGallery OnAddPageEvent", "wait 1", "press GuiConstants OnBackEvent", "wait 1", "press PopupMsgFieldCancelOk " + (i == 1 ? "OnOkEvent" : "OnNoEvent"), "wait 1" });
 		}
 		app.Run(App.Seq(commands, "press Stories OnGoToGalleryStoriesEvent", "wait 1", "press StoryGallery OnNextPageEvent", "wait 1", Touch(6), "show",
 			"press StoryGallery OnPlayStoryEvent", "wait 1", "press ViewingGallery OnPlayEvent", "wait 4", "press GuiConstants OnBackEvent", "wait 1",
@@ -195,7 +195,9 @@ public class PictureStoryTests
 		string stories = File.ReadAllText(Path.Combine(app.DataPath, "LocalStories.xml"));
 		Assert.Contains("<name>Tale1</name>", stories);
 		Assert.DoesNotContain("Tale7", stories);
-		Assert.Equal(6, Guids(app, "LocalStories.xml").Length);
+		string[] guids = Guids(app, "LocalStories.xml");
+		Assert.Equal(6, guids.Length);
+		Assert.Single(Guids(app, guids[1] + ".xml"));
 	}
 
 	[Fact]
