@@ -1643,6 +1643,7 @@ public class PaintAppManager : MonoBehaviour
 							UnityEngine.Debug.Log("Reached submission limit: " + localPicListForUploading.GetLastErrorCode());
 							break;
 					}
+					PopupManager.instance.ShowMessageOk(null, TextManager.GetText("MSG_TRY_AGAIN"));
 				}
 				
 				UnityEngine.Debug.Log("PaintAppManager: Upload to community complete");

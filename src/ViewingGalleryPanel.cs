@@ -771,9 +771,11 @@ public class ViewingGalleryPanel : GUIBasePanel, IPopupPanel
 						Debug.Log("Reached submission limit: " + pictureList.GetLastErrorCode()) ;
 						break ;
 					}
+					currentAction = eUserAction.NULL ;
+					PopupManager.instance.ShowMessageOk(this,TextManager.GetText("MSG_TRY_AGAIN")) ;
 				}
-				// Every other outcome, including the submission limit and unlisted errors, falls
-				// through here and returns to picture viewing without a message.
+				// Every other outcome returns to picture viewing here; the submission limit and the
+				// unlisted errors first say the upload failed.
 				Debug.Log("Pictures: Upload Complete") ;
 			    isPictureToBeUploaded = false ;
 				isViewingPicture = true ;

@@ -285,6 +285,20 @@ public class CommunityTests
 			"press ViewingGallery OnUploadEvent", "wait 1", "press PopupMsgCancelOk OnOkEvent", "wait 3", "press GuiConstants OnBackEvent", "wait 1");
 		Assert.Contains("Uploading doodle again with new Guid", app.Output);
 		Assert.Contains("<searchcount>3</searchcount>", server.Ask("picture_getuserpictureinfo.php?" + KidCred));
+
+		// With 20 uploads today, a new picture is refused from the paint screen and the viewer, and each says so.
+		for (int i = 1; i <= 19; i++)
+		{
+			Picture(server, KidCred, i, "Sun" + i);
+		}
+		app.Run(App.Seq(new string[] { Start, "press MainMenu OnPaintEvent", "wait 1" }, Paint, new string[] { "select ToolsMenuScript listSubMenus 5", "wait 1",
+			"select DiskFunctionsScript listSubMenus 2", "wait 3", "show", "press PopupMsgOk OnOkEvent", "wait 1", "tap DiskFunctionsScript btnTop", "wait 1", "tap ToolsMenuScript btnExit", "wait 3",
+			"press Pictures OnGoToGalleryPicturesEvent", "wait 1", "touch 552 458", "touch 552 458", "wait 1", "press ViewingGallery OnUploadEvent", "wait 1",
+			"press PopupMsgCancelOk OnOkEvent", "wait 3", "show" }));
+		shows = Shows(app);
+		Assert.Contains(TextManager.GetText("MSG_TRY_AGAIN"), shows[^2]);
+		Assert.Contains(TextManager.GetText("MSG_TRY_AGAIN"), shows[^1]);
+		Assert.Contains("<searchcount>22</searchcount>", server.Ask("picture_getuserpictureinfo.php?" + KidCred));
 	}
 
 	[Fact]
