@@ -98,8 +98,12 @@ public class CommunityGalleryPanel : GUIBasePanel, IPopupPanel
 		
 		scrollListComments.ClearList(true);
 
-		PlayerPrefs.SetInt("IsCurrentStoryChained", 0);
-		isChainedStoriesSelected = false;
+		// Coming back from the paint scene keeps the kind of stories the gallery showed.
+		if ( PlayerPrefs.GetString( "DisplayThisMenuPanel" ) != "CommunityGallery" )
+		{
+			PlayerPrefs.SetInt("IsCurrentStoryChained", 0);
+		}
+		isChainedStoriesSelected = 1 == PlayerPrefs.GetInt("IsCurrentStoryChained");
 
 
 		if ( PlayerPrefs.GetString( "DisplayThisMenuPanel" ) == "CommunityGallery" ) 

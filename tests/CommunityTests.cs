@@ -332,16 +332,12 @@ public class CommunityTests
 	public void APagePaintedForAChainedStoryIsAddedToIt()
 	{
 		using ServerFixture server = Accounts();
-		// Chain is the oldest of 21 chained stories, on the second page; ann's story is the oldest
-		// of 21 stories, on the second page the gallery comes back to.
+		// Chain is the oldest of 21 chained stories, on the second page the gallery comes back to.
 		Story(server, KidCred, 0x33, "Chain", 1, 0x24);
-		Story(server, AnnCred, 0x34, "Mine", 0, 0x26);
 		server.Ask("ig_register.php?username=bob&password=pw&email=bob%40mail.example");
-		server.Ask("ig_register.php?username=cat&password=pw&email=cat%40mail.example");
 		for (int i = 0; i < 20; i++)
 		{
 			Story(server, "password=pw&username=bob%40mail.example", 0x100 + i, "Chain" + i, 1, 0x200 + i);
-			Story(server, "password=pw&username=cat%40mail.example", 0x300 + i, "Sea" + i, 0, 0x400 + i);
 		}
 		App app = AppOf(server, "ann", "pw");
 		app.Run(App.Seq(CommunityStories, new string[] { "press CommunityGallery OnToggleStoryType", "wait 2", "press CommunityGallery OnNext20ThumbsEvent", "wait 2" }, View, new string[] { "press PopupChainedStory OnOkEvent", "wait 5",
@@ -350,7 +346,7 @@ public class CommunityTests
 		string[] shows = Shows(app);
 		Assert.Contains("panel: PopupPanelManager/PopupMsgCancelNoYesPanel", shows[0]);
 		Assert.Contains("panel: MenuPanelManager/CommunityGallery", shows[1]);
-		Assert.Contains("text: Author: ann", shows[1]);
+		Assert.Contains("text: Pages: 2", shows[1]);
 		Assert.Contains("<picture_authorlist>kid;ann</picture_authorlist>",
 			server.Ask("story_getstoryinfo.php?password=null&username=null&sorttype=9&arg_username=&arg_month=0&arg_year=0&arg_contentpack=&loffset=20&getchainstories=1"));
 	}
