@@ -147,9 +147,9 @@ internal class CommunityStore
 				case "picture_commentonpicture.php": return CommentOn(q, PICTURE, "picture_guid");
 				case "story_commentonstory.php": return CommentOn(q, STORY, "story_guid");
 				// No account here is an admin: an admin delete has the rights of the user's own delete.
-				case "adminpicture_deletepicture.php": return UserDelete(q, PICTURE, "picture_guid");
-				case "adminstory_deletestory.php": return UserDelete(q, STORY, "story_guid");
+				case "adminpicture_deletepicture.php":
 				case "picture_deletepicture.php": return UserDelete(q, PICTURE, "picture_guid");
+				case "adminstory_deletestory.php":
 				case "story_deletestory.php": return UserDelete(q, STORY, "story_guid");
 
 				case "picture_submitpicture.php": return SubmitPicture(q);
