@@ -174,12 +174,16 @@ public class PictureStoryTests
 		// Tale1 and Tale2 saved when played, then given a second page: Tale1 saved again on Back (one
 		// entry), Tale2 left with No (the played version stays).
 		List<string> commands = new List<string>(Pictures(1)) { "press GuiConstants OnBackEvent", "wait 1", "press MainMenu OnStoriesEvent", "wait 1" };
-		for (int i = 1; i <= 7; i++)
+		for (int i = 1; i <= 2; i++)
 		{
-			commands.AddRange(i > 2 ? Story("Tale" + i, 0) : new string[] { "press Stories OnNewStoryEvent", "wait 1", "press StoryEditor OnAddPageEvent", "wait 1",
+			commands.AddRange(new string[] { "press Stories OnNewStoryEvent", "wait 1", "press StoryEditor OnAddPageEvent", "wait 1",
 				Touch(0), "press StoryAddPageGallery OnAddPageEvent", "wait 1", "press StoryEditor OnPlayStoryEvent", "wait 1", "type PopupMsgFieldOk txtField Tale" + i,
 				"press PopupMsgFieldOk OnOkEvent", "wait 1", "press GuiConstants OnBackEvent", "wait 1", "press StoryEditor OnAddPageEvent", "wait 1", Touch(0),
 				"press StoryAddPageGallery OnAddPageEvent", "wait 1", "press GuiConstants OnBackEvent", "wait 1", "press PopupMsgFieldCancelOk " + (i == 1 ? "OnOkEvent" : "OnNoEvent"), "wait 1" });
+		}
+		for (int i = 3; i <= 7; i++)
+		{
+			commands.AddRange(Story("Tale" + i, 0));
 		}
 		app.Run(App.Seq(commands, "press Stories OnGoToGalleryStoriesEvent", "wait 1", "press StoryGallery OnNextPageEvent", "wait 1", Touch(6), "show",
 			"press StoryGallery OnPlayStoryEvent", "wait 1", "press ViewingGallery OnPlayEvent", "wait 4", "press GuiConstants OnBackEvent", "wait 1",
